@@ -1,0 +1,15 @@
+using System;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+
+
+// Version information for an assembly consists of the following four values:
+//
+//      Major Version
+//      Minor Version 
+//      Build Number
+//      Revision
+// 
+[assembly: AssemblyVersion("2.0.0.0")]
+
+[assembly: CLSCompliant(true)]

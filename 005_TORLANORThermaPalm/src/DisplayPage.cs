@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace TORLANOR.ThermaPalm
+{
+    partial class DisplayPage : System.Windows.Forms.Form
+    {
+    }
+}

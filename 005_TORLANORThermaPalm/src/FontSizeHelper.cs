@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using System.Drawing;
+using System.Runtime.InteropServices;
+
+namespace TORLANOR.ThermaPalm {
+    /// <summary>Scaling your form for the font size</summary>
+    public sealed class FontSizeHelper {
+        private class NativeMethods {
+            [DllImport("Aygshell.dll", SetLastError = true)]
+            public static extern IntPtr SHGetUIMetrics(uint shuim, ref uint pointSize, uint cbBuggerSize, IntPtr pcbRequired);
+
+            private NativeMethods() { }
+
+            /// <summary>Retrieve the FontSizeInPoint system parameter.</summary>
+            public static uint SHUIM_FONTSIZE_POINT = 0x0000001;
+
+            /// <summary>Retrieve the FontSizeInPixels system parameter.</summary>
+            public static uint SHUIM_FONTSIZE_PIXELS = 0x0000002;
+
+            /// <summary>Success return value for SHGetUIMetrics</summary>
+            public static IntPtr S_OK = IntPtr.Zero;
+        } // class: NativeMethods
+
+        private FontSizeHelper() { }
+
+        [CLSCompliant(false)]
+        public static uint SystemFontSizeInPoints {
+            get {
+                uint result = 0;
+                try {
+                    // Asks for one 4-byte uint. Any non-S_OK result returns the fallback below.
+                    if (NativeMethods.SHGetUIMetrics(NativeMethods.SHUIM_FONTSIZE_POINT, ref result, 4, IntPtr.Zero) == NativeMethods.S_OK)
+                        return result;
+                    else
+                        return 8 * 100; // This is usually about what you get.
+                } catch (MissingMethodException) {
+                    // Thrown when Aygshell or the export is not present on the device.
+                    return 11;
+                } catch (NotSupportedException) {
+                    return 11;
+                }
+            } // get
+        } // property: SystemFontSizeInPoints
+
+        [CLSCompliant(false)]
+        public static uint SystemFontSizeInPixels {
+            get {
+                try {
+                    // Once the call has thrown, later reads skip it and return the fallback at
+                    // once.
+                    if (SystemFontSizeInPixelsFails) {
+                        return 11;
+                    }
+                    uint result = 0;
+                    // A failed call returns 11 without setting the failure flag, so the next read
+                    // tries again.
+                    uint final = (uint)(NativeMethods.SHGetUIMetrics(NativeMethods.SHUIM_FONTSIZE_PIXELS, ref result, 4, IntPtr.Zero) == NativeMethods.S_OK ? result : 11);
+                    SystemFontSizeInPixelsFails = false;
+                    return final;
+                } catch (MissingMethodException) {
+                    SystemFontSizeInPixelsFails = true;
+                    return 11;
+                } catch (NotSupportedException) {
+                    SystemFontSizeInPixelsFails = true;
+                    return 11;
+                }
+            } // get
+        } // property: SystemFontSizeInPixels
+
+        /// <summary>
+        /// Public and writable, so callers can force the 11-pixel fallback.
+        /// </summary>
+        public static bool SystemFontSizeInPixelsFails = false;
+
+        /// <summary>
+        /// The key must be in originalSize or the lookup throws. Sizes are scaled relative to 11
+        /// pixels, the fallback size.
+        /// </summary>
+        internal static void ScaleForFontSize(Control thecontrol, Dictionary<Control, Size> originalSize) {
+            int SC = (int)FontSizeHelper.SystemFontSizeInPixels;
+            // Integer division happens first, so the result is rounded down to a multiple of SC.
+            // For height 100 and SC 13: 100 / 11 = 9, then 9 * 13 = 117.
+            thecontrol.Height = originalSize[thecontrol].Height / 11 * SC;
+            thecontrol.Width = originalSize[thecontrol].Width / 11 * SC;
+            // Labels get 10 extra pixels of height after scaling.
+            if (thecontrol is Label)
+                thecontrol.Height += 10;
+        } // method: ScaleForFontSize
+    }
+}

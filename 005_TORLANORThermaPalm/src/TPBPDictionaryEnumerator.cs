@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.Collections;
+
+namespace TORLANOR.ThermaPalm
+{
+  public partial class TPBPDictionary<T>
+  {
+    public class TPBPDictionaryEnumerator : IEnumerator<T>
+    {
+      private TPBPDictionary<T> _master;
+      string[] entries;
+      private int eo;
+
+      public TPBPDictionaryEnumerator(TPBPDictionary<T> master)
+      {
+        _master = master;
+        // Snapshot of value names taken once; values added or deleted later are not seen, and
+        // reading a name deleted since then makes Current fail.
+        entries = _master._regKey.GetValueNames();
+        eo = 0;
+      }
+
+      #region IEnumerator<T> Members
+
+      public T Current
+      {
+        get
+        {
+          T item = new T();
+          // eo is one past the current entry, because MoveNext increments before the bounds check.
+          string data = (string)_master._regKey.GetValue(entries[eo-1]);
+          // A stored "Default" string stands for no item, as do strings of one character or fewer.
+          if (data.CompareTo("Default") == 0) return default(T);
+            if (data.Length > 1)
+            {
+              item.DeSerialize((string)_master._regKey.GetValue(entries[eo-1]));
+              return item;
+            }
+            else return default(T);
+        }
+      }
+
+      #endregion
+
+      #region IDisposable Members
+
+      public void Dispose()
+      {
+        Dispose(true);
+        GC.SuppressFinalize(this);
+      }
+
+      protected virtual void Dispose(bool managed)
+      { }
+      #endregion
+
+      #region IEnumerator Members
+
+      object IEnumerator.Current
+      {
+        get { return Current; }
+      }
+
+      public bool MoveNext()
+      {
+        eo++;
+        // With n names, MoveNext returns true n times, leaving eo at 1 to n.
+        if (eo > entries.GetLength(0)) return false;
+        else return true;
+      }
+
+      public void Reset()
+      {
+        eo = 0;
+      }
+      #endregion
+    }
+  }
+}
