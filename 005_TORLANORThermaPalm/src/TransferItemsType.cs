@@ -8,7 +8,7 @@ namespace TORLANOR.ThermaPalm
     /// Kinds of items in a transfer. The type is uint based, and Unknown is zero, so an unset value
     /// reads as Unknown.
     /// </summary>
-    internal enum TransferItemsType : uint
+    public enum TransferItemsType : uint
     {
         /// <summary>
         /// It's a mystery.
