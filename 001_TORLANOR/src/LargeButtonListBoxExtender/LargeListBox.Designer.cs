@@ -56,7 +56,7 @@ namespace TORLANOR.LargeButtonListBoxExtender
             this.OKBtn.Font2 = null;
             this.OKBtn.Location = new System.Drawing.Point(1, 62);
             this.OKBtn.Name = "OKBtn";
-            this.OKBtn.OverrideAndDrawImage = RoundedButtons.ClassicButtonImages.RoundedButtons_None;
+            this.OKBtn.OverrideAndDrawImage = RoundedButtons.ClassicButtonImages.None;
             this.OKBtn.Size = new System.Drawing.Size(40, 41);
             this.OKBtn.SoundsEnabled = false;
             this.OKBtn.TabIndex = 5;
@@ -77,7 +77,7 @@ namespace TORLANOR.LargeButtonListBoxExtender
             this.ScrollListDownBtn.Font2 = null;
             this.ScrollListDownBtn.Location = new System.Drawing.Point(1, 121);
             this.ScrollListDownBtn.Name = "ScrollListDownBtn";
-            this.ScrollListDownBtn.OverrideAndDrawImage = RoundedButtons.ClassicButtonImages.RoundedButtons_DownArrow;
+            this.ScrollListDownBtn.OverrideAndDrawImage = RoundedButtons.ClassicButtonImages.DownArrow;
             this.ScrollListDownBtn.Size = new System.Drawing.Size(40, 40);
             this.ScrollListDownBtn.SoundsEnabled = false;
             this.ScrollListDownBtn.TabIndex = 4;
@@ -96,7 +96,7 @@ namespace TORLANOR.LargeButtonListBoxExtender
             this.ScrollListUpButton.Font2 = null;
             this.ScrollListUpButton.Location = new System.Drawing.Point(1, 0);
             this.ScrollListUpButton.Name = "ScrollListUpButton";
-            this.ScrollListUpButton.OverrideAndDrawImage = RoundedButtons.ClassicButtonImages.RoundedButtons_UpArrow;
+            this.ScrollListUpButton.OverrideAndDrawImage = RoundedButtons.ClassicButtonImages.UpArrow;
             this.ScrollListUpButton.Size = new System.Drawing.Size(40, 40);
             this.ScrollListUpButton.SoundsEnabled = false;
             this.ScrollListUpButton.TabIndex = 3;
