@@ -117,6 +117,8 @@ namespace TORLANOR.ThermaPalm.BasicPlus
                 // new-file mode is selected.
                 key.SetValue("FileForEachPDA", CreateForEachPDA.Checked);
             }
+            // The folder shown, the default one included, is stored where the sync reads it.
+            InitialDirectory = dirSaveBox.Text;
             DialogResult = DialogResult.OK;
         }
 
