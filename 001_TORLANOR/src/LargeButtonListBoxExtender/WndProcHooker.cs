@@ -6,8 +6,10 @@ namespace TORLANOR.LargeButtonListBoxExtender
 {
 	/// <summary>
 	/// Lets a class see chosen window messages of another control before that control does, and
-	/// keep them from it. The control's window is subclassed through a NativeWindow, which works
-	/// wherever Windows Forms runs (also under Mono, which has no native window procedures).
+	/// keep them from it. Windows Forms under Mono has no native window procedures to subclass
+	/// and its list box, being drawn in managed code, sends its parent no notifications; so the
+	/// hooks are kept here and a managed control delivers the notification a native one would
+	/// send through Notify.
 	/// </summary>
 	public static class WndProcHooker
 	{
@@ -17,106 +19,49 @@ namespace TORLANOR.LargeButtonListBoxExtender
 		/// </summary>
 		public delegate int WndProcCallback(IntPtr hwnd, uint msg, uint wParam, int lParam, ref bool handled);
 
-		private static readonly Dictionary<Control, HookedWindow> hooked = new Dictionary<Control, HookedWindow>();
+		private static readonly Dictionary<Control, Dictionary<uint, WndProcCallback>> hooks =
+			new Dictionary<Control, Dictionary<uint, WndProcCallback>>();
 
 		/// <summary>
-		/// Sends msg of ctl to callback first. The hook lasts until UnhookWndProc, across
-		/// re-creations of the control's window.
+		/// Sends msg of ctl to callback first, until UnhookWndProc.
 		/// </summary>
 		public static void HookWndProc(Control ctl, WndProcCallback callback, uint msg)
 		{
-			HookedWindow window;
-			if (!hooked.TryGetValue(ctl, out window))
+			Dictionary<uint, WndProcCallback> callbacks;
+			if (!hooks.TryGetValue(ctl, out callbacks))
 			{
-				window = new HookedWindow(ctl);
-				hooked.Add(ctl, window);
+				callbacks = new Dictionary<uint, WndProcCallback>();
+				hooks.Add(ctl, callbacks);
 			}
-			window.Callbacks[msg] = callback;
+			callbacks[msg] = callback;
 		}
 
 		/// <summary>
-		/// Stops sending msg of ctl to its callback; the control's window is released when it has
-		/// no hooked message left.
+		/// Stops sending msg of ctl to its callback.
 		/// </summary>
 		public static void UnhookWndProc(Control ctl, uint msg)
 		{
-			HookedWindow window;
-			if (!hooked.TryGetValue(ctl, out window))
+			Dictionary<uint, WndProcCallback> callbacks;
+			if (!hooks.TryGetValue(ctl, out callbacks))
 				return;
-			window.Callbacks.Remove(msg);
-			if (window.Callbacks.Count == 0)
-			{
-				window.Detach();
-				hooked.Remove(ctl);
-			}
+			callbacks.Remove(msg);
+			if (callbacks.Count == 0)
+				hooks.Remove(ctl);
 		}
 
 		/// <summary>
-		/// Delivers a message to ctl as the system would, hooks first. For notifications that a
-		/// native control sends its parent and a managed one does not. Returns whether a hook
-		/// handled it.
+		/// Delivers msg to ctl's hook, as the window procedure of a hooked native window would.
+		/// Returns whether the hook handled it; if not, the caller goes on as the control would.
 		/// </summary>
 		internal static bool Notify(Control ctl, uint msg, uint wParam, int lParam)
 		{
-			HookedWindow window;
-			if (ctl == null || !hooked.TryGetValue(ctl, out window))
+			Dictionary<uint, WndProcCallback> callbacks;
+			WndProcCallback callback;
+			if (ctl == null || !hooks.TryGetValue(ctl, out callbacks) || !callbacks.TryGetValue(msg, out callback))
 				return false;
 			bool handled = false;
-			window.Call(ctl.IsHandleCreated ? ctl.Handle : IntPtr.Zero, msg, wParam, lParam, ref handled);
+			callback(ctl.IsHandleCreated ? ctl.Handle : IntPtr.Zero, msg, wParam, lParam, ref handled);
 			return handled;
-		}
-
-		private sealed class HookedWindow : NativeWindow
-		{
-			private readonly Control ctl;
-			internal readonly Dictionary<uint, WndProcCallback> Callbacks = new Dictionary<uint, WndProcCallback>();
-
-			internal HookedWindow(Control ctl)
-			{
-				this.ctl = ctl;
-				ctl.HandleCreated += Ctl_HandleCreated;
-				ctl.HandleDestroyed += Ctl_HandleDestroyed;
-				if (ctl.IsHandleCreated)
-					AssignHandle(ctl.Handle);
-			}
-
-			private void Ctl_HandleCreated(object sender, EventArgs e)
-			{
-				AssignHandle(ctl.Handle);
-			}
-
-			private void Ctl_HandleDestroyed(object sender, EventArgs e)
-			{
-				ReleaseHandle();
-			}
-
-			internal void Detach()
-			{
-				ctl.HandleCreated -= Ctl_HandleCreated;
-				ctl.HandleDestroyed -= Ctl_HandleDestroyed;
-				if (Handle != IntPtr.Zero)
-					ReleaseHandle();
-			}
-
-			internal int Call(IntPtr hwnd, uint msg, uint wParam, int lParam, ref bool handled)
-			{
-				WndProcCallback callback;
-				if (!Callbacks.TryGetValue(msg, out callback))
-					return 0;
-				return callback(hwnd, msg, wParam, lParam, ref handled);
-			}
-
-			protected override void WndProc(ref Message m)
-			{
-				bool handled = false;
-				int result = Call(m.HWnd, (uint)m.Msg, (uint)(long)m.WParam, (int)(long)m.LParam, ref handled);
-				if (handled)
-				{
-					m.Result = (IntPtr)result;
-					return;
-				}
-				base.WndProc(ref m);
-			}
 		}
 	}
 }
