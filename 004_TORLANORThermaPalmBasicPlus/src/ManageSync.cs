@@ -176,8 +176,10 @@ namespace TORLANOR.ThermaPalm.BasicPlus
                     {
                         chsAppend.Checked = useCustomFileName;
                         chsConventional.Checked = !useCustomFileName;
+                        // Read through the open key: under Mono, opening and closing the same key
+                        // again here (CustomFileName) loses this key's values, and FileForEachPDA below.
                         if (useCustomFileName == true)
-                            filenametoappendto.Text = CustomFileName;
+                            filenametoappendto.Text = (String)key.GetValue("CustomFileName", String.Empty);
                     }
                 }
                 // A missing value comes back null and is not a string, so the checkbox keeps its

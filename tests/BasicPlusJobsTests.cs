@@ -1,0 +1,320 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using TORLANOR.ThermaPalm.BasicPlus;
+using Xunit;
+
+namespace ThermaPalm.Tests
+{
+  /// <summary>
+  /// The jobs of ThermaPalm Basic+'s main window, driven through its buttons and the dialogs they
+  /// open (a timer answers each modal dialog as a user would).
+  /// </summary>
+  public class BasicPlusJobsTests : IDisposable
+  {
+    const string SyncKey = "Software\\TORLANOR Ltd\\ThermaPalm Basic+";
+    static readonly Encoding Ansi = Encoding.GetEncoding(1252);
+    readonly string dir = Path.Combine(Path.GetTempPath(), "bpjobs-" + Guid.NewGuid().ToString("N"));
+    readonly string oldConfig = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+    readonly InitialForm form = new InitialForm();
+
+    public BasicPlusJobsTests()
+    {
+      Directory.CreateDirectory(dir);
+      // The application-data folder (Send to PDA) is kept inside the test's own folder.
+      Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(dir, "config"));
+      form.Show();
+      Application.DoEvents();
+    }
+
+    public void Dispose()
+    {
+      form.Dispose();
+      Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfig);
+      Directory.Delete(dir, true);
+    }
+
+    string Site()
+    {
+      string path = Path.Combine(dir, "site.tpb");
+      File.WriteAllText(path, "[Settings]\r\nname=Café Site\r\nunits=F\r\n[Labels]\r\n1=2|1|Labels|Fridge|5|0\r\n" +
+        "2=2|2|Labels|Freezer|-15|-25\r\n[Users]\r\n1=1|1|Users|Alice\r\n3=1|3|Users|Bob\r\n[Notes]\r\n1=1|1|Notes|Door open\r\n", Ansi);
+      return path;
+    }
+
+    static T Get<T>(Control parent, string name) where T : Control
+    {
+      return (T)parent.Controls.Find(name, true).Single();
+    }
+
+    static Button ButtonOf(Form dialog, string text)
+    {
+      return All(dialog).OfType<Button>().First(b => b.Text == text);
+    }
+
+    static IEnumerable<Control> All(Control parent)
+    {
+      foreach (Control c in parent.Controls)
+      {
+        yield return c;
+        foreach (Control d in All(c))
+          yield return d;
+      }
+    }
+
+    /// <summary>
+    /// Runs act; when a window titled title opens meanwhile, answer gets it (and it is closed if
+    /// answer leaves it open). Returns whether the window opened.
+    /// </summary>
+    static bool WhenShown(string title, Action<Form> answer, Action act)
+    {
+      bool seen = false;
+      using (Timer timer = new Timer { Interval = 200 })
+      {
+        timer.Tick += (s, e) =>
+        {
+          Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == title && f.Visible);
+          if (dialog == null)
+            return;
+          timer.Stop();
+          seen = true;
+          try { answer(dialog); }
+          finally { if (dialog.Visible) dialog.Close(); }
+        };
+        timer.Start();
+        act();
+      }
+      return seen;
+    }
+
+    /// <summary>Types a path into the file dialog's name box and confirms it.</summary>
+    static Action<Form> Choose(string path, string button)
+    {
+      return dialog =>
+      {
+        dialog.ActiveControl.Text = path;
+        ButtonOf(dialog, button).PerformClick();
+      };
+    }
+
+    void Load(string path)
+    {
+      Assert.True(WhenShown("Choose file to load", Choose(path, "Open"), Get<Button>(form, "loadAll").PerformClick));
+    }
+
+    void Save(string path)
+    {
+      Assert.True(WhenShown("Choose filename to save to", Choose(path, "Save"), Get<Button>(form, "SaveBtn").PerformClick));
+    }
+
+    static Dictionary<string, string> Contents(string file)
+    {
+      IniFile ini = new IniFile(file);
+      return ini.ReadSections().SelectMany(s => ini.ReadKeys(s).Select(k => s + "/" + k + "=" + ini.ReadValue(s, k)))
+        .ToDictionary(x => x.Substring(0, x.IndexOf('=')), x => x);
+    }
+
+    [Fact]
+    public void SaveThenLoadKeepsCompanyUnitsUsersLabelsAndNotes()
+    {
+      string site = Site(), saved = Path.Combine(dir, "saved.tpb"), again = Path.Combine(dir, "again.tpb");
+      Load(site);
+      Save(saved);
+      Get<Button>(form, "StartANewFileBtn").PerformClick();
+      Assert.Equal("", Get<TextBox>(form, "CompanyInfo").Text);
+
+      Load(saved);
+      Assert.Equal("Café Site", Get<TextBox>(form, "CompanyInfo").Text);
+      Assert.True(Get<RadioButton>(form, "DisplayInF").Checked);
+      Assert.Equal("saved.tpb - ThermaPalm Basic+", form.Text);
+      // Saving what was loaded writes the same operators, labels and notes again.
+      Save(again);
+      Assert.Equal(Contents(site), Contents(again));
+    }
+
+    [Fact]
+    public void SaveRefusesAnEmptyCompanyName()
+    {
+      Load(Site());
+      Get<TextBox>(form, "CompanyInfo").Text = "";
+
+      Assert.False(WhenShown("Choose filename to save to", d => { }, Get<Button>(form, "SaveBtn").PerformClick));
+      ErrorProvider errors = (ErrorProvider)typeof(InitialForm).GetField("errors", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+      Assert.NotEqual("", errors.GetError(Get<TextBox>(form, "CompanyInfo")));
+      Assert.Equal("", errors.GetError(Get<Button>(form, "userSetupButton")));
+    }
+
+    [Fact]
+    public void SendToPdaWritesCurrentTpbAndStartsTheSync()
+    {
+      string site = Site();
+      Load(site);
+      Get<TextBox>(form, "CompanyInfo").Text = "Other Site";
+      int[] before = SyncProcesses();
+      try
+      {
+        Get<Button>(form, "SendToPDABtn").PerformClick();
+      }
+      catch (Win32Exception)
+      {
+        // ThermaPalmBasic+Sync.exe is not built beside the test host.
+      }
+      foreach (int id in SyncProcesses().Except(before))
+        Process.GetProcessById(id).Kill();
+
+      string current = Path.Combine(dir, "config", "ThermaPalm Basic+", "current.tpb");
+      Assert.Equal("Other Site", new IniFile(current).ReadValue("Settings", "name"));
+      Assert.Equal(Contents(site).Where(x => x.Key != "Settings/name"), Contents(current).Where(x => x.Key != "Settings/name"));
+      Assert.Equal("site.tpb - ThermaPalm Basic+", form.Text);
+    }
+
+    /// <summary>Processes running ThermaPalmBasic+Sync.exe that this test process started.</summary>
+    static int[] SyncProcesses()
+    {
+      string me = Process.GetCurrentProcess().Id.ToString();
+      return Directory.GetDirectories("/proc").Select(Path.GetFileName).Where(p => p.All(char.IsDigit)).Where(p =>
+      {
+        try
+        {
+          return File.ReadAllText("/proc/" + p + "/cmdline").Contains("ThermaPalmBasic+Sync.exe") &&
+            File.ReadAllLines("/proc/" + p + "/status").Any(l => l.StartsWith("PPid:") && l.Substring(5).Trim() == me);
+        }
+        catch (IOException) { return false; }
+      }).Select(int.Parse).ToArray();
+    }
+
+    [Fact]
+    public void CloseWithUnsavedChangesAsksToSave()
+    {
+      // A note added in the notes dialog leaves the settings unsaved.
+      Assert.True(WhenShown("Manage notes - ThermaPalm Basic+", d =>
+      {
+        Get<TextBox>(d, "textBox1").Text = "Lid off";
+        Get<Button>(d, "AddSI").PerformClick();
+        Get<Button>(d, "CloseBtn").PerformClick();
+      }, Get<Button>(form, "setupNotes").PerformClick));
+
+      // The window's close box runs the same prompt as the Close button, which then ends the
+      // process through PostQuitMessage.
+      Assert.True(WhenShown("Settings not saved", d => ButtonOf(d, "No").PerformClick(), form.Close));
+      Assert.False(form.Visible);
+    }
+
+    [Fact]
+    public void ManageSyncStoresItsChoicesWhereTheSyncReadsThem()
+    {
+      using (RegistrySnapshot snapshot = new RegistrySnapshot())
+      {
+        string folder = null;
+        Assert.True(WhenShown("Manage Sync", d =>
+        {
+          folder = Get<TextBox>(d, "dirSaveBox").Text;
+          Get<Button>(d, "okbtn").PerformClick();
+        }, Get<Button>(form, "ChangeOutputDirectoryButton").PerformClick));
+
+        using (RegistryKey key = Registry.CurrentUser.OpenSubKey(SyncKey))
+        {
+          Assert.EndsWith("Data Files", folder);
+          Assert.Equal(folder, key.GetValue("InitialDirectory"));
+          Assert.Equal("False", key.GetValue("UseCustomFileName"));
+          Assert.Equal("", key.GetValue("CustomFileName"));
+        }
+
+        string xls = Path.Combine(dir, "log.xls");
+        Assert.True(WhenShown("Manage Sync", d =>
+        {
+          Get<RadioButton>(d, "chsAppend").Checked = true;
+          // Append mode without a file name is refused with a warning.
+          Assert.True(WhenShown("Unable to continue", m => ButtonOf(m, "OK").PerformClick(), Get<Button>(d, "okbtn").PerformClick));
+          Get<TextBox>(d, "filenametoappendto").Text = xls;
+          Get<CheckBox>(d, "CreateForEachPDA").Checked = true;
+          Get<Button>(d, "okbtn").PerformClick();
+        }, Get<Button>(form, "ChangeOutputDirectoryButton").PerformClick));
+
+        using (RegistryKey key = Registry.CurrentUser.OpenSubKey(SyncKey))
+        {
+          Assert.Equal("True", key.GetValue("UseCustomFileName"));
+          Assert.Equal(xls, key.GetValue("CustomFileName"));
+          Assert.Equal("True", key.GetValue("FileForEachPDA"));
+        }
+        // The dialog shows the stored choices when it opens again.
+        Assert.True(WhenShown("Manage Sync", d =>
+        {
+          Assert.True(Get<RadioButton>(d, "chsAppend").Checked);
+          Assert.Equal(xls, Get<TextBox>(d, "filenametoappendto").Text);
+          Assert.True(Get<CheckBox>(d, "CreateForEachPDA").Checked);
+          Get<Button>(d, "cancelBtn").PerformClick();
+        }, Get<Button>(form, "ChangeOutputDirectoryButton").PerformClick));
+      }
+    }
+
+    [Fact]
+    public void IniFileListsDeletesAndMatchesNamesWithoutCase()
+    {
+      IniFile ini = new IniFile(Path.Combine(dir, "x.ini"));
+      Assert.Equal(new string[0], ini.ReadKeys("Users"));
+      Assert.Equal("none", ini.ReadValue("Users", "1", "none"));
+
+      ini.WriteValue("Users", "1", "Alice");
+      ini.WriteValue("Labels", "1", "Fridge");
+      ini.WriteValue("USERS", "2", "Bob");
+      ini.WriteValue("users", "1", "Ann");
+      Assert.Equal(new[] { "Users", "Labels" }, ini.ReadSections());
+      Assert.Equal(new[] { "1", "2" }, ini.ReadKeys("uSeRs"));
+      Assert.Equal("Ann", ini.ReadValue("USERS", "1"));
+
+      ini.RemoveValue("Users", "1");
+      Assert.Equal(new[] { "2" }, ini.ReadKeys("Users"));
+      ini.RemoveSection("LABELS");
+      Assert.Equal(new[] { "Users" }, ini.ReadSections());
+      Assert.Equal("gone", ini.ReadValue("Labels", "1", "gone"));
+
+      // Text longer than the buffer is cut to it.
+      ini.BufferLen = 3;
+      Assert.Equal("Bo", ini.ReadValue("Users", "2"));
+    }
+
+    /// <summary>Restores the Manage Sync registry key as it was before the test.</summary>
+    sealed class RegistrySnapshot : IDisposable
+    {
+      readonly Dictionary<string, object> values = new Dictionary<string, object>();
+      readonly bool existed, parentExisted;
+
+      public RegistrySnapshot()
+      {
+        using (RegistryKey parent = Registry.CurrentUser.OpenSubKey("Software\\TORLANOR Ltd"))
+          parentExisted = parent != null;
+        using (RegistryKey key = Registry.CurrentUser.OpenSubKey(SyncKey))
+        {
+          existed = key != null;
+          if (existed)
+            foreach (string name in key.GetValueNames())
+              values[name] = key.GetValue(name);
+        }
+      }
+
+      public void Dispose()
+      {
+        if (!parentExisted)
+          Registry.CurrentUser.DeleteSubKeyTree("Software\\TORLANOR Ltd", false);
+        else if (!existed)
+          Registry.CurrentUser.DeleteSubKeyTree(SyncKey, false);
+        else
+          using (RegistryKey key = Registry.CurrentUser.OpenSubKey(SyncKey, true))
+          {
+            foreach (string name in key.GetValueNames().Where(n => !values.ContainsKey(n)))
+              key.DeleteValue(name);
+            foreach (KeyValuePair<string, object> v in values)
+              key.SetValue(v.Key, v.Value);
+          }
+      }
+    }
+  }
+}
