@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
-using TORLANOR.ThermaPalm.Properties;
 using TORLANOR.RounderButtons.CF2;
 using System.Resources;
 using TORLANOR;
@@ -23,6 +22,7 @@ namespace TORLANOR.ThermaPalm
         private TORLANOR.RounderButtons.CF2.RoundedButtons DisclaimerButton;
         private PictureBox pictureBox2;
         private Label VersionLabel;
+        private readonly ResourceManager resources = Resources.resources;
 
         /// <summary>
         /// Create a new IntroForm
@@ -226,6 +226,7 @@ namespace TORLANOR.ThermaPalm
             // 
             componentResources.ApplyResources(this.ContactLabel, "ContactLabel");
             this.ContactLabel.Name = "ContactLabel";
+            this.ContactLabel.Click += new System.EventHandler(this.ContactLabel_Click);
             // 
             // VersionLabel
             // 

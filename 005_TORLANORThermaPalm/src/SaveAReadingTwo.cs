@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Resources;
 using System.Windows.Forms;
 using TORLANOR.LargeButtonListBoxExtender;
-using TORLANOR.PalmProbe;
 using TORLANOR.RounderButtons.CF2;
 using Microsoft.WindowsCE.Forms;
 using InputPanel=Microsoft.WindowsCE.Forms.InputPanel;
@@ -443,7 +442,7 @@ namespace TORLANOR.ThermaPalm
             newReading.ReadingOccurredAt = DateTime.Now;
             newReading.User = (uint)Settings.LoggedInUser;
 
-            myReadings.Add(newReading);
+            ((ICollection<SavedReading>)myReadings).Add(newReading);
         }
 
         /// <summary>

@@ -262,13 +262,13 @@ namespace TORLANOR.ThermaPalm
                 // TryGetValue sets labelName to the default (null for a class) when the key is
                 // missing, which is why null is checked below rather than relying on the new
                 // Labels above.
-                label_list.TryGetValue((int)((SavedReading)theList.SelectedItem.Tag).Label, out labelName);
+                label_list.TryGetValue((int)((SavedReading)((ListItem)theList.SelectedItem).Tag).Label, out labelName);
 
                 TPBPDictionary<Users> user_list = new TPBPDictionary<Users>();
                 Users user = new Users();
-                user_list.TryGetValue((int)((SavedReading)theList.SelectedItem.Tag).User, out user);
+                user_list.TryGetValue((int)((SavedReading)((ListItem)theList.SelectedItem).Tag).User, out user);
 
-                SavedReading selected = (SavedReading)theList.SelectedItem.Tag;
+                SavedReading selected = (SavedReading)((ListItem)theList.SelectedItem).Tag;
                 string ln = string.Empty;
                 // Missing labels and labels with a null name both show as an empty place.
                 if (labelName != null)

@@ -27,7 +27,7 @@ namespace TORLANOR.ThermaPalm
       {
         ((ICollection<T>)this).Add((T)value);
         T holder = (T)value;
-        return holder.OID;
+        return (int)holder.OID;
       }
       else
       {
@@ -236,7 +236,7 @@ namespace TORLANOR.ThermaPalm
     /// </summary>
     bool ICollection<T>.Remove(T item)
     {
-      ((IList<T>)this).RemoveAt(item.OID);
+      ((IList<T>)this).RemoveAt((int)item.OID);
 
       return true;
     }
@@ -286,7 +286,7 @@ namespace TORLANOR.ThermaPalm
           Labels label = new Labels();
           label.DeSerialize((string)_regKey.GetValue(key));
 
-          list.Add(label.OID);
+          list.Add((int)label.OID);
         }
         return list;
       }
@@ -427,7 +427,7 @@ namespace TORLANOR.ThermaPalm
 
     public int IndexOf(T item)
     {
-      if (((ICollection<T>)this).Contains(item)) return item.OID;
+      if (((ICollection<T>)this).Contains(item)) return (int)item.OID;
       else return -1;
     }
 

@@ -100,6 +100,7 @@ namespace TORLANOR.ThermaPalm
 
         private void roundedButtons1_Click_1(object sender, EventArgs e)
             {
+            Settings.LoggedInUser = (int)((Users)((TORLANOR.LargeButtonListBoxExtender.ListItem)listOfUsers.SelectedItem).Tag).OID;
             DialogResult = DialogResult.OK;
             }
 
