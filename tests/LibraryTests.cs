@@ -140,6 +140,31 @@ namespace ThermaPalm.Tests
     }
 
     [Fact]
+    public void ListBoxExtensionButtonsMoveThePartnerListsSelection()
+    {
+      using (Form form = new Form())
+      {
+        ListBox labels = new ListBox();
+        labels.Items.AddRange(new object[] { "a", "b", "c" });
+        ListBoxExtension extension = new ListBoxExtension();
+        extension.partneredListBox = labels;
+        form.Controls.Add(extension);
+        form.Controls.Add(labels);
+        form.Show();
+        Control up = extension.Controls[0];
+        Control down = extension.Controls[1];
+
+        // The first press selects the first item shown; the list's ends hold the selection.
+        for (int i = 0; i < 4; i++)
+          Press(down);
+        Assert.Equal(2, labels.SelectedIndex);
+        Press(up);
+        Assert.Equal(1, labels.SelectedIndex);
+        Assert.Equal(labels.Right, extension.Left);
+      }
+    }
+
+    [Fact]
     public void DoubleClickOnTheListConfirmsOnce()
     {
       using (Form form = new Form())
