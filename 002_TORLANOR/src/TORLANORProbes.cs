@@ -27,8 +27,8 @@ namespace TORLANOR
         public int NumberOfValidDecimalPlaces;
 
         /// <summary>
-        /// A value of 0 in noDecimalPlacesValid is passed together with -999.99999999 to stand for
-        /// "no valid reading".
+        /// A value of 0 in noDecimalPlacesValid is passed together with -5555.55 to stand for
+        /// "no valid reading", the serial probe's and the handheld's no-reading value.
         /// </summary>
         internal NewReadingEventArgs(decimal value, DateTime takenAt, int noDecimalPlacesValid)
         {
@@ -349,6 +349,7 @@ namespace TORLANOR
         public void ConnectToBluetoothProbe(BluetoothAddress endPoint)
         {
             _bluetoothToConnect = endPoint;
+            isDisconnectingBluetooth = false;
             SetActiveProbe(ProbeType.BluetoothProbe);
         }
 
@@ -366,7 +367,7 @@ namespace TORLANOR
             TypeOfProbe = ProbeType.CheckingForSerialProbe;
             EventHandler<NewReadingEventArgs> newReading = _newReading;
             if (newReading != null)
-                newReading(this, new NewReadingEventArgs(-999.99999999m, DateTime.Now, 0));
+                newReading(this, new NewReadingEventArgs(-5555.55m, DateTime.Now, 0));
 
             if (USBProbe.IsUSBProbeAttached)
                 SetActiveProbe(ProbeType.LowCostUSBProbe);
@@ -446,6 +447,7 @@ namespace TORLANOR
 
             switch (value)
             {
+                case ProbeType.CheckingForSerialProbe:
                 case ProbeType.PdaProbeThermistor:
                 case ProbeType.PdaProbePt1000:
                     if (!string.IsNullOrEmpty(_palmProbeOpenOn))
@@ -553,11 +555,11 @@ namespace TORLANOR
             // Generate a bad reading so no readings go to PC!
             EventHandler<NewReadingEventArgs> newReading = _newReading;
             if (newReading != null)
-                newReading(sender, new NewReadingEventArgs(new decimal(-999.99999999), DateTime.Now, 0));
+                newReading(sender, new NewReadingEventArgs(-5555.55m, DateTime.Now, 0));
             TypeOfProbe = ProbeType.CheckingForSerialProbe;
             // The sentinel reading goes out before teardown so subscribers stop using the old
             // value.
-            SetActiveProbe(ProbeType.CheckingForSerialProbe);
+            SetActiveProbe(USBProbe.IsUSBProbeAttached ? ProbeType.LowCostUSBProbe : ProbeType.CheckingForSerialProbe);
             if (e.TryReconnect)
             {
                 // A disconnect asked for by DisconnectFromBluetoothProbe clears the flag and does
@@ -672,10 +674,11 @@ namespace TORLANOR
             {
                 // When the USB probe is unplugged, detection goes back to serial and subscribers
                 // get the "no reading" sentinel.
+                TypeOfProbe = ProbeType.CheckingForSerialProbe;
                 SetActiveProbe(ProbeType.CheckingForSerialProbe);
                 EventHandler<NewReadingEventArgs> newReading = _newReading;
                 if (newReading != null)
-                    newReading(sender, new NewReadingEventArgs(new decimal(-999.99999999), DateTime.Now, 0));
+                    newReading(sender, new NewReadingEventArgs(-5555.55m, DateTime.Now, 0));
             }
             else if (e.IsConnected == true)
                 SetActiveProbe(ProbeType.LowCostUSBProbe);
