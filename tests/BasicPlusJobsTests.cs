@@ -140,7 +140,7 @@ namespace ThermaPalm.Tests
     }
 
     [Fact]
-    public void SaveRefusesAnEmptyCompanyName()
+    public void SaveAndSendRefuseAnEmptyCompanyName()
     {
       Load(Site());
       Get<TextBox>(form, "CompanyInfo").Text = "";
@@ -149,45 +149,26 @@ namespace ThermaPalm.Tests
       ErrorProvider errors = (ErrorProvider)typeof(InitialForm).GetField("errors", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
       Assert.NotEqual("", errors.GetError(Get<TextBox>(form, "CompanyInfo")));
       Assert.Equal("", errors.GetError(Get<Button>(form, "userSetupButton")));
+
+      // Send to PDA checks the same rules itself: nothing is written and nothing started.
+      Get<Button>(form, "SendToPDABtn").PerformClick();
+      Assert.False(Directory.Exists(Path.Combine(dir, "config")));
     }
 
     [Fact]
-    public void SendToPdaWritesCurrentTpbAndStartsTheSync()
+    public void SendToPdaWritesCurrentTpb()
     {
       string site = Site();
       Load(site);
       Get<TextBox>(form, "CompanyInfo").Text = "Other Site";
-      int[] before = SyncProcesses();
-      try
-      {
-        Get<Button>(form, "SendToPDABtn").PerformClick();
-      }
-      catch (Win32Exception)
-      {
-        // ThermaPalmBasic+Sync.exe is not built beside the test host.
-      }
-      foreach (int id in SyncProcesses().Except(before))
-        Process.GetProcessById(id).Kill();
+      // The sync program is started from the folder of the running program, here the test host's,
+      // where there is none; the file is written before that.
+      Assert.Throws<Win32Exception>(() => Get<Button>(form, "SendToPDABtn").PerformClick());
 
       string current = Path.Combine(dir, "config", "ThermaPalm Basic+", "current.tpb");
       Assert.Equal("Other Site", new IniFile(current).ReadValue("Settings", "name"));
       Assert.Equal(Contents(site).Where(x => x.Key != "Settings/name"), Contents(current).Where(x => x.Key != "Settings/name"));
       Assert.Equal("site.tpb - ThermaPalm Basic+", form.Text);
-    }
-
-    /// <summary>Processes running ThermaPalmBasic+Sync.exe that this test process started.</summary>
-    static int[] SyncProcesses()
-    {
-      string me = Process.GetCurrentProcess().Id.ToString();
-      return Directory.GetDirectories("/proc").Select(Path.GetFileName).Where(p => p.All(char.IsDigit)).Where(p =>
-      {
-        try
-        {
-          return File.ReadAllText("/proc/" + p + "/cmdline").Contains("ThermaPalmBasic+Sync.exe") &&
-            File.ReadAllLines("/proc/" + p + "/status").Any(l => l.StartsWith("PPid:") && l.Substring(5).Trim() == me);
-        }
-        catch (IOException) { return false; }
-      }).Select(int.Parse).ToArray();
     }
 
     [Fact]
@@ -205,6 +186,51 @@ namespace ThermaPalm.Tests
       // process through PostQuitMessage.
       Assert.True(WhenShown("Settings not saved", d => ButtonOf(d, "No").PerformClick(), form.Close));
       Assert.False(form.Visible);
+    }
+
+    /// <summary>
+    /// As a user starts it: a file named on the command line is loaded, and the Close button
+    /// (Alt+C, sent with xdotool) ends the process through PostQuitMessage. Run in its own process,
+    /// because ending the program ends the process.
+    /// </summary>
+    [Fact]
+    public void FileArgumentLoadsAndCloseButtonEndsTheProgram()
+    {
+      ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + typeof(InitialForm).Assembly.Location + "\" \"" + Site() + "\"")
+      {
+        UseShellExecute = false,
+        RedirectStandardError = true,
+        RedirectStandardOutput = true
+      };
+      start.EnvironmentVariables["MONO_IOMAP"] = "all";
+      using (Process program = Process.Start(start))
+      {
+        try
+        {
+          string window = Xdotool("search --sync --name \"^site.tpb - ThermaPalm Basic\\+$\"").Trim();
+          Assert.NotEqual("", window);
+          Xdotool("key --window " + window + " alt+c");
+          Assert.True(program.WaitForExit(10000));
+          Assert.Equal(0, program.ExitCode);
+          Assert.DoesNotContain("Exception", program.StandardError.ReadToEnd() + program.StandardOutput.ReadToEnd());
+        }
+        finally
+        {
+          if (!program.HasExited)
+            program.Kill();
+        }
+      }
+    }
+
+    static string Xdotool(string arguments)
+    {
+      ProcessStartInfo start = new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+      using (Process xdotool = Process.Start(start))
+      {
+        if (!xdotool.WaitForExit(20000))
+          xdotool.Kill();
+        return xdotool.StandardOutput.ReadToEnd();
+      }
     }
 
     [Fact]
