@@ -496,7 +496,7 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
             try
             {
                 // This comes last so readings survive any failure in the earlier write-back steps.
-                CERegistry.CurrentUser.DeleteSubKey("\\Software\\TORLANOR Ltd\\ThermaPalm Basic+\\SavedReading");
+                CERegistry.CurrentUser.DeleteSubKey("Software\\TORLANOR Ltd\\ThermaPalm Basic+\\SavedReading");
             }
             catch (System.ArgumentException)
             {
