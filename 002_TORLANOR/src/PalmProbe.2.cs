@@ -17,7 +17,7 @@ namespace TORLANOR
       PT1000 = 0, 
       Thermistor = 1 }
 
-    public enum ProbeType { Unknown, PdaProbeThermistor, PdaProbePt1000, LowCostUSBProbe, BluetoothProbe, CheckingForSerialProbe };
+    public enum ProbeType { Unknown, PdaProbeThermistor, PdaProbePt1000, LowCostUSBProbe, BluetoothProbe, CheckingForSerialProbe, XP, SPRTAdaptor, PRT, PalmProbe };
 
     public enum ProbeError
     { NoError = 0,

@@ -1853,7 +1853,7 @@ namespace TORLANOR
 			}
 
 			// Read cal points - temps
-			cAddr = (Int16)ProbeFlashAddress.Cal1st;
+			cAddr = (Int16)ProbeFlashAddress.CalTemp1;
 			for (i = 0; i < pPT.numCalPoints; i++)
 			{
 				if (!comms_ReadFlash(1, (ProbeFlashAddress)cAddr, 4, ref buf))
@@ -1868,7 +1868,7 @@ namespace TORLANOR
 			}
 
 			// Read cal points - tots
-			cAddr = (Int16)ProbeFlashAddress.Cal1stTot;
+			cAddr = (Int16)ProbeFlashAddress.CalPoint1;
 			for (i = 0; i < pPT.numCalPoints; i++)
 			{
 				if (!comms_ReadFlash(1, (ProbeFlashAddress)cAddr, 2, ref buf))

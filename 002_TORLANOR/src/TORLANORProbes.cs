@@ -254,7 +254,7 @@ namespace TORLANOR
                     ProbeError result = ProbeError.NoError;
                     // While probe detection is still running, any failure or exception is reported
                     // as a read error.
-                    try { if (PalmProbe.PalmProbeGetExtendedError(ref result) == PPRetType.Ok) return ProbeErrorToProbeErrors(result); }
+                    try { if (PalmProbe.PalmProbeGetExtendedError(ref result) == PPRetType.NoError) return ProbeErrorToProbeErrors(result); }
                     catch (LibraryException)
                     {
                         return ProbeErrors.ReadError;

@@ -1,0 +1,15 @@
+using System;
+
+namespace TORLANOR
+{
+    /// <summary>
+    /// Thrown by the PalmProbe calls when the probe library has not been opened.
+    /// </summary>
+    public class LibraryException : Exception
+    {
+        public LibraryException(string message)
+            : base(message)
+        {
+        }
+    }
+}
