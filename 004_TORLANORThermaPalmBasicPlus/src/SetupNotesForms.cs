@@ -65,7 +65,15 @@ namespace TORLANOR.ThermaPalm.BasicPlus
             Notes Note = new Notes();
 
             Note.OID = largestOID + 1;
-            Note.Note = textBox1.Text;
+            try
+            {
+                Note.Note = textBox1.Text;
+            }
+            catch (ArgumentException ex)
+            {
+                MessageBox.Show(ex.Message, "Invalid note", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return;
+            }
             Note.LastModified = System.DateTime.Now;
             _notes.Add(Note);
             listBox1.Items.Add(Note);

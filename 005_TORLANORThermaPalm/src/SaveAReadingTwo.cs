@@ -107,6 +107,7 @@ namespace TORLANOR.ThermaPalm
             this.noteErrorIcon.Size =
                 new System.Drawing.Size(16, 16);
             this.noteErrorIcon.Visible = false;
+            this.noteErrorIcon.Click += new EventHandler(noteErrorIcon_Click);
             // 
             // teBox
             // 
@@ -320,6 +321,11 @@ namespace TORLANOR.ThermaPalm
 
         private void AlternateSaveMechanism_Click(object sender, EventArgs e)
         {
+            // A '|' would split the saved line into extra fields: the error icon shows instead.
+            bool invalidNote = teBox.Text.IndexOf('|') != -1;
+            noteErrorIcon.Visible = invalidNote;
+            if (invalidNote)
+                return;
             SaveReading(_Reading, noDP, pil, teBox.Text);
             DialogResult = DialogResult.OK;
         }

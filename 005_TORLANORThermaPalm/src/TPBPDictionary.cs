@@ -205,7 +205,7 @@ namespace TORLANOR.ThermaPalm
       string[] keys = _regKey.GetValueNames();
       foreach (string key in keys)
       {
-        if (index > arrayIndex)
+        if (index >= arrayIndex)
         {
           T newT = new T();
           newT.DeSerialize((string)_regKey.GetValue(key));
@@ -281,9 +281,8 @@ namespace TORLANOR.ThermaPalm
         string[] keys = _regKey.GetValueNames();
         foreach (string key in keys)
         {
-          // Every value is read as Labels whatever T is, so this list holds Labels OIDs rather
-          // than value names.
-          Labels label = new Labels();
+          // Each value is read as a T and its OID listed.
+          T label = new T();
           label.DeSerialize((string)_regKey.GetValue(key));
 
           list.Add((int)label.OID);
@@ -462,11 +461,10 @@ namespace TORLANOR.ThermaPalm
         }
         else return default(T);
       }
-      // Appends a new value instead of replacing the one named by index, so Count grows with every
-      // set.
+      // Replaces (or creates) the value named by index.
       set
       {
-        ((ICollection<T>)this).Add(value);
+        _regKey.SetValue(index.ToString(), value.Serialize(), RegistryValueKind.String);
       }
     }
 
