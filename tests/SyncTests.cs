@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using GemBox.Spreadsheet;
@@ -33,6 +32,7 @@ namespace ThermaPalm.Tests
     private readonly Dictionary<string, object> savedDesk = new Dictionary<string, object>();
     private readonly string savedConfig = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
     private readonly List<string> errorBoxes = new List<string>();
+    private readonly List<string> taskDialogs = new List<string>();
 
     public SyncTests()
     {
@@ -120,7 +120,8 @@ namespace ThermaPalm.Tests
 
     /// <summary>
     /// Runs Program.Main as the program starts; a timer answers the dialogs it shows (the
-    /// NeedToKillProcess reminder with "do not show again", the error box with No) and the
+    /// NeedToKillProcess reminder with "do not show again", the task dialog with "Abort Sync",
+    /// the error box with No) and the
     /// balloons it leaves are returned.
     /// </summary>
     private List<string> RunSync()
@@ -134,6 +135,11 @@ namespace ThermaPalm.Tests
           {
             form.Controls.OfType<CheckBox>().Single().Checked = true;
             form.Controls.OfType<Button>().Single().PerformClick();
+          }
+          else if (form.Controls.OfType<Button>().Any(b => b.Text == "Abort Sync"))
+          {
+            taskDialogs.Add(string.Join(" ", form.Controls.OfType<Label>().Select(l => l.Text)));
+            form.Controls.OfType<Button>().Single(b => b.Text == "Abort Sync").PerformClick();
           }
           else if (form.GetType().Name == "MessageBoxForm")
           {
@@ -158,10 +164,6 @@ namespace ThermaPalm.Tests
       List<Form> balloons = Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "BalloonWindow").ToList();
       foreach (Form balloon in balloons)
         balloon.Close();
-      // Main leaves its tray icon to the finalizer: let it run now, while the display is open.
-      Task collect = Task.Run(() => { GC.Collect(); GC.WaitForPendingFinalizers(); });
-      while (!collect.Wait(10))
-        Application.DoEvents();
       return balloons.Select(b => b.Text).ToList();
     }
 
@@ -280,6 +282,41 @@ namespace ThermaPalm.Tests
       Assert.Empty(Directory.GetFiles(output));
       Assert.Equal(3, ReadDeviceKey(Dev + "SavedReading").Count);
       Assert.Equal(2, ReadDeviceKey(Dev + "Labels").Count);
+    }
+
+    [Fact]
+    public void FileForEachHandheldStartsAWorkbookNamedAfterTheHandheld()
+    {
+      using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Desk))
+      {
+        key.SetValue("UseCustomFileName", "True");
+        key.SetValue("CustomFileName", Path.Combine(output, "log.xls"));
+        key.SetValue("FileForEachPDA", "True");
+      }
+      WriteThreeReadings();
+      WriteCurrentTpb();
+
+      RunSync();
+
+      Assert.Empty(errorBoxes);
+      Assert.Equal(new[] { Path.Combine(output, "log [PDA-7].xls") }, Directory.GetFiles(output));
+      Assert.Null(ReadDeviceKey(Dev + "SavedReading"));
+    }
+
+    [Fact]
+    public void WithoutAnOutputFolderAbortLeavesTheHandheldAsItWas()
+    {
+      using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Desk))
+        key.SetValue("InitialDirectory", Path.Combine(temp, "missing"));
+      WriteThreeReadings();
+      WriteCurrentTpb();
+
+      RunSync();
+
+      Assert.Equal(new[] { "ThermaPalm Basic+ is unable to find the directory to sync into. What would you like to do? Allows you to set-up the sync. PDA readings are safe." }, taskDialogs);
+      Assert.Empty(errorBoxes);
+      Assert.Equal(3, ReadDeviceKey(Dev + "SavedReading").Count);
+      Assert.Equal("string:Site A", ReadDeviceKey(Dev + "Settings")["Title"]);
     }
   }
 }
