@@ -15,6 +15,8 @@ namespace TORLANOR.ThermaPalm
         private MenuItem DisplaySettingsMenuItem;
         private MenuItem InstrumentSettingsMenuItem;
         private MenuItem ScanForProbesMenuItem;
+        private MenuItem DisconnectProbeMenuItem;
+        private BluetoothSelection InputSelection;
         private MenuItem AboutMenuItem;
         private MenuItem ExitMenuItem;
 
@@ -30,6 +32,8 @@ namespace TORLANOR.ThermaPalm
             this.DisplaySettingsMenuItem = new MenuItem();
             this.InstrumentSettingsMenuItem = new MenuItem();
             this.ScanForProbesMenuItem = new MenuItem();
+            this.DisconnectProbeMenuItem = new MenuItem();
+            this.InputSelection = new BluetoothSelection();
             this.AboutMenuItem = new MenuItem();
             this.ExitMenuItem = new MenuItem();
             this.SuspendLayout();
@@ -50,6 +54,15 @@ namespace TORLANOR.ThermaPalm
             this.DateTimeLabel.Name = "DateTimeLabel";
             this.DateTimeLabel.Size = new Size(230, 20);
             this.DateTimeLabel.TextAlign = ContentAlignment.TopCenter;
+            //
+            // InputSelection: shown only while a Bluetooth probe with two inputs is connected
+            //
+            this.InputSelection.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
+            this.InputSelection.Location = new Point(5, 5);
+            this.InputSelection.Name = "InputSelection";
+            this.InputSelection.Size = new Size(230, 45);
+            this.InputSelection.Visible = false;
+            this.InputSelection.SelectedChanged += new System.EventHandler(this.InputSelection_SelectedChanged);
             //
             // ActionButton
             //
@@ -78,6 +91,7 @@ namespace TORLANOR.ThermaPalm
             this.MenuMenuItem.MenuItems.Add(this.DisplaySettingsMenuItem);
             this.MenuMenuItem.MenuItems.Add(this.InstrumentSettingsMenuItem);
             this.MenuMenuItem.MenuItems.Add(this.ScanForProbesMenuItem);
+            this.MenuMenuItem.MenuItems.Add(this.DisconnectProbeMenuItem);
             this.MenuMenuItem.MenuItems.Add(this.AboutMenuItem);
             this.MenuMenuItem.MenuItems.Add(this.ExitMenuItem);
             this.MenuMenuItem.Text = "Menu";
@@ -91,6 +105,8 @@ namespace TORLANOR.ThermaPalm
             this.InstrumentSettingsMenuItem.Click += new System.EventHandler(this.InstrumentSettingsMenuItem_Click);
             this.ScanForProbesMenuItem.Text = "Scan for Probes";
             this.ScanForProbesMenuItem.Click += new System.EventHandler(this.ScanForProbesMenuItem_Click);
+            this.DisconnectProbeMenuItem.Text = "Disconnect Probe";
+            this.DisconnectProbeMenuItem.Click += new System.EventHandler(this.DisconnectProbeMenuItem_Click);
             this.AboutMenuItem.Text = "About";
             this.AboutMenuItem.Click += new System.EventHandler(this.AboutMenuItem_Click);
             this.ExitMenuItem.Text = "Exit";
@@ -104,6 +120,7 @@ namespace TORLANOR.ThermaPalm
             this.Controls.Add(this.ActionButton);
             this.Controls.Add(this.DateTimeLabel);
             this.Controls.Add(this.ReadingLabel);
+            this.Controls.Add(this.InputSelection);
             this.Menu = this.mainMenu1;
             this.Name = "InstrumentForm";
             this.FormClosed += new FormClosedEventHandler(this.InstrumentForm_FormClosed);

@@ -30,6 +30,7 @@ namespace TORLANOR.ThermaPalm
         {
             InitializeComponent();
             probes.NewReading += new EventHandler<NewReadingEventArgs>(probes_NewReading);
+            probes.ButtonPressed += new EventHandler<EventArgs>(probes_ButtonPressed);
             // The COM port of a probe wired into the device; the setting names it.
             string port = Environment.GetEnvironmentVariable("THERMAPALM_SERIAL_PORT");
             if (!string.IsNullOrEmpty(port))
@@ -103,6 +104,7 @@ namespace TORLANOR.ThermaPalm
                 BeginInvoke(new EventHandler<NewReadingEventArgs>(probes_NewReading), sender, e);
                 return;
             }
+            ShowInputSelection();
             if (live || acquiring)
             {
                 acquiring = false;
@@ -214,6 +216,51 @@ namespace TORLANOR.ThermaPalm
             }
         }
 
+        /// <summary>
+        /// A Bluetooth probe's inputs are known from its first data on: the input switch is shown
+        /// while the connected probe has two, with its serial number and the sensors' names.
+        /// </summary>
+        private void ShowInputSelection()
+        {
+            bool twoInputs = probes.TypeOfProbe == ProbeType.BluetoothProbe && probes.GetNumberOfBluetoothInputs() > 1;
+            if (twoInputs && !InputSelection.Visible)
+            {
+                GPICReturnValue choices = probes.GetProbeInputChoices();
+                ProbeInfoType? info = probes.ProbeInformation;
+                InputSelection.SerialNumber = info.HasValue ? info.Value.SerialNo : string.Empty;
+                InputSelection.Sensor1Name = choices.Input1Name;
+                InputSelection.Sensor2Name = choices.Input2Name;
+                InputSelection.Selected = choices.selectedInput == 2 ? BluetoothSelection.SelectedInput.Input2 : BluetoothSelection.SelectedInput.Input1;
+                InputSelection.IsInput2Available = true;
+            }
+            InputSelection.Visible = twoInputs;
+        }
+
+        private void InputSelection_SelectedChanged(object sender, EventArgs e)
+        {
+            probes.SetBluetoothInputNo(InputSelection.Selected == BluetoothSelection.SelectedInput.Input2 ? 2 : 1);
+        }
+
+        private void DisconnectProbeMenuItem_Click(object sender, EventArgs e)
+        {
+            probes.DisconnectFromBluetoothProbe();
+        }
+
+        /// <summary>The button on a Bluetooth probe does what the action button does.</summary>
+        private void probes_ButtonPressed(object sender, EventArgs e)
+        {
+            if (!IsHandleCreated)
+            {
+                return;
+            }
+            if (InvokeRequired)
+            {
+                BeginInvoke(new EventHandler<EventArgs>(probes_ButtonPressed), sender, e);
+                return;
+            }
+            ActionButton_Click(ActionButton, e);
+        }
+
         private void AboutMenuItem_Click(object sender, EventArgs e)
         {
             using (AboutForm about = new AboutForm(false))
@@ -230,6 +277,7 @@ namespace TORLANOR.ThermaPalm
         private void InstrumentForm_FormClosed(object sender, FormClosedEventArgs e)
         {
             probes.NewReading -= new EventHandler<NewReadingEventArgs>(probes_NewReading);
+            probes.ButtonPressed -= new EventHandler<EventArgs>(probes_ButtonPressed);
             probes.Dispose();
         }
     }

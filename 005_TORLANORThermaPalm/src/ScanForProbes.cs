@@ -81,8 +81,8 @@ namespace TORLANOR.ThermaPalm
                 {
                     // A device counts as a probe when its lowercased name starts with "torlanor s"
                     // or contains "bluetherm", or when a ':' appears past the first two characters
-                    // of the name.
-                    foundDevices.AddRange(from BluetoothDeviceInfo device in devices where device.DeviceName.ToLower().StartsWith("torlanor s") || device.DeviceName.ToLower().Contains("bluetherm") || device.DeviceName.IndexOf(':') > 1 select device);
+                    // of the name. A device reported more than once (same address) counts once.
+                    foundDevices.AddRange((from BluetoothDeviceInfo device in devices where device.DeviceName.ToLower().StartsWith("torlanor s") || device.DeviceName.ToLower().Contains("bluetherm") || device.DeviceName.IndexOf(':') > 1 select device).Distinct());
                 }
 
                 // With no probes the dialog cancels, so SelectedProbe stays null for the caller.
