@@ -254,6 +254,43 @@ namespace ThermaPalm.Tests
     }
 
     [Fact]
+    public void AppendGoesOnInANewResultsSheetWhenTheLastIsFull()
+    {
+      string file = Path.Combine(temp, "log.xls");
+      HSSFWorkbook existing = new HSSFWorkbook();
+      ISheet results = existing.CreateSheet("Results 1");
+      results.CreateRow(0).CreateCell(0).SetCellValue("Site A");
+      results.CreateRow(1).CreateCell(0).SetCellValue("Number");
+      results.CreateRow(65500).CreateCell(0).SetCellValue("65498");
+      using (FileStream stream = File.Create(file))
+        existing.Write(stream);
+      using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Desk))
+      {
+        key.SetValue("UseCustomFileName", "True");
+        key.SetValue("CustomFileName", file);
+      }
+      WriteDeviceKey(Dev + "SavedReading",
+        "1", "string", "2|1|SavedReading|12/14/2026 10:30:00|3.25|1|1|ok|2",
+        "2", "string", "2|2|SavedReading|12/14/2026 10:31:05|-12.5|2|1|Door open|1",
+        "3", "string", "2|3|SavedReading|12/14/2026 10:32:10|4|1|1|x|1");
+      WriteCurrentTpb();
+
+      RunSync();
+
+      Assert.Empty(errorBoxes);
+      using (FileStream stream = File.OpenRead(file))
+      {
+        HSSFWorkbook book = new HSSFWorkbook(stream);
+        ISheet full = book.GetSheet("Results 1");
+        Assert.Equal(new[] { "65499", "65500" }, new[] { Text(full.GetRow(65501), 0), Text(full.GetRow(65502), 0) });
+        ISheet next = book.GetSheet("Results 2");
+        Assert.Equal("Site A", Text(next.GetRow(0), 0));
+        Assert.Equal("Number", Text(next.GetRow(1), 0));
+        Assert.Equal(new[] { "65501", "Pass" }, Row(next, 2).Take(2));
+      }
+    }
+
+    [Fact]
     public void WithoutCurrentTpbItSaysSoAndLeavesTheHandheldAlone()
     {
       WriteThreeReadings();
