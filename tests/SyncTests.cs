@@ -340,17 +340,23 @@ namespace ThermaPalm.Tests
       Assert.Null(ReadDeviceKey(Dev + "SavedReading"));
     }
 
-    [Fact]
-    public void WithoutAnOutputFolderAbortLeavesTheHandheldAsItWas()
+    [Theory]
+    [InlineData("False", "ThermaPalm Basic+ is unable to find the directory to sync into. What would you like to do? Allows you to set-up the sync. PDA readings are safe.")]
+    [InlineData("True", "ThermaPalm Basic+ is unable to append to the file. What would you like to do? You close the file in Excel and then Retry. Allows you to set-up the sync. PDA readings are safe.")]
+    public void WithoutAFolderOrFileToWriteAbortLeavesTheHandheldAsItWas(string useCustomFileName, string prompt)
     {
       using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Desk))
+      {
         key.SetValue("InitialDirectory", Path.Combine(temp, "missing"));
+        key.SetValue("UseCustomFileName", useCustomFileName);
+        key.SetValue("CustomFileName", Path.Combine(temp, "missing.xls"));
+      }
       WriteThreeReadings();
       WriteCurrentTpb();
 
       RunSync();
 
-      Assert.Equal(new[] { "ThermaPalm Basic+ is unable to find the directory to sync into. What would you like to do? Allows you to set-up the sync. PDA readings are safe." }, taskDialogs);
+      Assert.Equal(new[] { prompt }, taskDialogs);
       Assert.Empty(errorBoxes);
       Assert.Equal(3, ReadDeviceKey(Dev + "SavedReading").Count);
       Assert.Equal("string:Site A", ReadDeviceKey(Dev + "Settings")["Title"]);
