@@ -3,8 +3,11 @@
 //     <reading in °C>;<serial number>;<calibration date yyyy-mm-dd>   e.g. 21.4;USB12345;2024-03-01
 // The probe is attached while the variable holds such a value and detached when it is empty or
 // unset. It is read afresh on every use, so changing it plugs, unplugs or changes the probe.
+// "@<file>" names a file holding that value instead, so the probe of a running program can be
+// plugged (write the file) or unplugged (remove or empty it) from outside.
 using System;
 using System.Globalization;
+using System.IO;
 
 internal sealed class SimulatedUSBProbe
 {
@@ -18,6 +21,17 @@ internal sealed class SimulatedUSBProbe
     internal static SimulatedUSBProbe Attached()
     {
         string setting = Environment.GetEnvironmentVariable(Setting);
+        if (setting != null && setting.StartsWith("@"))
+        {
+            try
+            {
+                setting = File.ReadAllText(setting.Substring(1)).Trim();
+            }
+            catch (IOException)
+            {
+                setting = null;
+            }
+        }
         if (string.IsNullOrEmpty(setting))
             return null;
         string[] parts = setting.Split(';');
