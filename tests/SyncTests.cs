@@ -52,7 +52,7 @@ namespace ThermaPalm.Tests
         key.SetValue("FileForEachPDA", "False");
       }
       SpreadsheetInfo.Licensed = true;
-      // The handheld as ThermaPalm leaves it: °F, two labels, one operator, three readings.
+      // The handheld as ThermaPalm leaves it (°F, two labels, one operator); readings per test.
       WriteDeviceKey(Dev + "Settings", "Title", "string", "Site A", "Units", "int", "1");
       WriteDeviceKey(Dev + "Labels", "1", "string", "2|1|Labels|Fridge|5|0", "2", "string", "2|2|Labels|Freezer|-15|-25");
       WriteDeviceKey(Dev + "Users", "1", "string", "1|1|Users|Alice");
@@ -121,8 +121,7 @@ namespace ThermaPalm.Tests
     /// <summary>
     /// Runs Program.Main as the program starts; a timer answers the dialogs it shows (the
     /// NeedToKillProcess reminder with "do not show again", the task dialog with "Abort Sync",
-    /// the error box with No) and the
-    /// balloons it leaves are returned.
+    /// the error box with No) and the balloons it leaves are returned.
     /// </summary>
     private List<string> RunSync()
     {
