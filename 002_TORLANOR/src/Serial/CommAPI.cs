@@ -3,7 +3,8 @@ using System.Runtime.InteropServices;
 namespace TORLANOR.Serial{
 	/// <summary>
 	/// The system serial port calls. FullFramework is true everywhere but Windows CE; the full
-	/// framework's calls live in kernel32.
+	/// framework's calls live in kernel32 (named without ".dll": Mono's own map for "kernel32.dll"
+	/// sends it elsewhere).
 	/// </summary>
 	internal static class CommAPI{
 		public static bool FullFramework{
@@ -15,28 +16,28 @@ namespace TORLANOR.Serial{
 		internal const UInt32 OPEN_EXISTING = 3;
 		internal static readonly IntPtr INVALID_HANDLE_VALUE = (IntPtr)(-1);
 
-		[DllImport("kernel32.dll", EntryPoint = "CreateFileW", CharSet = CharSet.Unicode, SetLastError = true)]
+		[DllImport("kernel32", EntryPoint = "CreateFileW", CharSet = CharSet.Unicode, SetLastError = true)]
 		internal static extern IntPtr CreateFile(string lpFileName, UInt32 dwDesiredAccess, UInt32 dwShareMode, IntPtr lpSecurityAttributes, UInt32 dwCreationDisposition, UInt32 dwFlagsAndAttributes, IntPtr hTemplateFile);
 
-		[DllImport("kernel32.dll", SetLastError = true)]
+		[DllImport("kernel32", SetLastError = true)]
 		internal static extern bool CloseHandle(IntPtr hObject);
 
-		[DllImport("kernel32.dll", SetLastError = true)]
+		[DllImport("kernel32", SetLastError = true)]
 		internal static extern bool SetCommState(IntPtr hFile, ref DCB lpDCB);
 
-		[DllImport("kernel32.dll", SetLastError = true)]
+		[DllImport("kernel32", SetLastError = true)]
 		internal static extern bool SetCommTimeouts(IntPtr hFile, CommTimeouts lpCommTimeouts);
 
-		[DllImport("kernel32.dll", SetLastError = true)]
+		[DllImport("kernel32", SetLastError = true)]
 		internal static extern bool PurgeComm(IntPtr hFile, PurgeFlags dwFlags);
 
-		[DllImport("kernel32.dll", SetLastError = true)]
+		[DllImport("kernel32", SetLastError = true)]
 		internal static extern bool EscapeCommFunction(IntPtr hFile, CommEscapes dwFunc);
 
-		[DllImport("kernel32.dll", EntryPoint = "WriteFile", SetLastError = true)]
+		[DllImport("kernel32", EntryPoint = "WriteFile", SetLastError = true)]
 		static extern bool WriteFile(IntPtr hFile, byte[] lpBuffer, UInt32 nNumberOfBytesToWrite, ref int lpNumberOfBytesWritten, IntPtr lpOverlapped);
 
-		[DllImport("kernel32.dll", EntryPoint = "ReadFile", SetLastError = true)]
+		[DllImport("kernel32", EntryPoint = "ReadFile", SetLastError = true)]
 		static extern bool ReadFile(IntPtr hFile, [Out] byte[] lpBuffer, UInt32 nNumberOfBytesToRead, ref int lpNumberOfBytesRead, IntPtr lpOverlapped);
 
 		public static bool WriteFile(IntPtr hFile, byte[] buffer, UInt32 count, ref int written){

@@ -1,0 +1,251 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+using TORLANOR;
+using Xunit;
+
+namespace ThermaPalm.Tests
+{
+    /// <summary>
+    /// The probe drivers' serial probe jobs, against the serial probe simulator
+    /// (bin/SerialProbeSimulator.exe) on a pseudo-terminal that THERMAPALM_SERIAL_PORTS names COM7.
+    /// </summary>
+    public class SerialProbeTests : IDisposable
+    {
+        const string Port = "COM7";
+        const decimal NoReading = -5555.55m;
+
+        SerialSimulator simulator;
+        readonly TORLANORProbes probes;
+        readonly List<NewReadingEventArgs> readings = new List<NewReadingEventArgs>();
+
+        public SerialProbeTests()
+        {
+            Environment.SetEnvironmentVariable("THERMAPALM_USB_PROBE", null);
+            probes = new TORLANORProbes();
+            probes.NewReading += (s, e) => { lock (readings) readings.Add(e); };
+        }
+
+        public void Dispose()
+        {
+            probes.Dispose();
+            if (simulator != null)
+                simulator.Dispose();
+            Environment.SetEnvironmentVariable("THERMAPALM_SERIAL_PORTS", null);
+        }
+
+        void Connect(params string[] simulatorArguments)
+        {
+            simulator = new SerialSimulator(simulatorArguments);
+            Environment.SetEnvironmentVariable("THERMAPALM_SERIAL_PORTS", Port + "=" + simulator.Pty);
+            probes.ConnectToSerialProbe(Port);
+        }
+
+        static bool WaitFor(Func<bool> condition, int seconds = 15)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (!condition())
+            {
+                if (DateTime.Now > end)
+                    return false;
+                Thread.Sleep(20);
+            }
+            return true;
+        }
+
+        /// <summary>The readings that are not the no-reading marker.</summary>
+        List<NewReadingEventArgs> Valid()
+        {
+            lock (readings)
+                return readings.Where(r => r.Value != NoReading && r.NumberOfValidDecimalPlaces > 0).ToList();
+        }
+
+        int Count()
+        {
+            lock (readings)
+                return readings.Count;
+        }
+
+        [Fact]
+        public void NewReadingComesAtTheUpdateIntervalWithTheTemperatureFromTheCountsAndCalibration()
+        {
+            probes.UpdateInterval = TimeSpan.FromSeconds(2);
+            Connect();
+            Assert.True(WaitFor(() => Valid().Count >= 3, 20));
+            List<NewReadingEventArgs> got = Valid();
+            // PT1000, alpha 0.00385, delta 1.4999: cal 0 C at 4000000, 100 C at 5540000 (each
+            // through 6.5 MOhm in parallel); count 4770000 is halfway: Rp = 1135.2124 Ohm,
+            // R = 1135.4107 Ohm, T = (-A + sqrt(A^2 - 4B(1 - R/1000))) / 2B = 49.62357 C;
+            // ambient 19.995 C adds 0.0000017 C.
+            Assert.All(got, r => Assert.Equal(49.62357m, Math.Round(r.Value, 5)));
+            Assert.All(got, r => Assert.Equal(1, r.NumberOfValidDecimalPlaces));
+            for (int i = 1; i < got.Count; i++)
+            {
+                double apart = (got[i].ReadingTakenAt - got[i - 1].ReadingTakenAt).TotalSeconds;
+                Assert.InRange(apart, 1.7, 2.3);
+            }
+            Assert.Equal(ProbeType.PdaProbePt1000, probes.TypeOfProbe);
+        }
+
+        [Fact]
+        public void InhibitUpdatesPausesReadingsUntilCleared()
+        {
+            Connect();
+            Assert.True(WaitFor(() => Valid().Count >= 2));
+            probes.InhibitUpdates = true;
+            Thread.Sleep(1500);                 // a reading already under way may still come
+            int before = Count();
+            Thread.Sleep(3000);
+            Assert.Equal(before, Count());
+            probes.InhibitUpdates = false;
+            Assert.True(WaitFor(() => Count() >= before + 2, 10));
+        }
+
+        [Fact]
+        public void ProbeInformationGivesTypeSerialAndCalibrationDate()
+        {
+            Connect("--serial", "PT-4711", "--caldate", "2023-11-09", "--firmware", "2.7.13");
+            Assert.True(WaitFor(() => Valid().Count >= 1));
+            ProbeInfoType? info = probes.ProbeInformation;
+            Assert.True(info.HasValue);
+            Assert.Equal("PT1000  V2.7.13", info.Value.ProbeType);
+            Assert.Equal("PT-4711", info.Value.SerialNo.TrimEnd());
+            Assert.Equal(9, info.Value.CalDay);
+            Assert.Equal(11, info.Value.CalMonth);
+            Assert.Equal(2023, info.Value.CalYear);
+        }
+
+        [Fact]
+        public void ExtendedErrorReportsACountOutOfRange()
+        {
+            Connect();
+            Assert.True(WaitFor(() => Valid().Count >= 1));
+            Assert.Equal(ProbeErrors.NoError, probes.ExtendedError);
+            simulator.Send("count 12000");      // below the PT1000's 20000: the sensor is open
+            Assert.True(WaitFor(() => probes.ExtendedError == ProbeErrors.SensorError, 10));
+            lock (readings)
+                Assert.Equal(NoReading, readings[readings.Count - 1].Value);
+            simulator.Send("count 4770000");
+            Assert.True(WaitFor(() => probes.ExtendedError == ProbeErrors.NoError && Valid().Count >= 2, 15));
+        }
+
+        [Fact]
+        public void ResetProbePulsesRts()
+        {
+            Connect();
+            Assert.True(WaitFor(() => Valid().Count >= 1));
+            probes.ResetProbe();
+            Assert.True(WaitFor(() => simulator.Resets >= 3, 5));
+            int before = Valid().Count;
+            // The probe's counter started again; the library reads the probe afresh and goes on.
+            Assert.True(WaitFor(() => Valid().Count >= before + 2, 10));
+        }
+
+        [Fact]
+        public void DisposeClosesThePort()
+        {
+            Connect();
+            Assert.True(WaitFor(() => Valid().Count >= 1));
+            Assert.True(OpenOnThePty());
+            probes.Dispose();
+            Assert.False(OpenOnThePty());
+            int after = Count();
+            Thread.Sleep(2500);
+            Assert.Equal(after, Count());
+        }
+
+        /// <summary>Whether this process has the simulator's pty open.</summary>
+        bool OpenOnThePty()
+        {
+            foreach (string fd in Directory.GetFiles("/proc/self/fd"))
+            {
+                var target = new StringBuilder(256);
+                int n = readlink(fd, target, target.Capacity);
+                if (n > 0 && target.ToString(0, n) == simulator.Pty)
+                    return true;
+            }
+            return false;
+        }
+
+        [DllImport("libc")]
+        static extern int readlink(string path, StringBuilder buf, int size);
+
+        [Fact]
+        public void Pt1000CalibrationBelowZeroWithAmbientCorrection()
+        {
+            // Cal -50 C at 3000000, 0 C at 4000000, 100 C at 5540000; count 3500000 falls in the
+            // first segment. By hand: R(-50) = 1000(1 + A(-50) + B(2500) + C(-50)^3(-150)) =
+            // 803.0906 Ohm, Rp = 802.9914 / 999.8462 Ohm, halfway 901.4188 Ohm, R = 901.5438 Ohm;
+            // solving R(t) for t < 0 gives -25.09992 C. Ambient count 50000 is 44.701 C, which
+            // adds (44.701 - 20) / 10 * (-4.064e-5 * t - 2.75e-3) = -0.00427 C: -25.10419 C.
+            Connect("--cal", "-50:3000000,0:4000000,100:5540000", "--count", "3500000", "--ambient", "50000");
+            Assert.True(WaitFor(() => Valid().Count >= 1));
+            Assert.Equal(-25.1042m, Math.Round(Valid()[0].Value, 4));
+        }
+
+        [Fact]
+        public void ThermistorCalibrationBySteinhartHart()
+        {
+            // A 1.1e-3, B 2.3e-4, C 9e-8, D 1e-11: 1/T = A + B lnR + C ln^3 R + D ln^5 R gives
+            // 0 C at R0 = 42420.344 Ohm and 50 C at R1 = 4606.360 Ohm. Cal counts 600000 and
+            // 100000; count 300000: conductance 5760/R interpolated on 1048320/count between
+            // 5760/R0 and 5760/R1 gives R = 16057.265 Ohm, which is 20.11501 C.
+            Connect("--type", "thermistor", "--count", "300000");
+            Assert.True(WaitFor(() => Valid().Count >= 1));
+            NewReadingEventArgs r = Valid()[0];
+            Assert.Equal(20.11501m, Math.Round(r.Value, 5));
+            Assert.Equal(2, r.NumberOfValidDecimalPlaces);
+            Assert.Equal(ProbeType.PdaProbeThermistor, probes.TypeOfProbe);
+        }
+
+        /// <summary>The simulator as a process; its first line names the pty.</summary>
+        sealed class SerialSimulator : IDisposable
+        {
+            readonly Process process;
+            public readonly string Pty;
+            public int Resets;
+
+            public SerialSimulator(string[] arguments)
+            {
+                string exe = Path.Combine(Path.GetDirectoryName(typeof(SerialProbeTests).Assembly.Location), "SerialProbeSimulator.exe");
+                var start = new ProcessStartInfo("mono", "\"" + exe + "\" " + string.Join(" ", arguments))
+                {
+                    UseShellExecute = false,
+                    RedirectStandardInput = true,
+                    RedirectStandardOutput = true
+                };
+                process = Process.Start(start);
+                string first = process.StandardOutput.ReadLine();
+                Assert.StartsWith("pty ", first);
+                Pty = first.Substring(4);
+                var output = new Thread(() =>
+                {
+                    string line;
+                    while ((line = process.StandardOutput.ReadLine()) != null)
+                        if (line == "reset")
+                            Interlocked.Increment(ref Resets);
+                });
+                output.IsBackground = true;
+                output.Start();
+            }
+
+            public void Send(string line)
+            {
+                process.StandardInput.WriteLine(line);
+                process.StandardInput.Flush();
+            }
+
+            public void Dispose()
+            {
+                try { process.Kill(); } catch (InvalidOperationException) { }
+                process.WaitForExit(5000);
+                process.Dispose();
+            }
+        }
+    }
+}
