@@ -327,6 +327,39 @@ namespace TORLANOR
         readonly USBProbeDetection _detectUSBProbe;//detect if a usb probe attched
         BluetoothProbe _bluetoothProbe;
         string _palmProbeOpenOn;
+        WindowsFormsSynchronizationContext _uiContext;
+        ScanningWindow _scanningWindow;
+        int _scansRunning;
+
+        /// <summary>
+        /// Scan start and end come on pool threads and may arrive in either order; the banner is
+        /// shown on the UI thread while more scans have started than ended.
+        /// </summary>
+        void PalmProbe_StartScanEvent(object sender, EventArgs e)
+        {
+            System.Threading.Interlocked.Increment(ref _scansRunning);
+            _uiContext.Post(ShowScanningWindow, null);
+        }
+
+        void PalmProbe_EndScanEvent(object sender, EventArgs e)
+        {
+            System.Threading.Interlocked.Decrement(ref _scansRunning);
+            _uiContext.Post(ShowScanningWindow, null);
+        }
+
+        void ShowScanningWindow(object state)
+        {
+            if (_scansRunning > 0 && _scanningWindow == null)
+            {
+                _scanningWindow = new ScanningWindow();
+                _scanningWindow.Show();
+            }
+            else if (_scansRunning <= 0 && _scanningWindow != null)
+            {
+                _scanningWindow.Close();
+                _scanningWindow = null;
+            }
+        }
 
         /// <summary>
         /// Instantiates an instance of the TORLANORProbes class.
@@ -417,6 +450,8 @@ namespace TORLANOR
                         // Errors from the library during shutdown are ignored so that the other
                         // transports are still torn down.
                         PalmProbe.PalmProbeEvent -= new PalmProbeEventHandler(PalmProbe_PalmProbeEvent);
+                        PalmProbe.StartScanEvent -= PalmProbe_StartScanEvent;
+                        PalmProbe.EndScanEvent -= PalmProbe_EndScanEvent;
                         PalmProbe.PalmProbeEnd();
                         PalmProbe.PalmProbeClose();
                         PalmProbe.PalmProbeCloseSerialPort();
@@ -459,6 +494,13 @@ namespace TORLANOR
                         PalmProbe.PalmProbeSetUpdateInterval((int)UpdateInterval.TotalSeconds);
                         PalmProbe.PalmProbeInhibitReadings(InhibitUpdates);
                         PalmProbe.PalmProbeEvent += new PalmProbeEventHandler(PalmProbe_PalmProbeEvent);
+                        // The scan banner is shown on the thread that connects, when that is a UI thread.
+                        _uiContext = System.Threading.SynchronizationContext.Current as WindowsFormsSynchronizationContext;
+                        if (_uiContext != null)
+                        {
+                            PalmProbe.StartScanEvent += PalmProbe_StartScanEvent;
+                            PalmProbe.EndScanEvent += PalmProbe_EndScanEvent;
+                        }
                         PalmProbe.PalmProbeStart();
                         PalmProbeType pprt = PalmProbeType.Unknown;
                         PalmProbe.PalmProbeIsPortOpen(ref isopen);
@@ -632,6 +674,8 @@ namespace TORLANOR
             if (!string.IsNullOrEmpty(_palmProbeOpenOn))
             {
                 PalmProbe.PalmProbeEvent -= new PalmProbeEventHandler(PalmProbe_PalmProbeEvent);
+                PalmProbe.StartScanEvent -= PalmProbe_StartScanEvent;
+                PalmProbe.EndScanEvent -= PalmProbe_EndScanEvent;
                 try
                 {
                     PalmProbe.PalmProbeEnd();
