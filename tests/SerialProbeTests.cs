@@ -176,6 +176,17 @@ namespace ThermaPalm.Tests
         static extern int readlink(string path, StringBuilder buf, int size);
 
         [Fact]
+        public void AReplyWithABadCrcIsRefused()
+        {
+            // Every reply's last byte (the CRC's high byte) is flipped: nothing may be taken.
+            Connect("--garble", "-1");
+            Thread.Sleep(4000);
+            Assert.Empty(Valid());
+            Assert.Equal(ProbeType.CheckingForSerialProbe, probes.TypeOfProbe);
+            Assert.Equal(ProbeErrors.ReadError, probes.ExtendedError);
+        }
+
+        [Fact]
         public void Pt1000CalibrationBelowZeroWithAmbientCorrection()
         {
             // Cal -50 C at 3000000, 0 C at 4000000, 100 C at 5540000; count 3500000 falls in the

@@ -1381,7 +1381,7 @@ namespace TORLANOR
 					{
 						comms_ResetCRC();
 						comms_CalcCRC(ref rByte, (byte)(3 + rByteCount));
-						if (((byte)(gCRC & 0x00FF) == rByte[3 + rByteCount]) ||
+						if (((byte)(gCRC & 0x00FF) == rByte[3 + rByteCount]) &&
 							((byte)((gCRC & 0xFF00) >> 8) == rByte[3 + rByteCount + 1]))
 						{
 							// -10 is the success marker tested after the loop. Any other value
@@ -1425,7 +1425,7 @@ namespace TORLANOR
             int j = 0;
 			int k = 0;
             byte[] tByte = new byte[255];
-            byte[] rByte = new byte[2 + 1 + Regs * 2 + 2];
+            byte[] rByte = new byte[8];
             rByteCount = 0;
 			rByteCount = (byte)(Regs * 2);
 			if (rByteCount > 255)
@@ -1477,13 +1477,13 @@ namespace TORLANOR
 					comms_ResetCRC();
 					comms_CalcCRC(ref tByte, 6);
 
-					if (((byte)(gCRC & 0x00FF) == rByte[6]) ||
+					if (((byte)(gCRC & 0x00FF) == rByte[6]) &&
 						((byte)(((gCRC & 0xFF00) >> 8) & 0x00FF) == rByte[7]))
 					{
 						if (
 
-							(tByte[0] == ID) &&
-							(tByte[1] == 16) &&
+							(rByte[0] == ID) &&
+							(rByte[1] == 16) &&
 							((Int16)Addr == (rByte[2] << 8) + rByte[3]) &&
 							(Regs == (rByte[4] << 8) + rByte[5])
 

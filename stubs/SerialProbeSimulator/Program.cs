@@ -20,6 +20,7 @@ namespace SerialProbeSimulator
   --errortemp T              ambient error temperature in the flash
   --firmware a.b.c           firmware version
   --link PATH                also make PATH a symbolic link to the pty
+  --garble K                 a noisy line: flip a bit of byte K of every reply (-1 the last)
 Lines on standard input change the reading: ""count N"" or ""ambient N"".";
 
         static int Main(string[] args)

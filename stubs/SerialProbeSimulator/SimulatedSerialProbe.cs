@@ -40,6 +40,7 @@ namespace SerialProbeSimulator
         public uint Firmware = 0x010203;
         public string PtyPath { get; private set; }
         public string LinkPath;
+        public int? Garble;                     // a line with noise: this byte of every reply is flipped
         public event EventHandler Reset;
 
         public static SimulatedSerialProbe FromArguments(string[] args)
@@ -59,6 +60,8 @@ namespace SerialProbeSimulator
             string[] fw = Get(o, "firmware", "1.2.3").Split('.');
             p.Firmware = (uint)(byte.Parse(fw[0]) << 16 | byte.Parse(fw[1]) << 8 | byte.Parse(fw[2]));
             p.LinkPath = Get(o, "link", null);
+            if (o.ContainsKey("garble"))
+                p.Garble = int.Parse(o["garble"], CultureInfo.InvariantCulture);
 
             p.SetSerialNumber(Get(o, "serial", thermistor ? "SIM-THERM-0001" : "SIM-PT1000-0001"));
             string[] coef = Get(o, "coef", thermistor ? "1.1e-3,2.3e-4,9e-8,1e-11" : "0.00385,1.4999,0.10863").Split(',');
@@ -265,6 +268,8 @@ namespace SerialProbeSimulator
             int crc = Crc(body, body.Length);
             reply[body.Length] = (byte)crc;
             reply[body.Length + 1] = (byte)(crc >> 8);
+            if (Garble.HasValue)
+                reply[Garble.Value >= 0 ? Garble.Value : reply.Length + Garble.Value] ^= 0x01;
             write(master, reply, (IntPtr)reply.Length);
         }
 
