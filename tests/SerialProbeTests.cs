@@ -128,8 +128,8 @@ namespace ThermaPalm.Tests
             Assert.Equal(ProbeErrors.NoError, probes.ExtendedError);
             simulator.Send("count 12000");      // below the PT1000's 20000: the sensor is open
             Assert.True(WaitFor(() => probes.ExtendedError == ProbeErrors.SensorError, 10));
-            lock (readings)
-                Assert.Equal(NoReading, readings[readings.Count - 1].Value);
+            // The reading raised with the error (on a pool thread) is the no-reading marker.
+            Assert.True(WaitFor(() => { lock (readings) return readings[readings.Count - 1].Value == NoReading; }, 5));
             simulator.Send("count 4770000");
             Assert.True(WaitFor(() => probes.ExtendedError == ProbeErrors.NoError && Valid().Count >= 2, 15));
         }
