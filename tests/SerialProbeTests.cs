@@ -6,6 +6,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
+using System.Windows.Forms;
 using TORLANOR;
 using Xunit;
 
@@ -159,6 +160,42 @@ namespace ThermaPalm.Tests
             Assert.Equal(after, Count());
         }
 
+        [Fact]
+        public void ScanningWindowShowsWhileTheProbeIsScanned()
+        {
+            SynchronizationContext before = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            try
+            {
+                Connect();
+                Assert.True(WaitFor(() => Valid().Count >= 1));
+                simulator.Signal("STOP");       // the probe stops answering: the library rescans it
+                bool shown = false;
+                DateTime end = DateTime.Now.AddSeconds(20);
+                while (!shown && DateTime.Now < end)
+                {
+                    Application.DoEvents();
+                    shown = Application.OpenForms.OfType<ScanningWindow>().Any();
+                    Thread.Sleep(20);
+                }
+                simulator.Signal("CONT");
+                Assert.True(shown);
+                int valid = Valid().Count;
+                end = DateTime.Now.AddSeconds(20);
+                while ((Application.OpenForms.OfType<ScanningWindow>().Any() || Valid().Count <= valid) && DateTime.Now < end)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(20);
+                }
+                Assert.Empty(Application.OpenForms.OfType<ScanningWindow>());
+                Assert.True(Valid().Count > valid);
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(before);
+            }
+        }
+
         /// <summary>Whether this process has the simulator's pty open.</summary>
         bool OpenOnThePty()
         {
@@ -249,6 +286,12 @@ namespace ThermaPalm.Tests
             {
                 process.StandardInput.WriteLine(line);
                 process.StandardInput.Flush();
+            }
+
+            public void Signal(string signal)
+            {
+                using (Process kill = Process.Start("kill", "-" + signal + " " + process.Id))
+                    kill.WaitForExit();
             }
 
             public void Dispose()
