@@ -169,7 +169,7 @@ namespace ThermaPalm.Tests
             {
                 Connect();
                 Assert.True(WaitFor(() => Valid().Count >= 1));
-                simulator.Signal("STOP");       // the probe stops answering: the library rescans it
+                simulator.Signal(19);       // the probe stops answering: the library rescans it
                 bool shown = false;
                 DateTime end = DateTime.Now.AddSeconds(20);
                 while (!shown && DateTime.Now < end)
@@ -178,7 +178,7 @@ namespace ThermaPalm.Tests
                     shown = Application.OpenForms.OfType<ScanningWindow>().Any();
                     Thread.Sleep(20);
                 }
-                simulator.Signal("CONT");
+                simulator.Signal(18);
                 Assert.True(shown);
                 int valid = Valid().Count;
                 end = DateTime.Now.AddSeconds(20);
@@ -288,11 +288,14 @@ namespace ThermaPalm.Tests
                 process.StandardInput.Flush();
             }
 
-            public void Signal(string signal)
+            /// <summary>Stops (SIGSTOP, 19) or continues (SIGCONT, 18) the simulator.</summary>
+            public void Signal(int signal)
             {
-                using (Process kill = Process.Start("kill", "-" + signal + " " + process.Id))
-                    kill.WaitForExit();
+                kill(process.Id, signal);
             }
+
+            [DllImport("libc")]
+            static extern int kill(int pid, int signal);
 
             public void Dispose()
             {
