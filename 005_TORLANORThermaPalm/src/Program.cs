@@ -1,5 +1,8 @@
 using System;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
+
+[assembly: InternalsVisibleTo("ThermaPalm.Tests")]
 
 namespace TORLANOR.ThermaPalm
 {
@@ -10,7 +13,7 @@ namespace TORLANOR.ThermaPalm
         /// its "do not show" tick is stored, the operator choice, then the main form.
         /// </summary>
         [STAThread]
-        private static void Main()
+        internal static void Main()
         {
             DialogResult choice;
             using (IntroForm intro = new IntroForm())

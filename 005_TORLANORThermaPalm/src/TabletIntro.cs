@@ -71,12 +71,12 @@ namespace TORLANOR.ThermaPalm
                 {
                 users.Add(us);
                 }
-            // With no users nobody can sign in. The return is needed because Application.Exit does
-            // not stop the rest of this handler.
+            // With no users nobody can sign in, and closing the dialog ends the program. The return
+            // is needed because Close does not stop the rest of this handler.
             if(users.Count<1)
                 {
                 MessageBox.Show("Please sync the PDA with the PC");
-                Application.Exit();
+                Close();
                 return;
                 }
 

@@ -1,0 +1,322 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using TORLANOR;
+using TORLANOR.LargeButtonListBoxExtender;
+using TORLANOR.ThermaPalm;
+using Xunit;
+
+namespace ThermaPalm.Tests
+{
+  /// <summary>
+  /// The handheld program ThermaPalm (005): its start flow (Program.Main) and its main form's
+  /// pages, driven through their controls; a timer answers each window as a user would. The
+  /// registry values the tests write (as the Sync writes them) are removed again.
+  /// </summary>
+  public class HandheldTests : IDisposable
+  {
+    const string Key = "Software\\TORLANOR Ltd\\ThermaPalm Basic+\\";
+    static readonly string[] Kinds = { "Settings", "Users", "Labels", "SavedReading" };
+
+    public HandheldTests()
+    {
+      Clean();
+    }
+
+    public void Dispose()
+    {
+      Clean();
+    }
+
+    static void Clean()
+    {
+      foreach (string kind in Kinds)
+        Registry.CurrentUser.DeleteSubKeyTree(Key + kind, false);
+    }
+
+    /// <summary>Values as the Sync writes them: named by OID, "version|OID|type|fields".</summary>
+    static void Put(string kind, int oid, string fields)
+    {
+      using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Key + kind))
+        key.SetValue(oid.ToString(), (kind == "Labels" ? "2|" : "1|") + oid + "|" + kind + "|" + fields);
+    }
+
+    static void Set(string name, object value)
+    {
+      using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Key + "Settings"))
+        key.SetValue(name, value);
+    }
+
+    static object Get(string name)
+    {
+      using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Key + "Settings"))
+        return key.GetValue(name);
+    }
+
+    static T Find<T>(Control parent, string name) where T : Control
+    {
+      return (T)parent.Controls.Find(name, true).Single();
+    }
+
+    /// <summary>A tap: what Windows Forms raises on a control that is clicked.</summary>
+    static void Click(Control c)
+    {
+      typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(c, new object[] { EventArgs.Empty });
+    }
+
+    static MenuItem Menu(Form form, string text)
+    {
+      return form.Menu.MenuItems.Cast<MenuItem>().SelectMany(m => new[] { m }.Concat(m.MenuItems.Cast<MenuItem>())).Single(m => m.Text == text);
+    }
+
+    static string MessageOf(Form box)
+    {
+      return (string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
+    }
+
+    /// <summary>
+    /// Runs act while a timer answers the windows it opens: each step in turn handles the newest
+    /// visible window once it is of the step's type. Returns the types of the windows answered; after 30
+    /// seconds every window is closed so that a test never hangs.
+    /// </summary>
+    static List<string> Drive(Action act, params Tuple<string, Action<Form>>[] steps)
+    {
+      List<string> seen = new List<string>();
+      Stopwatch clock = Stopwatch.StartNew();
+      using (Timer timer = new Timer { Interval = 150 })
+      {
+        timer.Tick += (s, e) =>
+        {
+          Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
+          if (clock.Elapsed.TotalSeconds > 30)
+          {
+            foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+              f.Close();
+            return;
+          }
+          if (top == null || seen.Count == steps.Length || top.GetType().Name != steps[seen.Count].Item1)
+            return;
+          // The step is counted first and its action runs after this tick: it may open a window
+          // that a later tick answers.
+          Tuple<string, Action<Form>> step = steps[seen.Count];
+          seen.Add(step.Item1);
+          top.BeginInvoke(step.Item2, top);
+        };
+        timer.Start();
+        act();
+      }
+      return seen;
+    }
+
+    static Tuple<string, Action<Form>> On(string type, Action<Form> action)
+    {
+      return Tuple.Create(type, action);
+    }
+
+    static Tuple<string, Action<Form>> Continue()
+    {
+      return On("IntroForm", f => Click(Find<Control>(f, "ContinueButton")));
+    }
+
+    static Tuple<string, Action<Form>> Operator(string name)
+    {
+      return On("TabletIntro", f =>
+      {
+        LargeListBox list = Find<LargeListBox>(f, "listOfUsers");
+        list.SelectedIndex = Enumerable.Range(0, list.Items.Count).First(i => Name(list, i) == name);
+        Click(Find<Control>(f, "roundedButtons1"));
+      });
+    }
+
+    static string Name(LargeListBox list, int index)
+    {
+      list.SelectedIndex = index;
+      return list.SelectedItem.ToString();
+    }
+
+    static Tuple<string, Action<Form>> Exit(Action<Form> check = null)
+    {
+      return On("InstrumentForm", f =>
+      {
+        if (check != null)
+          check(f);
+        Menu(f, "Exit").PerformClick();
+      });
+    }
+
+    static void Main()
+    {
+      Program.Main();
+      // Application.Exit (TabletIntro with no users) posts a quit message; it is taken here.
+      Application.DoEvents();
+    }
+
+    [Fact]
+    public void IntroShowsVersionsAndItsLogoLeadsToTheCompanyDetails()
+    {
+      Set("ShowDisclaimer", "True");
+      Put("Users", 1, "Alice");
+      string version = null, title = null, button = null;
+      List<string> seen = Drive(Main,
+        On("IntroForm", f => { version = Find<Label>(f, "VersionLabel").Text; Click(Find<PictureBox>(f, "pictureBox2")); }),
+        On("AboutForm", f => { title = f.Text; button = Find<Control>(f, "roundedButtons1").Text; Click(Find<Control>(f, "roundedButtons1")); }),
+        Operator("Alice"), Exit());
+
+      Assert.Equal(new[] { "IntroForm", "AboutForm", "TabletIntro", "InstrumentForm" }, seen);
+      Assert.Equal("ThermaPalm™ v" + typeof(InstrumentForm).Assembly.GetName().Version.ToString(3) + "/" + TORLANORProbes.VersionNumber, version);
+      Assert.Equal("About Example Vendor Co.", title);
+      Assert.Equal("Continue to Application", button);
+    }
+
+    [Fact]
+    public void DisclaimerIsAcceptedDeclinedAndItsTickHonouredAtTheNextStart()
+    {
+      Put("Users", 1, "Alice");
+      bool tickedAtFirst = true;
+      List<string> seen = Drive(Main, Continue(),
+        On("DisclaimerForm", f =>
+        {
+          tickedAtFirst = Find<CheckBox>(f, "checkBox1").Checked;
+          Find<CheckBox>(f, "checkBox1").Checked = true;
+          Click(Find<Control>(f, "AcceptBtn"));
+        }),
+        Operator("Alice"), Exit());
+      Assert.Equal(new[] { "IntroForm", "DisclaimerForm", "TabletIntro", "InstrumentForm" }, seen);
+      Assert.False(tickedAtFirst);
+      Assert.Equal("True", Get("ShowDisclaimer"));
+
+      // Ticked: the next start goes straight on; viewed from the intro it can still be declined.
+      seen = Drive(Main, Continue(), Operator("Alice"), Exit());
+      Assert.Equal(new[] { "IntroForm", "TabletIntro", "InstrumentForm" }, seen);
+      seen = Drive(Main, On("IntroForm", f => Click(Find<Control>(f, "DisclaimerButton"))),
+        On("DisclaimerForm", f =>
+        {
+          tickedAtFirst = Find<CheckBox>(f, "checkBox1").Checked;
+          Click(Find<Control>(f, "NotAcceptBtn"));
+        }));
+      Assert.Equal(new[] { "IntroForm", "DisclaimerForm" }, seen);
+      Assert.True(tickedAtFirst);
+      Assert.Empty(Application.OpenForms.Cast<Form>().Where(f => f.Visible));
+    }
+
+    [Fact]
+    public void OperatorIsChosenFromTheSyncedUsersAndRecorded()
+    {
+      Set("ShowDisclaimer", "True");
+      Put("Users", 3, "Bob");
+      Put("Users", 1, "Alice");
+      string[] names = null;
+      List<string> seen = Drive(Main, Continue(),
+        On("TabletIntro", f =>
+        {
+          LargeListBox list = Find<LargeListBox>(f, "listOfUsers");
+          names = Enumerable.Range(0, list.Items.Count).Select(i => Name(list, i)).ToArray();
+          list.SelectedIndex = 1;
+          Click(Find<Control>(f, "roundedButtons1"));
+        }),
+        Exit());
+      Assert.Equal(new[] { "Alice", "Bob" }, names);
+      Assert.Equal(new[] { "IntroForm", "TabletIntro", "InstrumentForm" }, seen);
+      Assert.Equal(3, Get("LoggedInUser"));
+
+      // With no users synced the operator is told to sync first and the program ends.
+      Registry.CurrentUser.DeleteSubKeyTree(Key + "Users");
+      string message = null;
+      seen = Drive(Main, Continue(), On("MessageBoxForm", f => { message = MessageOf(f); f.Close(); }));
+      Assert.Equal(new[] { "IntroForm", "MessageBoxForm" }, seen);
+      Assert.Equal("Please sync the PDA with the PC", message);
+    }
+
+    [Fact]
+    public void SettingsPagesShowTheStoredValuesAndTheMainFormUsesTheNewOnesAtOnce()
+    {
+      Set("DisplayDateAndTime", "True");
+      Set("SampleRate", 90);
+      Set("TypeOfSampling", 0);
+      using (InstrumentForm form = new InstrumentForm())
+      {
+        form.Show();
+        bool dateTimeShown = false, celsius = false;
+        List<string> seen = Drive(Menu(form, "Display Settings").PerformClick, On("DisplayPage", f =>
+        {
+          dateTimeShown = Find<CheckBox>(f, "DTCB").Checked;
+          celsius = Find<RadioButton>(f, "DegC").Checked;
+          Find<RadioButton>(f, "DegF").Checked = true;
+          Find<RadioButton>(f, "DP0").Checked = true;
+          Click(Find<Control>(f, "OKBtn"));
+        }));
+        Assert.Equal(new[] { "DisplayPage" }, seen);
+        Assert.True(dateTimeShown);
+        Assert.True(celsius);
+        Assert.Equal(1, Get("Units"));
+        Assert.Equal("--- °F", Find<Label>(form, "ReadingLabel").Text);
+
+        string shownRate = null, refusal = null;
+        Drive(Menu(form, "Instrument Settings").PerformClick,
+          On("InstrumentSettingsForm", f =>
+          {
+            shownRate = Find<TextBox>(f, "SampleRateTB").Text;
+            Find<TextBox>(f, "SampleRateTB").Text = "0";
+            Click(Find<Control>(f, "OKBtn"));
+          }),
+          On("MessageBoxForm", f => { refusal = MessageOf(f); f.Close(); }),
+          On("InstrumentSettingsForm", f =>
+          {
+            Find<TextBox>(f, "SampleRateTB").Text = "5";
+            Find<RadioButton>(f, "StartStopRB").Checked = true;
+            Click(Find<Control>(f, "OKBtn"));
+          }));
+        Assert.Equal("60", shownRate);
+        Assert.Equal("Log Sample Rate must be between 1 and 60 seconds", refusal);
+        Assert.Equal(5, Get("SampleRate"));
+        Assert.Equal("Start", Find<Control>(form, "ActionButton").Text);
+        TORLANORProbes probes = (TORLANORProbes)typeof(InstrumentForm).GetField("probes", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+        Assert.Equal(TimeSpan.FromSeconds(5), probes.UpdateInterval);
+      }
+    }
+
+    [Fact]
+    public void AboutHelpOnEachPageAndExit()
+    {
+      using (InstrumentForm form = new InstrumentForm())
+      {
+        form.Show();
+        string about = null, version = null;
+        Drive(Menu(form, "About").PerformClick, On("AboutForm", f =>
+        {
+          about = f.Text;
+          version = Find<Label>(f, "VersionLabel").Text;
+          Click(Find<Control>(f, "roundedButtons1"));
+        }));
+        Assert.Equal("About ThermaPalm™", about);
+        Assert.StartsWith("ThermaPalm™ v", version);
+
+        List<string> topics = new List<string>();
+        Action<Form> read = f =>
+        {
+          topics.Add(f.Text + ": " + f.Controls.OfType<TextBox>().Single().Text.Split('\r')[0]);
+          f.Close();
+        };
+        Drive(Menu(form, "Display Settings").PerformClick,
+          On("DisplayPage", f => Menu(f, "Help").PerformClick()), On("Form", read), On("DisplayPage", f => f.Close()));
+        Drive(Menu(form, "Instrument Settings").PerformClick,
+          On("InstrumentSettingsForm", f => Menu(f, "Help").PerformClick()), On("Form", read), On("InstrumentSettingsForm", f => f.Close()));
+        Drive(Menu(form, "Saved Readings").PerformClick,
+          On("SavedReadingsPage", f => Menu(f, "Help").PerformClick()), On("Form", read), On("SavedReadingsPage", f => f.Close()));
+        Assert.Equal(new[]
+        {
+          "Display Settings: Display Date/Time shows the time of each reading under the temperature.",
+          "Instrument Settings: Sample Rate is the time between readings, 1 to 60 seconds; + and - change it by one second.",
+          "Saved Readings: The list shows the readings saved on the instrument, newest last. Select one to see its label, note, operator and time.",
+        }, topics);
+
+        Menu(form, "Exit").PerformClick();
+        Assert.True(form.IsDisposed || !form.Visible);
+      }
+    }
+  }
+}
