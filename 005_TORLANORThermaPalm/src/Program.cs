@@ -1,8 +1,5 @@
 using System;
-using System.Runtime.CompilerServices;
 using System.Windows.Forms;
-
-[assembly: InternalsVisibleTo("ThermaPalm.Tests")]
 
 namespace TORLANOR.ThermaPalm
 {
