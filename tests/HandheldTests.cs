@@ -1,14 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using TORLANOR;
 using TORLANOR.LargeButtonListBoxExtender;
 using TORLANOR.ThermaPalm;
 using Xunit;
+using Timer = System.Windows.Forms.Timer;
 
 namespace ThermaPalm.Tests
 {
@@ -155,6 +159,57 @@ namespace ThermaPalm.Tests
       Application.DoEvents();
     }
 
+    /// <summary>Pumps the form's messages until condition holds; false after the given time.</summary>
+    static bool WaitFor(Func<bool> condition, double seconds = 20)
+    {
+      Stopwatch clock = Stopwatch.StartNew();
+      while (!condition())
+      {
+        if (clock.Elapsed.TotalSeconds > seconds)
+          return false;
+        Application.DoEvents();
+        Thread.Sleep(20);
+      }
+      return true;
+    }
+
+    /// <summary>
+    /// The serial probe simulator (bin/SerialProbeSimulator.exe) reporting a raw count, on the pty
+    /// that the settings name the handheld's COM8.
+    /// </summary>
+    sealed class SerialProbe : IDisposable
+    {
+      readonly Process process;
+
+      public SerialProbe(int count)
+      {
+        string exe = Path.Combine(Path.GetDirectoryName(typeof(HandheldTests).Assembly.Location), "SerialProbeSimulator.exe");
+        process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" --count " + count)
+        {
+          UseShellExecute = false,
+          RedirectStandardInput = true,
+          RedirectStandardOutput = true
+        });
+        Environment.SetEnvironmentVariable("THERMAPALM_SERIAL_PORTS", "COM8=" + process.StandardOutput.ReadLine().Substring("pty ".Length));
+        Environment.SetEnvironmentVariable("THERMAPALM_SERIAL_PORT", "COM8");
+      }
+
+      public void Count(int count)
+      {
+        process.StandardInput.WriteLine("count " + count);
+        process.StandardInput.Flush();
+      }
+
+      public void Dispose()
+      {
+        Environment.SetEnvironmentVariable("THERMAPALM_SERIAL_PORT", null);
+        Environment.SetEnvironmentVariable("THERMAPALM_SERIAL_PORTS", null);
+        try { process.Kill(); } catch (InvalidOperationException) { }
+        process.WaitForExit(5000);
+        process.Dispose();
+      }
+    }
+
     [Fact]
     public void IntroShowsVersionsAndItsLogoLeadsToTheCompanyDetails()
     {
@@ -232,6 +287,89 @@ namespace ThermaPalm.Tests
     }
 
     [Fact]
+    public void MainFormShowsTheProbesReadingInTheChosenUnitsColouredAgainstTheLastLabel()
+    {
+      Put("Labels", 1, "Fridge|8|0");
+      Set("Title", "Sample Store");
+      Set("Units", 1);
+      Set("DisplayDateAndTime", "True");
+      Set("TypeOfSampling", 0);
+      // PT1000 count 4770000 is 49.62357 C (121.3 F); 4077000 is about 5 C, inside the limits.
+      using (SerialProbe probe = new SerialProbe(4770000))
+      using (InstrumentForm form = new InstrumentForm())
+      {
+        form.Show();
+        Label reading = Find<Label>(form, "ReadingLabel");
+        Control action = Find<Control>(form, "ActionButton");
+        Assert.True(WaitFor(() => reading.Text == "121.3 °F"), reading.Text);
+        Assert.Equal(Color.Red, reading.ForeColor);
+        Assert.Equal("Sample Store", form.Text);
+        Assert.True(Find<Label>(form, "DateTimeLabel").Visible);
+        Assert.StartsWith(DateTime.Now.ToShortDateString() + " ", Find<Label>(form, "DateTimeLabel").Text);
+
+        // Hold keeps the reading shown until it is released.
+        Assert.Equal("Hold", action.Text);
+        Click(action);
+        probe.Count(4077000);
+        WaitFor(() => false, 4);
+        Assert.Equal("121.3 °F", reading.Text);
+        Click(action);
+        Assert.True(WaitFor(() => reading.Text != "121.3 °F"));
+        Assert.Equal(Color.Black, reading.ForeColor);
+        Assert.Equal("Hold", action.Text);
+        form.Close();
+      }
+    }
+
+    [Fact]
+    public void ActionButtonAcquiresOneReadingAPressOrShowsThemFromStartToStop()
+    {
+      Set("TypeOfSampling", 1);
+      using (SerialProbe probe = new SerialProbe(4770000))
+      {
+        using (InstrumentForm form = new InstrumentForm())
+        {
+          form.Show();
+          Label reading = Find<Label>(form, "ReadingLabel");
+          Control action = Find<Control>(form, "ActionButton");
+          Assert.Equal("Acquire", action.Text);
+          WaitFor(() => false, 4);
+
+          Assert.Equal("---.- °C", reading.Text);
+          Click(action);
+          Assert.True(WaitFor(() => reading.Text == "49.6°C"), reading.Text);
+          probe.Count(4077000);
+          WaitFor(() => false, 3);
+          Assert.Equal("49.6°C", reading.Text);
+          Click(action);
+          Assert.True(WaitFor(() => reading.Text != "49.6°C"));
+          form.Close();
+        }
+
+        Set("TypeOfSampling", 2);
+        probe.Count(4770000);
+        using (InstrumentForm form = new InstrumentForm())
+        {
+          form.Show();
+          Label reading = Find<Label>(form, "ReadingLabel");
+          Control action = Find<Control>(form, "ActionButton");
+          Assert.Equal("Start", action.Text);
+          WaitFor(() => false, 4);
+          Assert.Equal("---.- °C", reading.Text);
+          Click(action);
+          Assert.Equal("Stop", action.Text);
+          Assert.True(WaitFor(() => reading.Text == "49.6°C"), reading.Text);
+          Click(action);
+          Assert.Equal("Start", action.Text);
+          probe.Count(4077000);
+          WaitFor(() => false, 3);
+          Assert.Equal("49.6°C", reading.Text);
+          form.Close();
+        }
+      }
+    }
+
+    [Fact]
     public void SettingsPagesShowTheStoredValuesAndTheMainFormUsesTheNewOnesAtOnce()
     {
       Set("DisplayDateAndTime", "True");
@@ -276,6 +414,7 @@ namespace ThermaPalm.Tests
         Assert.Equal("Start", Find<Control>(form, "ActionButton").Text);
         TORLANORProbes probes = (TORLANORProbes)typeof(InstrumentForm).GetField("probes", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
         Assert.Equal(TimeSpan.FromSeconds(5), probes.UpdateInterval);
+        form.Close();
       }
     }
 
