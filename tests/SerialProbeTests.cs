@@ -201,16 +201,16 @@ namespace ThermaPalm.Tests
         {
             foreach (string fd in Directory.GetFiles("/proc/self/fd"))
             {
-                var target = new StringBuilder(256);
-                int n = readlink(fd, target, target.Capacity);
-                if (n > 0 && target.ToString(0, n) == simulator.Pty)
+                byte[] target = new byte[256];
+                int n = readlink(fd, target, target.Length);
+                if (n > 0 && Encoding.UTF8.GetString(target, 0, n) == simulator.Pty)
                     return true;
             }
             return false;
         }
 
         [DllImport("libc")]
-        static extern int readlink(string path, StringBuilder buf, int size);
+        static extern int readlink(string path, byte[] buf, int size);
 
         [Fact]
         public void AReplyWithABadCrcIsRefused()
