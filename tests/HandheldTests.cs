@@ -12,6 +12,7 @@ using TORLANOR;
 using TORLANOR.LargeButtonListBoxExtender;
 using TORLANOR.ThermaPalm;
 using Xunit;
+using static ThermaPalm.Tests.HandheldPages;
 using Timer = System.Windows.Forms.Timer;
 
 namespace ThermaPalm.Tests
@@ -23,9 +24,6 @@ namespace ThermaPalm.Tests
   /// </summary>
   public class HandheldTests : IDisposable
   {
-    const string Key = "Software\\TORLANOR Ltd\\ThermaPalm Basic+\\";
-    static readonly string[] Kinds = { "Settings", "Users", "Labels", "SavedReading" };
-
     public HandheldTests()
     {
       Clean();
@@ -34,91 +32,6 @@ namespace ThermaPalm.Tests
     public void Dispose()
     {
       Clean();
-    }
-
-    static void Clean()
-    {
-      foreach (string kind in Kinds)
-        Registry.CurrentUser.DeleteSubKeyTree(Key + kind, false);
-    }
-
-    /// <summary>Values as the Sync writes them: named by OID, "version|OID|type|fields".</summary>
-    static void Put(string kind, int oid, string fields)
-    {
-      using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Key + kind))
-        key.SetValue(oid.ToString(), (kind == "Labels" ? "2|" : "1|") + oid + "|" + kind + "|" + fields);
-    }
-
-    static void Set(string name, object value)
-    {
-      using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Key + "Settings"))
-        key.SetValue(name, value);
-    }
-
-    static object Get(string name)
-    {
-      using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Key + "Settings"))
-        return key.GetValue(name);
-    }
-
-    static T Find<T>(Control parent, string name) where T : Control
-    {
-      return (T)parent.Controls.Find(name, true).Single();
-    }
-
-    /// <summary>A tap: what Windows Forms raises on a control that is clicked.</summary>
-    static void Click(Control c)
-    {
-      typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(c, new object[] { EventArgs.Empty });
-    }
-
-    static MenuItem Menu(Form form, string text)
-    {
-      return form.Menu.MenuItems.Cast<MenuItem>().SelectMany(m => new[] { m }.Concat(m.MenuItems.Cast<MenuItem>())).Single(m => m.Text == text);
-    }
-
-    static string MessageOf(Form box)
-    {
-      return (string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
-    }
-
-    /// <summary>
-    /// Runs act while a timer answers the windows it opens: each step in turn handles the newest
-    /// visible window once it is of the step's type. Returns the types of the windows answered; after 30
-    /// seconds every window is closed so that a test never hangs.
-    /// </summary>
-    static List<string> Drive(Action act, params Tuple<string, Action<Form>>[] steps)
-    {
-      List<string> seen = new List<string>();
-      Stopwatch clock = Stopwatch.StartNew();
-      using (Timer timer = new Timer { Interval = 150 })
-      {
-        timer.Tick += (s, e) =>
-        {
-          Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
-          if (clock.Elapsed.TotalSeconds > 30)
-          {
-            foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
-              f.Close();
-            return;
-          }
-          if (top == null || seen.Count == steps.Length || top.GetType().Name != steps[seen.Count].Item1)
-            return;
-          // The step is counted first and its action runs after this tick: it may open a window
-          // that a later tick answers.
-          Tuple<string, Action<Form>> step = steps[seen.Count];
-          seen.Add(step.Item1);
-          top.BeginInvoke(step.Item2, top);
-        };
-        timer.Start();
-        act();
-      }
-      return seen;
-    }
-
-    static Tuple<string, Action<Form>> On(string type, Action<Form> action)
-    {
-      return Tuple.Create(type, action);
     }
 
     static Tuple<string, Action<Form>> Continue()

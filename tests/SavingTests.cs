@@ -19,6 +19,7 @@ using TORLANOR;
 using TORLANOR.LargeButtonListBoxExtender;
 using TORLANOR.ThermaPalm;
 using Xunit;
+using static ThermaPalm.Tests.HandheldPages;
 using InitialForm = TORLANOR.ThermaPalm.BasicPlus.InitialForm;
 using NeedToKillProcess = sync::TORLANOR.ThermaPalm.BasicPlus.Sync.NeedToKillProcess;
 
@@ -31,9 +32,7 @@ namespace ThermaPalm.Tests
   /// </summary>
   public class SavingTests : IDisposable
   {
-    const string Key = "Software\\TORLANOR Ltd\\ThermaPalm Basic+\\";
     const string Usb = "THERMAPALM_USB_PROBE";
-    static readonly string[] Kinds = { "Settings", "Users", "Labels", "Notes", "SavedReading" };
 
     public SavingTests()
     {
@@ -46,99 +45,11 @@ namespace ThermaPalm.Tests
       Clean();
     }
 
-    /// <summary>Pages left undisposed still hold registry keys open: they are closed first.</summary>
-    static void Clean()
-    {
-      GC.Collect();
-      GC.WaitForPendingFinalizers();
-      foreach (string kind in Kinds)
-        Registry.CurrentUser.DeleteSubKeyTree(Key + kind, false);
-    }
-
-    /// <summary>Values as the Sync writes them: named by OID, "version|OID|type|fields".</summary>
-    static void Put(string kind, int oid, string fields)
-    {
-      using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Key + kind))
-        key.SetValue(oid.ToString(), (kind == "Labels" || kind == "SavedReading" ? "2|" : "1|") + oid + "|" + kind + "|" + fields);
-    }
-
-    static void Set(string name, object value)
-    {
-      using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Key + "Settings"))
-        key.SetValue(name, value);
-    }
-
-    static object Get(string name)
-    {
-      using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Key + "Settings"))
-        return key.GetValue(name);
-    }
-
     /// <summary>The saved readings as stored, by value name, each split into its fields.</summary>
     static Dictionary<string, string[]> Saved()
     {
       using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Key + "SavedReading"))
         return key.GetValueNames().ToDictionary(n => n, n => ((string)key.GetValue(n)).Split('|'));
-    }
-
-    static T Find<T>(Control parent, string name) where T : Control
-    {
-      return (T)parent.Controls.Find(name, true).Single();
-    }
-
-    /// <summary>A tap: what Windows Forms raises on a control that is clicked.</summary>
-    static void Click(Control c)
-    {
-      typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(c, new object[] { EventArgs.Empty });
-    }
-
-    static MenuItem Menu(Form form, string text)
-    {
-      return form.Menu.MenuItems.Cast<MenuItem>().SelectMany(m => new[] { m }.Concat(m.MenuItems.Cast<MenuItem>())).Single(m => m.Text == text);
-    }
-
-    static string MessageOf(Form box)
-    {
-      return (string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
-    }
-
-    static Tuple<string, Action<Form>> On(string type, Action<Form> action)
-    {
-      return Tuple.Create(type, action);
-    }
-
-    /// <summary>
-    /// Runs act while a timer answers the windows it opens: each step in turn handles the newest
-    /// visible window once it is of the step's type (or title). Returns the types answered; after 30 seconds
-    /// every window but the main one is closed so that a test never hangs.
-    /// </summary>
-    static List<string> Drive(Action act, params Tuple<string, Action<Form>>[] steps)
-    {
-      List<string> seen = new List<string>();
-      Stopwatch clock = Stopwatch.StartNew();
-      using (Timer timer = new Timer { Interval = 150 })
-      {
-        timer.Tick += (s, e) =>
-        {
-          Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
-          if (clock.Elapsed.TotalSeconds > 30)
-          {
-            foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
-              f.Close();
-            return;
-          }
-          if (top == null || seen.Count == steps.Length || top.GetType().Name != steps[seen.Count].Item1 && top.Text != steps[seen.Count].Item1)
-            return;
-          // The step runs from the message queue, not inside this tick, so that a window it opens
-          // is answered by the next tick.
-          Tuple<string, Action<Form>> step = steps[seen.Count];
-          seen.Add(step.Item1);
-          top.BeginInvoke(step.Item2, top);
-        };
-        timer.Start();
-        act();
-      }
-      return seen;
     }
 
     /// <summary>The texts of a large list's items, in order (selecting each in turn).</summary>
