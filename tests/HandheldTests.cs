@@ -363,7 +363,7 @@ namespace ThermaPalm.Tests
         {
           "Display Settings: Display Date/Time shows the time of each reading under the temperature.",
           "Instrument Settings: Sample Rate is the time between readings, 1 to 60 seconds; + and - change it by one second.",
-          "Saved Readings: The list shows the readings saved on the instrument, newest last. Select one to see its label, note, operator and time.",
+          "Saved Readings: The list shows the readings saved on the instrument, newest first. Select one to see its label, note, operator and time.",
         }, topics);
 
         Menu(form, "Exit").PerformClick();

@@ -31,6 +31,11 @@ namespace WindowsShell
             while (Application.OpenForms.Cast<Form>().Any(f => f.Visible))
             {
                 Application.DoEvents();
+                // Under Mono a balloon whose time runs out while a modal dialog is open stops its
+                // timer but stays on screen; Explorer would have taken it down, so close it here.
+                foreach (Form balloon in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "BalloonWindow" && f.Visible
+                    && !((System.Windows.Forms.Timer)f.GetType().GetField("timer", inside).GetValue(f)).Enabled).ToList())
+                    balloon.Close();
                 Thread.Sleep(50);
             }
             foreach (NotifyIcon trayIcon in trayIcons)
