@@ -356,27 +356,16 @@ namespace ThermaPalm.Tests
     [Fact]
     public void RoundTripFromBasicPlusThroughTheHandheldToTheWorkbook()
     {
-      const string desk = "Software\\TORLANOR Ltd\\ThermaPalm Basic+";
-      string[] deskNames = { "InitialDirectory", "DontShowAgain", "UseCustomFileName", "CustomFileName", "FileForEachPDA" };
       string temp = Path.Combine(Path.GetTempPath(), "SavingTests-" + Guid.NewGuid().ToString("N"));
       string output = Path.Combine(temp, "out"), site = Path.Combine(temp, "Cold Store.tpb");
       string device = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".mono", "registry");
       bool hadLocalMachine = Directory.Exists(Path.Combine(device, "LocalMachine"));
       string oldConfig = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-      Dictionary<string, object> oldDesk = new Dictionary<string, object>();
       List<string> errors = new List<string>();
       Directory.CreateDirectory(output);
       File.WriteAllText(site, "[Settings]\r\nname=Cold Store\r\nunits=C\r\n[Labels]\r\n1=2|1|Labels|Fridge|8|0\r\n" +
         "[Users]\r\n1=1|1|Users|Alice\r\n2=1|2|Users|Bob\r\n[Notes]\r\n1=1|1|Notes|Door open\r\n");
-      using (RegistryKey key = Registry.CurrentUser.CreateSubKey(desk))
-      {
-        foreach (string name in deskNames)
-          oldDesk[name] = key.GetValue(name);
-        key.SetValue("InitialDirectory", output);
-        key.SetValue("DontShowAgain", "TRUE");
-        key.SetValue("UseCustomFileName", "False");
-        key.SetValue("FileForEachPDA", "False");
-      }
+      Dictionary<string, object> oldDesk = SyncTests.SetDeskSettings(output);
       Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(temp, "config"));
       Environment.SetEnvironmentVariable("THERMAPALM_DEVICE_REGISTRY", device);
       SpreadsheetInfo.Licensed = true;
@@ -463,12 +452,7 @@ namespace ThermaPalm.Tests
         SpreadsheetInfo.Licensed = false;
         Environment.SetEnvironmentVariable("THERMAPALM_DEVICE_REGISTRY", null);
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfig);
-        using (RegistryKey key = Registry.CurrentUser.CreateSubKey(desk))
-          foreach (KeyValuePair<string, object> pair in oldDesk)
-          {
-            if (pair.Value == null) key.DeleteValue(pair.Key, false);
-            else key.SetValue(pair.Key, pair.Value);
-          }
+        SyncTests.PutBackDeskSettings(oldDesk);
         if (!hadLocalMachine && Directory.Exists(Path.Combine(device, "LocalMachine")))
           Directory.Delete(Path.Combine(device, "LocalMachine"), true);
         Directory.Delete(temp, true);

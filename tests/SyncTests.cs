@@ -29,7 +29,7 @@ namespace ThermaPalm.Tests
 
     private readonly string temp = Path.Combine(Path.GetTempPath(), "SyncTests-" + Guid.NewGuid().ToString("N"));
     private readonly string device, output;
-    private readonly Dictionary<string, object> savedDesk = new Dictionary<string, object>();
+    private readonly Dictionary<string, object> savedDesk;
     private readonly string savedConfig = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
     private readonly List<string> errorBoxes = new List<string>();
     private readonly List<string> taskDialogs = new List<string>();
@@ -42,15 +42,7 @@ namespace ThermaPalm.Tests
       Directory.CreateDirectory(output);
       Environment.SetEnvironmentVariable("THERMAPALM_DEVICE_REGISTRY", device);
       Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(temp, "config"));
-      using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Desk))
-      {
-        foreach (string name in DeskNames)
-          savedDesk[name] = key.GetValue(name);
-        key.SetValue("InitialDirectory", output);
-        key.SetValue("DontShowAgain", "TRUE");
-        key.SetValue("UseCustomFileName", "False");
-        key.SetValue("FileForEachPDA", "False");
-      }
+      savedDesk = SetDeskSettings(output);
       SpreadsheetInfo.Licensed = true;
       // The handheld as ThermaPalm leaves it (°F, two labels, one operator); readings per test.
       WriteDeviceKey(Dev + "Settings", "Title", "string", "Site A", "Units", "int", "1");
@@ -63,17 +55,41 @@ namespace ThermaPalm.Tests
     public void Dispose()
     {
       SpreadsheetInfo.Licensed = false;
+      PutBackDeskSettings(savedDesk);
+      Environment.SetEnvironmentVariable("THERMAPALM_DEVICE_REGISTRY", null);
+      Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", savedConfig);
+      Directory.Delete(temp, true);
+    }
+
+    /// <summary>
+    /// Sets the desktop settings Sync reads (Manage Sync's output folder, no handheld reminder, one
+    /// workbook, no chosen file) and returns the values they replace, for PutBackDeskSettings.
+    /// </summary>
+    internal static Dictionary<string, object> SetDeskSettings(string output)
+    {
+      Dictionary<string, object> saved = new Dictionary<string, object>();
       using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Desk))
       {
-        foreach (KeyValuePair<string, object> pair in savedDesk)
+        foreach (string name in DeskNames)
+          saved[name] = key.GetValue(name);
+        key.SetValue("InitialDirectory", output);
+        key.SetValue("DontShowAgain", "TRUE");
+        key.SetValue("UseCustomFileName", "False");
+        key.SetValue("FileForEachPDA", "False");
+      }
+      return saved;
+    }
+
+    internal static void PutBackDeskSettings(Dictionary<string, object> saved)
+    {
+      using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Desk))
+      {
+        foreach (KeyValuePair<string, object> pair in saved)
         {
           if (pair.Value == null) key.DeleteValue(pair.Key, false);
           else key.SetValue(pair.Key, pair.Value);
         }
       }
-      Environment.SetEnvironmentVariable("THERMAPALM_DEVICE_REGISTRY", null);
-      Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", savedConfig);
-      Directory.Delete(temp, true);
     }
 
     /// <summary>Mono keeps a key in a folder: the hive's name, then the key's names in lower case.</summary>
