@@ -21,8 +21,9 @@ namespace WindowsShell
             Type program = typeof(NotificationArea).Assembly.GetTypes().Single(t => t.Name == "Program");
             program.GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Invoke(null, null);
             const BindingFlags inside = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+            Func<IEnumerable<Form>> balloons = () => Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "BalloonWindow");
             List<NotifyIcon> trayIcons = new List<NotifyIcon>();
-            foreach (Form balloon in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "BalloonWindow"))
+            foreach (Form balloon in balloons())
             {
                 Control iconWindow = Control.FromHandle((IntPtr)balloon.GetType().GetProperty("OwnerHandle", inside).GetValue(balloon, null));
                 if (iconWindow != null)
@@ -33,7 +34,7 @@ namespace WindowsShell
                 Application.DoEvents();
                 // Under Mono a balloon whose time runs out while a modal dialog is open stops its
                 // timer but stays on screen; Explorer would have taken it down, so close it here.
-                foreach (Form balloon in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "BalloonWindow" && f.Visible
+                foreach (Form balloon in balloons().Where(f => f.Visible
                     && !((System.Windows.Forms.Timer)f.GetType().GetField("timer", inside).GetValue(f)).Enabled).ToList())
                     balloon.Close();
                 Thread.Sleep(50);
