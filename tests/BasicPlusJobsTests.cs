@@ -124,9 +124,13 @@ namespace ThermaPalm.Tests
     [Fact]
     public void SaveThenLoadKeepsCompanyUnitsUsersLabelsAndNotes()
     {
-      string site = Site(), saved = Path.Combine(dir, "saved.tpb"), again = Path.Combine(dir, "again.tpb");
+      // The folder is joined with a backslash, as InitialForm joins its Data Files folder.
+      string files = Path.Combine(dir, "ThermaPalm Basic+\\Data Files");
+      string site = Site(), saved = Path.Combine(files, "saved.tpb"), again = Path.Combine(dir, "again.tpb");
+      Directory.CreateDirectory(files);
       Load(site);
       Save(saved);
+      Assert.True(File.Exists(saved));
       Get<Button>(form, "StartANewFileBtn").PerformClick();
       Assert.Equal("", Get<TextBox>(form, "CompanyInfo").Text);
 

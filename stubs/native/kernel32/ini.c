@@ -1,12 +1,12 @@
 /* Stands in for the Windows kernel32 INI-file functions GetPrivateProfileString and
  * WritePrivateProfileString (ANSI), as 004 IniFile.cs and 006 INISupport declare them
- * (DllImport "kernel32", default CharSet Ansi: Mono passes the strings as UTF-8 here).
- * Windows keeps INI text in the ANSI code page and both classes decode the returned bytes as
- * code page 1252, so text is converted from UTF-8 to 1252 on the way in; the file name stays
- * as given. Semantics as on Windows: a null section lists the section names and a null key the
- * key names of a section, each ended by NUL, with a final NUL; the return value counts the
- * characters copied without the last NUL, cut to the buffer; a null value deletes the key, a
- * null key deletes the section; names match case-insensitively; the file is created on the
+ * (DllImport "kernel32", default CharSet Ansi: Mono passes the strings as UTF-8 here). Windows
+ * keeps INI text in the ANSI code page and both classes decode the returned bytes as code page
+ * 1252, so text is converted from UTF-8 to 1252 on the way in; a backslash in the file name is
+ * a path separator. Semantics as on Windows: a null section lists the section names and a null
+ * key the key names of a section, each ended by NUL, with a final NUL; the return value counts
+ * the characters copied without the last NUL, cut to the buffer; a null value deletes the key,
+ * a null key deletes the section; names match case-insensitively; the file is created on the
  * first write. Lines are "[section]" and "key=value", written with CRLF. */
 #include <stdio.h>
 #include <stdlib.h>
@@ -63,13 +63,25 @@ static int same(const char *name, const char *t, size_t n)
     return 1;
 }
 
+/* Opens the file, each backslash in its name read as '/'. */
+static FILE *openFile(const char *file, const char *mode)
+{
+    char *path = strdup(file), *p;
+    for (p = path; *p; p++)
+        if (*p == '\\')
+            *p = '/';
+    FILE *f = fopen(path, mode);
+    free(path);
+    return f;
+}
+
 typedef struct { char **line; int count; } Lines;
 
 static int readLines(const char *file, Lines *l)
 {
     l->line = NULL;
     l->count = 0;
-    FILE *f = fopen(file, "rb");
+    FILE *f = openFile(file, "rb");
     if (f == NULL)
         return 0;
     char *buf = NULL;
@@ -285,7 +297,7 @@ int WritePrivateProfileString(const char *section8, const char *key8, const char
         }
     }
     if (s >= 0 || (key != NULL && value != NULL)) {
-        FILE *f = fopen(file, "wb");
+        FILE *f = openFile(file, "wb");
         if (f == NULL)
             ok = 0;
         else {
