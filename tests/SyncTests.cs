@@ -233,16 +233,19 @@ namespace ThermaPalm.Tests
       Assert.Null(ReadDeviceKey(Dev + "SavedReading"));
     }
 
-    [Fact]
-    public void AppendsToTheChosenWorkbookAfterItsLastNumber()
+    /// <summary>
+    /// Writes a workbook whose sheet "Results 1" has the heading rows and the given numbers from
+    /// row firstRow on, and chooses it in the desktop settings as the file Sync appends to.
+    /// </summary>
+    private string ChosenWorkbook(int firstRow, params string[] numbers)
     {
       string file = Path.Combine(temp, "log.xls");
       HSSFWorkbook existing = new HSSFWorkbook();
       ISheet results = existing.CreateSheet("Results 1");
       results.CreateRow(0).CreateCell(0).SetCellValue("Site A");
       results.CreateRow(1).CreateCell(0).SetCellValue("Number");
-      results.CreateRow(2).CreateCell(0).SetCellValue("1");
-      results.CreateRow(3).CreateCell(0).SetCellValue("2");
+      for (int i = 0; i < numbers.Length; i++)
+        results.CreateRow(firstRow + i).CreateCell(0).SetCellValue(numbers[i]);
       using (FileStream stream = File.Create(file))
         existing.Write(stream);
       using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Desk))
@@ -250,6 +253,13 @@ namespace ThermaPalm.Tests
         key.SetValue("UseCustomFileName", "True");
         key.SetValue("CustomFileName", file);
       }
+      return file;
+    }
+
+    [Fact]
+    public void AppendsToTheChosenWorkbookAfterItsLastNumber()
+    {
+      string file = ChosenWorkbook(2, "1", "2");
       WriteDeviceKey(Dev + "SavedReading", "1", "string", "2|1|SavedReading|12/14/2026 10:30:00|3.25|1|1|ok|2");
       WriteCurrentTpb();
 
@@ -271,19 +281,7 @@ namespace ThermaPalm.Tests
     [Fact]
     public void AppendGoesOnInANewResultsSheetWhenTheLastIsFull()
     {
-      string file = Path.Combine(temp, "log.xls");
-      HSSFWorkbook existing = new HSSFWorkbook();
-      ISheet results = existing.CreateSheet("Results 1");
-      results.CreateRow(0).CreateCell(0).SetCellValue("Site A");
-      results.CreateRow(1).CreateCell(0).SetCellValue("Number");
-      results.CreateRow(65500).CreateCell(0).SetCellValue("65498");
-      using (FileStream stream = File.Create(file))
-        existing.Write(stream);
-      using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Desk))
-      {
-        key.SetValue("UseCustomFileName", "True");
-        key.SetValue("CustomFileName", file);
-      }
+      string file = ChosenWorkbook(65500, "65498");
       WriteDeviceKey(Dev + "SavedReading",
         "1", "string", "2|1|SavedReading|12/14/2026 10:30:00|3.25|1|1|ok|2",
         "2", "string", "2|2|SavedReading|12/14/2026 10:31:05|-12.5|2|1|Door open|1",
