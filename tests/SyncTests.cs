@@ -13,6 +13,7 @@ using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using Xunit;
 using NeedToKillProcess = sync::TORLANOR.ThermaPalm.BasicPlus.Sync.NeedToKillProcess;
+using Form1 = sync::TORLANOR.ThermaPalm.BasicPlus.Sync.Form1;
 
 namespace ThermaPalm.Tests
 {
@@ -195,7 +196,7 @@ namespace ThermaPalm.Tests
     }
 
     [Fact]
-    public void ExportsReadingsInDeviceUnitsThenWritesTheTpbBackAndClearsTheReadings()
+    public void ExportsReadingsInDeviceUnitsThenWritesTheTpbBackAndClearsTheExportedReadings()
     {
       WriteThreeReadings();
       WriteCurrentTpb();
@@ -220,7 +221,7 @@ namespace ThermaPalm.Tests
         string date = new DateTime(2026, 12, 14).ToShortDateString();
         Assert.Equal(new[] { "1", "Pass", date, "10:30:00", "Alice", "Fridge", "41", "32", "37.85", "°F", "ok", "PDA-7" }, Row(sheet, 2));
         Assert.Equal(new[] { "2", "Fail", date, "10:31:05", "Alice", "Freezer", "5", "-13", "9.5", "°F", "Door open", "PDA-7" }, Row(sheet, 3));
-        // The reading by operator 7, whom the handheld doesn't know, is left out.
+        // The reading by operator 7, whom the handheld doesn't know, is left out (and kept below).
         Assert.Null(sheet.GetRow(4));
         Assert.Equal(IndexedColors.Red.Index, sheet.GetRow(3).GetCell(8).CellStyle.GetFont(book).Color);
         Assert.NotEqual(IndexedColors.Red.Index, sheet.GetRow(2).GetCell(8).CellStyle.GetFont(book).Color);
@@ -230,7 +231,7 @@ namespace ThermaPalm.Tests
       Assert.Equal(new Dictionary<string, string> { { "1", "string:2|1|Labels|Oven|250|180" } }, ReadDeviceKey(Dev + "Labels"));
       Assert.Equal(new[] { "string:1|1|Users|Bob", "string:1|2|Users|Carol" }, ReadDeviceKey(Dev + "Users").Values.OrderBy(v => v));
       Assert.Equal(new[] { "string:1|1|Notes|Checked" }, ReadDeviceKey(Dev + "Notes").Values);
-      Assert.Null(ReadDeviceKey(Dev + "SavedReading"));
+      Assert.Equal(new Dictionary<string, string> { { "3", "string:2|3|SavedReading|12/14/2026 10:32:10|4|1|7|x|1" } }, ReadDeviceKey(Dev + "SavedReading"));
     }
 
     /// <summary>
@@ -278,14 +279,16 @@ namespace ThermaPalm.Tests
       Assert.Null(ReadDeviceKey(Dev + "SavedReading"));
     }
 
-    [Fact]
-    public void AppendGoesOnInANewResultsSheetWhenTheLastIsFull()
+    [Theory]
+    [InlineData(3)]
+    [InlineData(2)] // the last reading fills the sheet
+    public void AppendGoesOnInANewResultsSheetWhenTheLastIsFull(int readings)
     {
       string file = ChosenWorkbook(65500, "65498");
-      WriteDeviceKey(Dev + "SavedReading",
+      WriteDeviceKey(Dev + "SavedReading", new[] {
         "1", "string", "2|1|SavedReading|12/14/2026 10:30:00|3.25|1|1|ok|2",
         "2", "string", "2|2|SavedReading|12/14/2026 10:31:05|-12.5|2|1|Door open|1",
-        "3", "string", "2|3|SavedReading|12/14/2026 10:32:10|4|1|1|x|1");
+        "3", "string", "2|3|SavedReading|12/14/2026 10:32:10|4|1|1|x|1" }.Take(3 * readings).ToArray());
       WriteCurrentTpb();
 
       RunSync();
@@ -299,8 +302,33 @@ namespace ThermaPalm.Tests
         ISheet next = book.GetSheet("Results 2");
         Assert.Equal("Site A", Text(next.GetRow(0), 0));
         Assert.Equal("Number", Text(next.GetRow(1), 0));
-        Assert.Equal(new[] { "65501", "Pass" }, Row(next, 2).Take(2));
+        Assert.Equal(readings == 3 ? new[] { "65501", "Pass" } : new string[2], Row(next, 2).Take(2));
       }
+      Assert.Null(ReadDeviceKey(Dev + "SavedReading"));
+    }
+
+    /// <summary>
+    /// Form1's sync (its button), with a handheld title that makes no file name: the workbook
+    /// can't be saved, and the handheld keeps its readings.
+    /// </summary>
+    [Fact]
+    public void Form1KeepsTheReadingsWhenTheWorkbookCannotBeSaved()
+    {
+      WriteDeviceKey(Dev + "Settings", "Title", "string", "Site A/B", "Units", "int", "1");
+      WriteDeviceKey(Dev + "SavedReading", "1", "string", "2|1|SavedReading|12/14/2026 10:30:00|3.25|1|1|ok|2");
+      WriteCurrentTpb();
+      string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ThermaPalm Basic+", "Output");
+      bool made = !Directory.Exists(folder);
+
+      using (Form1 form = new Form1())
+        Assert.Throws<TargetInvocationException>(() => typeof(Form1).GetMethod("button1_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty }));
+      foreach (Form balloon in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "BalloonWindow").ToList())
+        balloon.Close();
+      if (made && Directory.Exists(folder))
+        Directory.Delete(folder);
+
+      Assert.Equal("string:Site B", ReadDeviceKey(Dev + "Settings")["Title"]);
+      Assert.Single(ReadDeviceKey(Dev + "SavedReading"));
     }
 
     [Fact]
@@ -350,7 +378,7 @@ namespace ThermaPalm.Tests
 
       Assert.Empty(errorBoxes);
       Assert.Equal(new[] { Path.Combine(output, "log [PDA-7].xls") }, Directory.GetFiles(output));
-      Assert.Null(ReadDeviceKey(Dev + "SavedReading"));
+      Assert.Equal(new[] { "3" }, ReadDeviceKey(Dev + "SavedReading").Keys);
     }
 
     [Theory]

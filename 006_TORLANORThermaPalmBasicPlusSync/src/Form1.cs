@@ -47,7 +47,7 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
                     // Stage 1 is to load inbound data
                     string inPath = Path.Combine(
                         Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ThermaPalm Basic+"),
-                        "current.tbp");
+                        "current.tpb");
                     if (!File.Exists(inPath))
                     {
                         notifyIcon1.ShowBalloonTip(30, title, "File to synchronise is not present, unable to proceed.", ToolTipIcon.Error);
@@ -121,7 +121,7 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
                     }
                     finally { rootKey.Close(); }
 
-                    progress += 4;
+                    progress += 2;
                     notifyIcon1.ShowBalloonTip(10, title, GenerateProgressString(progress, totalProgress), ToolTipIcon.Info);
 
                     // Sync up Labels
@@ -208,17 +208,6 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
 
 
                         }
-                        // Now clear out the saved readings
-                        foreach (string valueName in readingValueNames)
-                        {
-                            // Deletion starts only after every reading has been written to the
-                            // sheet. An exception from ProcessSavedReading leaves all readings on
-                            // the device and writes no file.
-                            rootKey.DeleteValue(valueName);
-                            progress++;
-                            notifyIcon1.ShowBalloonTip(10, title, GenerateProgressString(progress, totalProgress), ToolTipIcon.Info);
-                        }
-
                         // All of them were copied successfully, so write out the results file
                         string ofn = savedTitle + " (" + DateTime.Now.ToString("dd-MM-yyyy", CultureInfo.CurrentCulture) + " " + DateTime.Now.ToString("HH-mm-ss", CultureInfo.CurrentCulture) + " ).xls";
                         // Output goes to the all-users data folder, while the input file is
@@ -267,6 +256,16 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
                             ef.SaveXls(Path.Combine(ofPath, ofn));
                         }
 
+                        // Now clear out the saved readings
+                        foreach (string valueName in readingValueNames)
+                        {
+                            // Deletion starts only after the workbook has been saved. An exception
+                            // from ProcessSavedReading or from the save leaves all readings on the
+                            // device.
+                            rootKey.DeleteValue(valueName);
+                            progress++;
+                            notifyIcon1.ShowBalloonTip(10, title, GenerateProgressString(progress, totalProgress), ToolTipIcon.Info);
+                        }
                     }
                     finally { rootKey.Close(); }
 

@@ -18,7 +18,7 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
     /// <summary>
     /// Entry point for one sync run. It exports the device's saved readings to an .xls workbook,
     /// then overwrites the device's labels, users, notes and settings with the desktop data file,
-    /// and finally clears the device's saved readings.
+    /// and finally clears the device's saved readings that were exported.
     /// </summary>
     internal static class Program
     {
@@ -72,6 +72,9 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
                             Dictionary<string, string> oldUsers = new Dictionary<string, string>();
                             Dictionary<string, string> oldNotes = new Dictionary<string, string>();
                             SortedDictionary<int, string> savedReadings = new SortedDictionary<int, string>();
+                            // Readings that could not be written to the workbook; they go back on
+                            // the device.
+                            SortedDictionary<int, string> keptReadings = new SortedDictionary<int, string>();
 
                             INISupport ini = new INISupport(current);
 
@@ -84,9 +87,8 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
                             // and 10 readings. That gives 7 + 6 + 4 + (3 + 2 + 20) + 2 = 44.
                             max = 7 + (labelKeys.GetLength(0)*2) + 2*userKeys.GetLength(0) + GetTotalSyncBack() + noteKeys.GetLength(0)*2;
 
-                            // Progress starts at 5 and is raised by 4 after the settings read.
-                            // Those 9 steps come out of the fixed 7, so the bar can run slightly
-                            // past max.
+                            // Progress starts at 5 and is raised by 2 after the settings read,
+                            // which makes up the fixed 7.
                             prog = 5;
 
                             UpdateBalloonTip(notifyIcon1, prog, max);
@@ -123,7 +125,7 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
                                 }
                             }
 
-                            prog += 4;
+                            prog += 2;
                             UpdateBalloonTip(notifyIcon1, prog, max);
 
                             using (RegistryKey topKey = Registry.CurrentUser.CreateSubKey("Software\\TORLANOR Ltd\\ThermaPalm Basic+"))
@@ -250,7 +252,10 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
                             string filename = string.Empty;
                             EstablishFilenameReturn fileStatus = EstablishFilename(ref filename, title1);
                             if (fileStatus == EstablishFilenameReturn.ExitApp)
+                            {
+                                notifyIcon1.Visible = false;
                                 return;
+                            }
                             // On Append, headers is true only when "Results 1" has more than 2
                             // rows. When that sheet is absent, the default true stays.
                             if (fileStatus == EstablishFilenameReturn.Append)
@@ -302,8 +307,9 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
                             foreach (KeyValuePair<int, String> pair in savedReadings)
                             {
                                 // parse the data stuffs
-                                ProcessSavedReading(pair.Value, workSheet, RowCountWithinSheet, rowOffset, oldLabels,
-                                    oldUsers, oldUnits, person);
+                                if (!ProcessSavedReading(pair.Value, workSheet, RowCountWithinSheet, rowOffset, oldLabels,
+                                    oldUsers, oldUnits, person))
+                                    keptReadings.Add(pair.Key, pair.Value);
 
                                 // if necessary spawn another worksheet
                                 if (RowCountWithinSheet > 65500)
@@ -319,16 +325,17 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
                                 }
                                 // The number and row advance even when ProcessSavedReading skipped
                                 // the reading. The skipped row stays empty and its number is not
-                                // reused.
+                                // reused; the reading itself stays on the device.
                                 rowOffset += 1;
                                 RowCountWithinSheet += 1;
                                 prog += 1;
                                 UpdateBalloonTip(notifyIcon1, prog, max);
                             }
 
-                            // The file is saved only when at least one row lies beyond row 1. A
-                            // new sheet with no readings is not written.
-                            if (RowCountWithinSheet > 1)
+                            // The file is saved whenever the device had readings, also when the
+                            // last one filled a sheet and left a new, empty one. With no
+                            // readings nothing is written.
+                            if (savedReadings.Count > 0)
                             {
                                 // save the file object
                                 if (headers)
@@ -340,8 +347,8 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
 
                             // Write-back runs only after the workbook was saved without an
                             // exception. The device's saved readings are therefore cleared only
-                            // once exported.
-                            WriteNewValuesToPDA(ref notifyIcon1, current, ref prog, ref max);
+                            // once exported, and those not exported are put back.
+                            WriteNewValuesToPDA(ref notifyIcon1, current, ref prog, ref max, keptReadings);
 
                             notifyIcon1.Visible = false;
                             notifyIcon1.Visible = true;
@@ -400,9 +407,10 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
 
         /// <summary>
         /// Replaces the device's settings, labels, users and notes with the contents of chosenFile,
-        /// then removes the SavedReading key. Each progress step covers one key written.
+        /// then removes the SavedReading key, keeping only keptReadings in it. Each progress step
+        /// covers one key written.
         /// </summary>
-        private static void WriteNewValuesToPDA(ref NotifyIcon notifyIcon1, string chosenFile, ref int prog, ref int max)
+        private static void WriteNewValuesToPDA(ref NotifyIcon notifyIcon1, string chosenFile, ref int prog, ref int max, IDictionary<int, string> keptReadings)
         {
             INISupport ini = new INISupport(chosenFile);
 
@@ -501,6 +509,10 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
             catch (System.ArgumentException)
             {
             }
+            if (keptReadings.Count > 0)
+                using (CERegistryKey key = CERegistry.CurrentUser.CreateSubKey("Software\\TORLANOR Ltd\\ThermaPalm Basic+\\SavedReading"))
+                    foreach (KeyValuePair<int, string> pair in keptReadings)
+                        key.SetValue(pair.Key.ToString(CultureInfo.InvariantCulture), pair.Value.TrimEnd('\0'));
         }
 
         private static string GetPDAName()
@@ -696,9 +708,9 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
 
         /// <summary>
         /// Writes one reading at row RowCountWithinSheet + 1. A reading whose user or label key is
-        /// not on the device is skipped, so no row is written.
+        /// not on the device is skipped, so no row is written, and false is returned.
         /// </summary>
-        private static void ProcessSavedReading(string p, ExcelWorksheet ws, int RowCountWithinSheet, int rowOffset, IDictionary<string, string> oldLabels, IDictionary<string, string> oldUsers, ReadingUnits units, string PDAName)
+        private static bool ProcessSavedReading(string p, ExcelWorksheet ws, int RowCountWithinSheet, int rowOffset, IDictionary<string, string> oldLabels, IDictionary<string, string> oldUsers, ReadingUnits units, string PDAName)
         {
             try
             {
@@ -711,14 +723,14 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
                 // culture. That text must match the device's value names.
                 if (oldUsers.ContainsKey(TPSave.User.ToString(CultureInfo.CurrentCulture)) == false )
                 {
-                    return;
+                    return false;
                 }
                 TPUser.DeSerialize(oldUsers[TPSave.User.ToString(CultureInfo.CurrentCulture)]);
 
                 Labels TPLabel = new Labels();
                 if (oldLabels.ContainsKey(TPSave.Label.ToString(CultureInfo.CurrentCulture)) == false)
                 {
-                    return;
+                    return false;
                 }
                 TPLabel.DeSerialize(oldLabels[TPSave.Label.ToString(CultureInfo.CurrentCulture)]);
                 
@@ -780,10 +792,12 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
                         row.Cells[i].Style.Font.Color = System.Drawing.Color.Red;
                     }
                 }
+                return true;
             }
             catch (KeyNotFoundException)
             {
                 // ignore
+                return false;
             }
         }
 
