@@ -165,9 +165,10 @@ namespace OpenNETCF.Desktop.Communication
 			string[] Names;
 
 			// If the key cannot be opened or read, the list is left empty.
+			RegistryKey r = null;
 			try
 			{
-				RegistryKey r = Registry.LocalMachine.OpenSubKey(m_key);
+				r = Registry.LocalMachine.OpenSubKey(m_key);
 
 				Names = new string[r.ValueCount];
 
@@ -175,16 +176,22 @@ namespace OpenNETCF.Desktop.Communication
 
 				for (int i=0;i<Names.Length;i++)
 				{
-					// Only the values are kept; the value names are not read again.
-					List.Add((string)r.GetValue(rvName[i]));
+					// Only the values are kept; the value names are not read again. A value
+					// that is not a string is no path and is passed over.
+					string appPath = r.GetValue(rvName[i]) as string;
+					if (appPath != null)
+						List.Add(appPath);
 				}
-
-				r.Close();
 
 			}
 			catch (Exception)
 			{
 					
+			}
+			finally
+			{
+				if (r != null)
+					r.Close();
 			}
 		}
 
@@ -209,11 +216,12 @@ namespace OpenNETCF.Desktop.Communication
 			string[] Names = myReg.GetValueNames();
 
 			// The match is case-insensitive, and only the first matching registry value is
-			// deleted.
+			// deleted. The list entry is then removed as the registry stored it.
 			for (int i=0;i<Names.Length;i++)
 			{
-				if (string.Compare((string)myReg.GetValue(Names[i]), AppPath, true)==0)
+				if (string.Compare(myReg.GetValue(Names[i]) as string, AppPath, true)==0)
 				{
+					AppPath = (string)myReg.GetValue(Names[i]);
 					myReg.DeleteValue(Names[i], false);
 					break;
 				}
@@ -252,7 +260,7 @@ namespace OpenNETCF.Desktop.Communication
 
 			for (int i=0;i<Names.Length;i++)
 			{
-				if (string.Compare((string)myReg.GetValue(Names[i]), AppPath, true)==0)
+				if (string.Compare(myReg.GetValue(Names[i]) as string, AppPath, true)==0)
 				{
 					myReg.DeleteValue(Names[i], false);
 					break;
