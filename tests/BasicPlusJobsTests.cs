@@ -131,6 +131,10 @@ namespace ThermaPalm.Tests
       Load(site);
       Save(saved);
       Assert.True(File.Exists(saved));
+      // Save again offers the file just saved.
+      string offered = null;
+      Assert.True(WhenShown("Choose filename to save to", d => offered = d.ActiveControl.Text, Get<Button>(form, "SaveBtn").PerformClick));
+      Assert.Equal("saved.tpb", offered);
       Get<Button>(form, "StartANewFileBtn").PerformClick();
       Assert.Equal("", Get<TextBox>(form, "CompanyInfo").Text);
 
@@ -173,6 +177,8 @@ namespace ThermaPalm.Tests
       Assert.Equal("Other Site", new IniFile(current).ReadValue("Settings", "name"));
       Assert.Equal(Contents(site).Where(x => x.Key != "Settings/name"), Contents(current).Where(x => x.Key != "Settings/name"));
       Assert.Equal("site.tpb - ThermaPalm Basic+", form.Text);
+      // The user's own file still lacks the change, so closing asks to save it.
+      Assert.True(WhenShown("Settings not saved", d => ButtonOf(d, "No").PerformClick(), form.Close));
     }
 
     [Fact]
@@ -245,13 +251,14 @@ namespace ThermaPalm.Tests
         string folder = null;
         Assert.True(WhenShown("Manage Sync", d =>
         {
-          folder = Get<TextBox>(d, "dirSaveBox").Text;
+          Assert.EndsWith("Data Files", Get<TextBox>(d, "dirSaveBox").Text);
+          // A folder typed into the box, not picked with the browse button, is the one kept.
+          Get<TextBox>(d, "dirSaveBox").Text = folder = Path.Combine(dir, "out");
           Get<Button>(d, "okbtn").PerformClick();
         }, Get<Button>(form, "ChangeOutputDirectoryButton").PerformClick));
 
         using (RegistryKey key = Registry.CurrentUser.OpenSubKey(SyncKey))
         {
-          Assert.EndsWith("Data Files", folder);
           Assert.Equal(folder, key.GetValue("InitialDirectory"));
           Assert.Equal("False", key.GetValue("UseCustomFileName"));
           Assert.Equal("", key.GetValue("CustomFileName"));
@@ -280,6 +287,7 @@ namespace ThermaPalm.Tests
           Assert.True(Get<RadioButton>(d, "chsAppend").Checked);
           Assert.Equal(xls, Get<TextBox>(d, "filenametoappendto").Text);
           Assert.True(Get<CheckBox>(d, "CreateForEachPDA").Checked);
+          Assert.Equal(folder, Get<TextBox>(d, "dirSaveBox").Text);
           Get<Button>(d, "cancelBtn").PerformClick();
         }, Get<Button>(form, "ChangeOutputDirectoryButton").PerformClick));
       }

@@ -8,7 +8,7 @@ using Xunit;
 namespace ThermaPalm.Tests
 {
   /// <summary>
-  /// Opens the Setup Operators / Setup Labels dialogs from InitialForm's own buttons and drives
+  /// Opens the Setup Operators / Labels / Notes dialogs from InitialForm's own buttons and drives
   /// them through their controls while they are modal.
   /// </summary>
   public class SetupDialogsTests
@@ -197,6 +197,30 @@ namespace ThermaPalm.Tests
       Assert.Equal(new[] { "Duplicate operator", "Invalid operator", "Duplicate label", "Invalid limits", "Invalid limits" }, captions);
       Assert.Single(users);
       Assert.Single(labels);
+      Assert.False(Get<bool>(main, "isDirty"));
+      Done(main);
+    }
+
+    [Fact]
+    public void NotesRefuseEnterOnAShortNoteAndADuplicateLeavesThemSaved()
+    {
+      InitialForm main = NewMain();
+      List<Notes> notes = Get<List<Notes>>(main, "Notes");
+      notes.Add(new Notes { OID = 1, Note = "Door open" });
+      string caption = null;
+      RunDialog(main, "setupNotes", dlg =>
+      {
+        // Add is disabled below four characters, and Enter in the box does no more.
+        foreach (string text in new[] { "ab", "" })
+        {
+          Fill(dlg, "textBox1", text);
+          Invoke(Get<TextBox>(dlg, "textBox1"), "OnKeyPress", new KeyPressEventArgs('\r'));
+        }
+        Fill(dlg, "textBox1", "Door open");
+        caption = AddClosingMessage(dlg);
+      });
+      Assert.Equal("Duplicate note", caption);
+      Assert.Equal("Door open", Assert.Single(notes).Note);
       Assert.False(Get<bool>(main, "isDirty"));
       Done(main);
     }

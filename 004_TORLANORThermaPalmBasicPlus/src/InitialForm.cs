@@ -39,6 +39,7 @@ namespace TORLANOR.ThermaPalm.BasicPlus
         private Button setupNotes;
         private Label versionLabel;
         private ToolTip toolTips;
+        private ToolTip helpTip;
         private Button StartANewFileBtn;
         private Button CloseButton;
         private Button ChangeOutputDirectoryButton;
@@ -126,10 +127,12 @@ namespace TORLANOR.ThermaPalm.BasicPlus
                     Directory.CreateDirectory(dataPath);
                 }
                 // The fixed file is written before the sync program starts, because DoSave runs to
-                // completion first. loadedFileName and the window title are left unchanged, so
-                // Save still offers the user's own file.
+                // completion first. loadedFileName, the window title and the unsaved-changes flag
+                // are left unchanged, so Save still offers the user's own file and Close still asks.
                 string fNmae = Path.Combine(dataPath, "current.tpb");
+                bool wasDirty = isDirty;
                 DoSave(fNmae);
+                isDirty = wasDirty;
 
                 //// Start the sync app
                 string pcAppName = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "ThermaPalmBasic+Sync.exe");
@@ -163,7 +166,6 @@ namespace TORLANOR.ThermaPalm.BasicPlus
         private void DoLoad(string filename)
         {
             loadedFileName = filename;
-            isDirty = false;
             this.Text = Path.GetFileName(filename) + " - ThermaPalm Basic+";
             IniFile MyIni = new IniFile(filename);
 
@@ -222,6 +224,8 @@ namespace TORLANOR.ThermaPalm.BasicPlus
                 one.DeSerialize(MyIni.ReadValue("Notes", key));
                 Notes.Add(one);
             }
+            // Last, because setting the name and units above marks the settings changed.
+            isDirty = false;
         }
 
         private void SaveBtn_Click(object sender, EventArgs e)
@@ -308,8 +312,10 @@ namespace TORLANOR.ThermaPalm.BasicPlus
 
                 if (save.ShowDialog(this) == DialogResult.OK)
                 {
-                    // The title changes only when the user confirms the dialog.
+                    // The title, and the file the next Save offers, change only when the user
+                    // confirms the dialog.
                     this.Text = Path.GetFileName(save.FileName) + " - ThermaPalm Basic+";
+                    loadedFileName = save.FileName;
                     DoSave(save.FileName);
                 }
             }
@@ -408,14 +414,15 @@ namespace TORLANOR.ThermaPalm.BasicPlus
             {
                 // Returning Handled = false lets the default help handling continue for controls
                 // without a tooltip.
-                if (toolTips.GetToolTip(ctl) != null)
+                if (toolTips.GetToolTip(ctl) != "")
                 {
                     //// Add for the caption area. Not entirely correct but good enough for this sample
                     pt.Y += SystemInformation.CaptionHeight;
 
                     //// Not the best control to make use of this in real life but demonstrates the idea
                     string tip = toolTips.GetToolTip(ctl);
-                    ToolTip tp = new ToolTip();
+                    // One balloon tooltip serves every request and goes with the form's components.
+                    ToolTip tp = helpTip ?? (helpTip = new ToolTip(components));
                     tp.IsBalloon = true;
                     tp.InitialDelay = 0;
                     tp.ShowAlways = true;
@@ -443,7 +450,6 @@ namespace TORLANOR.ThermaPalm.BasicPlus
         private void StartANewFileBtn_Click(object sender, EventArgs e)
         {
             loadedFileName = "";
-            isDirty = false;
             this.Text = "<new file> - ThermaPalm Basic+";
             Users.Clear();
             Notes.Clear();
@@ -451,7 +457,14 @@ namespace TORLANOR.ThermaPalm.BasicPlus
             CompanyInfo.Text = "";
             // Checking Celsius clears the other two buttons, because they share one container.
             DisplayInC.Checked = true;
+            isDirty = false;
             CompanyInfo.Focus();
+        }
+
+        private void SettingChanged(object sender, EventArgs e)
+        {
+            // A typed company name or a chosen unit leaves the settings unsaved.
+            isDirty = true;
         }
 
         private void button1_Click(object sender, EventArgs e)
@@ -558,6 +571,7 @@ namespace TORLANOR.ThermaPalm.BasicPlus
             this.CompanyInfo.TabIndex = 1;
             this.toolTips.SetToolTip(this.CompanyInfo, "The name of the company or location you are creating this for.");
             this.CompanyInfo.HelpRequested += new System.Windows.Forms.HelpEventHandler(this.HelpRequestedHandler);
+            this.CompanyInfo.TextChanged += new System.EventHandler(this.SettingChanged);
             //
             // DisplayUnitsLabel
             //
@@ -581,6 +595,7 @@ namespace TORLANOR.ThermaPalm.BasicPlus
             this.toolTips.SetToolTip(this.DisplayInC, "Capture in degrees Celsius");
             this.DisplayInC.UseVisualStyleBackColor = true;
             this.DisplayInC.HelpRequested += new System.Windows.Forms.HelpEventHandler(this.HelpRequestedHandler);
+            this.DisplayInC.CheckedChanged += new System.EventHandler(this.SettingChanged);
             //
             // DisplayInF
             //
@@ -593,6 +608,7 @@ namespace TORLANOR.ThermaPalm.BasicPlus
             this.toolTips.SetToolTip(this.DisplayInF, "Capture in Degrees Fahrenheit");
             this.DisplayInF.UseVisualStyleBackColor = true;
             this.DisplayInF.HelpRequested += new System.Windows.Forms.HelpEventHandler(this.HelpRequestedHandler);
+            this.DisplayInF.CheckedChanged += new System.EventHandler(this.SettingChanged);
             //
             // DisplayInK
             //
@@ -605,6 +621,7 @@ namespace TORLANOR.ThermaPalm.BasicPlus
             this.toolTips.SetToolTip(this.DisplayInK, "Capture in Kelvin");
             this.DisplayInK.UseVisualStyleBackColor = true;
             this.DisplayInK.HelpRequested += new System.Windows.Forms.HelpEventHandler(this.HelpRequestedHandler);
+            this.DisplayInK.CheckedChanged += new System.EventHandler(this.SettingChanged);
             //
             // userSetupButton
             //

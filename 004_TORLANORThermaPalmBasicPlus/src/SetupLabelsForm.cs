@@ -15,6 +15,7 @@ namespace TORLANOR.ThermaPalm.BasicPlus
     {
         InitialForm theForm;
         List<Labels> _labels;
+        ToolTip helpTip;
         string _units;
 
         /// <summary>
@@ -167,10 +168,11 @@ namespace TORLANOR.ThermaPalm.BasicPlus
         {
             System.Drawing.Point pt = this.PointToClient(hlpevent.MousePos);
             Control c = this.GetChildAtPoint(pt);
-            if (c != null && toolTips.GetToolTip(c) != null)
+            if (c != null && toolTips.GetToolTip(c) != "")
             {
                 pt.Y = pt.Y + System.Windows.Forms.SystemInformation.CaptionHeight;
-                ToolTip theToolTip = new ToolTip();
+                // One balloon tooltip serves every request and goes with the form's components.
+                ToolTip theToolTip = helpTip ?? (helpTip = new ToolTip(components));
                 theToolTip.IsBalloon = true;
                 theToolTip.InitialDelay = 0;
                 theToolTip.ShowAlways = true;

@@ -10,6 +10,7 @@ namespace TORLANOR.ThermaPalm.BasicPlus
     {
         InitialForm theForm;
         List<Notes> _notes;
+        ToolTip helpTip;
 
         /// <summary>
         /// Forwards to the owning form, so any change made here marks that form's data as unsaved.
@@ -48,7 +49,6 @@ namespace TORLANOR.ThermaPalm.BasicPlus
             // and an empty list gives 1. Removing the highest note lets its OID be handed out
             // again.
             uint largestOID = 0;
-            isDirty = true;
             foreach (Notes existing in _notes)
             {
                 // String.CompareTo is culture-aware and case-sensitive, so "Ice" and "ice" count
@@ -75,6 +75,7 @@ namespace TORLANOR.ThermaPalm.BasicPlus
                 return;
             }
             Note.LastModified = System.DateTime.Now;
+            isDirty = true;
             _notes.Add(Note);
             listBox1.Items.Add(Note);
 
@@ -98,7 +99,7 @@ namespace TORLANOR.ThermaPalm.BasicPlus
         private void textBox1_KeyPress(object sender, KeyPressEventArgs e)
         {
             e.Handled = false;
-            if (e.KeyChar == '\r')
+            if (e.KeyChar == '\r' && AddSI.Enabled)
                 AddSI_Click(sender, new EventArgs());
         }
 
@@ -130,11 +131,12 @@ namespace TORLANOR.ThermaPalm.BasicPlus
             Control c = this.GetChildAtPoint(pt);
             if (c != null)
             {
-                if (toolTips.GetToolTip(c) != null)
+                if (toolTips.GetToolTip(c) != "")
                 {
                     pt.Y = pt.Y + System.Windows.Forms.SystemInformation.CaptionHeight;
                     string tipstr = toolTips.GetToolTip(c);
-                    ToolTip theToolTip = new ToolTip();
+                    // One balloon tooltip serves every request and goes with the form's components.
+                    ToolTip theToolTip = helpTip ?? (helpTip = new ToolTip(components));
                     theToolTip.IsBalloon = true;
                     theToolTip.InitialDelay = 0;
                     theToolTip.ShowAlways = true;

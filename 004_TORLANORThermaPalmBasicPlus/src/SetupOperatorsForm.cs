@@ -13,6 +13,7 @@ namespace TORLANOR.ThermaPalm.BasicPlus
     {
         InitialForm theForm;
         List<Operators> _users;
+        ToolTip helpTip;
 
         /// <summary>
         /// Forwards to the owning form, so any change made here marks that form's data as unsaved.
@@ -117,10 +118,11 @@ namespace TORLANOR.ThermaPalm.BasicPlus
         {
             System.Drawing.Point pt = this.PointToClient(hlpevent.MousePos);
             Control c = this.GetChildAtPoint(pt);
-            if (c != null && toolTips.GetToolTip(c) != null)
+            if (c != null && toolTips.GetToolTip(c) != "")
             {
                 pt.Y = pt.Y + System.Windows.Forms.SystemInformation.CaptionHeight;
-                ToolTip theToolTip = new ToolTip();
+                // One balloon tooltip serves every request and goes with the form's components.
+                ToolTip theToolTip = helpTip ?? (helpTip = new ToolTip(components));
                 theToolTip.IsBalloon = true;
                 theToolTip.InitialDelay = 0;
                 theToolTip.ShowAlways = true;

@@ -125,7 +125,7 @@ namespace TORLANOR.ThermaPalm.BasicPlus
                     ReadingOccurredAt = DateTime.Parse(field[3], CultureInfo.InvariantCulture);
                     // Version 1 wrote the value as a double. It is read as Double and then
                     // converted, which keeps at most 15 significant digits.
-                    ReadingInC = Convert.ToDecimal(Double.Parse(field[4]));
+                    ReadingInC = Convert.ToDecimal(Double.Parse(field[4], CultureInfo.InvariantCulture));
                     Label = UInt32.Parse(field[5]);
                     User = UInt32.Parse(field[6]);
                     Note = field[7];
