@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Reflection;
@@ -69,6 +70,80 @@ namespace ThermaPalm.Tests
         Press(button);
 
         Assert.Equal(1, clicks);
+      }
+    }
+
+    [Fact]
+    public void LongCaptionIsPackedAsManyWordsToALineAsFit()
+    {
+      using (RoundedButtons button = new RoundedButtons())
+      using (Bitmap bitmap = new Bitmap(1, 1))
+      using (Graphics g = Graphics.FromImage(bitmap))
+      {
+        button.Size = new Size(110, 56);
+        string caption = "Continue to the application now please";
+        string[] lines = ((string)typeof(RoundedButtons).GetMethod("SplitIntoLines", BindingFlags.Instance | BindingFlags.NonPublic)
+          .Invoke(button, new object[] { caption, g })).Split('\n');
+
+        // Each line fits the caption area (5 px in from each side); the next word would not.
+        Assert.Equal(caption, string.Join(" ", lines));
+        for (int i = 0; i < lines.Length; i++)
+        {
+          Assert.True(g.MeasureString(lines[i], button.Font).Width < button.Width - 10, lines[i]);
+          if (i + 1 < lines.Length)
+            Assert.True(g.MeasureString(lines[i] + " " + lines[i + 1].Split(' ')[0], button.Font).Width >= button.Width - 10, lines[i]);
+        }
+      }
+    }
+
+    [Fact]
+    public void RedrawingOrDisposingTheButtonFreesItsOldBitmap()
+    {
+      RoundedButtons button = new RoundedButtons();
+      FieldInfo cached = typeof(RoundedButtons).GetField("bmp", BindingFlags.Instance | BindingFlags.NonPublic);
+      List<Bitmap> drawn = new List<Bitmap>();
+      using (Bitmap screen = new Bitmap(button.Width, button.Height))
+      using (Graphics g = Graphics.FromImage(screen))
+        foreach (Action change in new Action[] { delegate { }, delegate { button.Text = "Next"; }, delegate { button.ForceDown(true); } })
+        {
+          change();
+          Invoke(button, "OnPaint", typeof(PaintEventArgs), new PaintEventArgs(g, button.ClientRectangle));
+          drawn.Add((Bitmap)cached.GetValue(button));
+        }
+      button.Dispose();
+
+      // A disposed bitmap has no size to give.
+      foreach (Bitmap old in drawn)
+        Assert.Throws<ArgumentException>(() => old.Width);
+    }
+
+    [Fact]
+    public void SelectedAndFocusedItemIsDrawnHighlighted()
+    {
+      using (Bitmap bitmap = new Bitmap(100, 40))
+      using (Graphics g = Graphics.FromImage(bitmap))
+      {
+        new TORLANOR.LargeButtonListBoxExtender.DrawItemEventArgs(g, SystemFonts.DefaultFont, new Rectangle(0, 0, 100, 40), 0,
+          TORLANOR.LargeButtonListBoxExtender.DrawItemState.Selected | TORLANOR.LargeButtonListBoxExtender.DrawItemState.Focus,
+          Color.Black, Color.White).DrawBackground();
+
+        Assert.Equal(SystemColors.Highlight.ToArgb(), bitmap.GetPixel(50, 20).ToArgb());
+      }
+    }
+
+    [Fact]
+    public void ListBoxDisposedWhileItsParentStaysLeavesNoHookOnIt()
+    {
+      using (Form form = new Form())
+      {
+        IDictionary hooks = (IDictionary)typeof(WndProcHooker).GetField("hooks", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        ListBox2 list = new ListBox2();
+        form.Controls.Add(list);
+        Assert.True(hooks.Contains(form));
+
+        list.Dispose();
+
+        Assert.False(hooks.Contains(form));
       }
     }
 

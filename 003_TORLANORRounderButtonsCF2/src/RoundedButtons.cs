@@ -55,6 +55,7 @@ namespace TORLANOR.RounderButtons.CF2
             {
                 components.Dispose();
             }
+            if ( disposing && bmp != null ) bmp.Dispose();
             base.Dispose( disposing );
         }
 
@@ -166,6 +167,7 @@ namespace TORLANOR.RounderButtons.CF2
 
             }
             {
+                if ( bmp != null ) bmp.Dispose();
                 bmp = new Bitmap( ClientRectangle.Width, ClientRectangle.Height );
                 g = Graphics.FromImage( bmp );
                 using ( SolidBrush bBrush = new SolidBrush( Color.White ) )
@@ -298,8 +300,8 @@ namespace TORLANOR.RounderButtons.CF2
                                                         new Point(ClientRectangle.Right-4,Height / 2-4),
                                                         new Point(ClientRectangle.Right-13,Height/2 +5)};
                             // Inverted to white only for the forced-down state.
-                            if (!_forcedown) g.FillPolygon(new SolidBrush(Color.Black), pm);
-                            else g.FillPolygon(new SolidBrush(Color.White), pm);
+                            if (!_forcedown) using (SolidBrush arrow = new SolidBrush(Color.Black)) g.FillPolygon(arrow, pm);
+                            else using (SolidBrush arrow = new SolidBrush(Color.White)) g.FillPolygon(arrow, pm);
                         }
 
                     }
@@ -355,9 +357,10 @@ namespace TORLANOR.RounderButtons.CF2
                             // too wide at 10 and 9 points is drawn at 8.
                             while ( g.MeasureString( Text, k ).Width > div.Width && k.Size > 1 )
                             {
-                                k = new Font( Font.Name, k.Size - 1, Font.Style );
+                                using ( Font old = k ) k = new Font( Font.Name, old.Size - 1, Font.Style );
                             }
                             g.DrawString( Text, k, brush, div, stringFormat );
+                            k.Dispose();
                         }
                         else
                         {
@@ -398,6 +401,7 @@ namespace TORLANOR.RounderButtons.CF2
                             }
                         }
                     }
+                    stringFormat.Dispose();
                 }
             }
             else
@@ -434,6 +438,7 @@ namespace TORLANOR.RounderButtons.CF2
 
             }
 
+            g.Dispose();
             e.Graphics.DrawImage( bmp, 0, 0, ClientRectangle, GraphicsUnit.Pixel );
         }
 
@@ -446,8 +451,9 @@ namespace TORLANOR.RounderButtons.CF2
         //     to contain at least one character per line.
         private string SplitIntoLines( string p, Graphics gOff )
         {
-            // Inserts "\n" between words when the text is too wide. Width is compared with the
-            // whole control, not the inset caption area.
+            // Inserts "\n" between words when the text is too wide for the whole control. The
+            // lines are then packed to the caption area's width (inset 5 px on each side), as
+            // each is drawn one line tall and a wider one would lose its wrapped words.
             SizeF teststringsize = gOff.MeasureString( p, Font );
             // Text that fits on one line is returned as is, with no "\n".
             if ( teststringsize.Width < Width ) return p;
@@ -462,11 +468,12 @@ namespace TORLANOR.RounderButtons.CF2
                 int j = i + 1;
                 while ( gOff.MeasureString( measstr, Font ).Width < Width )
                 {
-                    if ( j >= i ) { appstr = measstr; break; }
+                    if ( j >= splitstring.Length ) { appstr = measstr; break; }
                     appstr = measstr;
-                    measstr = " " + splitstring[j];
+                    measstr = appstr + " " + splitstring[j];
                     j++;
-                    if ( j >= i ) { appstr = measstr; break; }
+                    // The word just added is given back to the next line when it does not fit.
+                    if ( gOff.MeasureString( measstr, Font ).Width >= Width - 10 ) { j--; break; }
                 }
                 StrBuild.Append( appstr );
                 StrBuild.Append( "\n" );
@@ -518,6 +525,7 @@ namespace TORLANOR.RounderButtons.CF2
         /// </summary>
         protected override void OnEnabledChanged( EventArgs e )
         {
+            if ( bmp != null ) bmp.Dispose();
             bmp = null;
             Refresh();
             base.OnEnabledChanged( e );
@@ -546,6 +554,7 @@ namespace TORLANOR.RounderButtons.CF2
             if ( down )
             {
                 _forcedown = true;
+                if ( bmp != null ) bmp.Dispose();
                 bmp = null;
                 Invalidate();
                 Refresh();
@@ -553,6 +562,7 @@ namespace TORLANOR.RounderButtons.CF2
             else
             {
                 _forcedown = false;
+                if ( bmp != null ) bmp.Dispose();
                 bmp = null;
                 Invalidate();
                 Refresh();

@@ -46,9 +46,8 @@ namespace TORLANOR.LargeButtonListBoxExtender
 		{
 			Brush brush;
 
-			// Only the exact value Selected gets the highlight brush. Combined flags such as
-			// Selected with Focus use the back color.
-			if (state == DrawItemState.Selected)
+			// Any state with the Selected flag, such as Selected with Focus, gets the highlight brush.
+			if ((state & DrawItemState.Selected) != 0)
 				brush = new SolidBrush(SystemColors.Highlight);
 			else
 				brush = new SolidBrush(this.backColor);
@@ -85,7 +84,8 @@ namespace TORLANOR.LargeButtonListBoxExtender
 			rectangle.Width -= 1;
 			rectangle.Inflate(-1, 0);
 
-			graphics.DrawRectangle(new Pen(SystemColors.Highlight), rectangle);
+			using (Pen pen = new Pen(SystemColors.Highlight))
+				graphics.DrawRectangle(pen, rectangle);
 		}
 
 		public Color BackColor 

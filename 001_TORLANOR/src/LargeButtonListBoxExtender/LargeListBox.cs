@@ -110,13 +110,11 @@ namespace TORLANOR.LargeButtonListBoxExtender
         private void underlyingListBox_SelectedIndexChanged(object sender, EventArgs e)
         {
             if (SelectedIndexChanged != null)
-            {
                 SelectedIndexChanged(sender, e);
-                // Only a real selection is remembered, so the scroll buttons have an index to
-                // restore after the selection is cleared.
-                if (underlyingListBox.SelectedItem != null)
-                    lastSelectedIndex = underlyingListBox.SelectedIndex;
-            }
+            // Only a real selection is remembered, so the scroll buttons have an index to
+            // restore after the selection is cleared.
+            if (underlyingListBox.SelectedItem != null)
+                lastSelectedIndex = underlyingListBox.SelectedIndex;
         }
 
         private void OKBtn_Click(object sender, EventArgs e)

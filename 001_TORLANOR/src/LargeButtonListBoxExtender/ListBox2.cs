@@ -30,13 +30,13 @@ namespace TORLANOR.LargeButtonListBoxExtender
         /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
         protected override void Dispose(bool disposing)
         {
-            base.ParentChanged -= new EventHandler(ListBox2_ParentChanged);
-
             if (disposing && (components != null))
             {
                 components.Dispose();
             }
+            // Removing the control from its parent raises ParentChanged, which unhooks the parent.
             base.Dispose(disposing);
+            base.ParentChanged -= new EventHandler(ListBox2_ParentChanged);
         }
 
         /// <summary>
