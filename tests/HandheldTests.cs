@@ -177,6 +177,9 @@ namespace ThermaPalm.Tests
       Set("ShowDisclaimer", "True");
       Put("Users", 3, "Bob");
       Put("Users", 1, "Alice");
+      // A user listed without a value in the site's file is synced as an empty string: no user.
+      using (RegistryKey users = Registry.CurrentUser.CreateSubKey(Key + "Users"))
+        users.SetValue("2", "");
       string[] names = null;
       List<string> seen = Drive(Main, Continue(),
         On("TabletIntro", f =>
@@ -329,6 +332,82 @@ namespace ThermaPalm.Tests
         Assert.Equal(TimeSpan.FromSeconds(5), probes.UpdateInterval);
         form.Close();
       }
+    }
+
+    [Fact]
+    public void SampleRateButtonsLeaveAnEmptyOrNonNumericBoxAsItIs()
+    {
+      using (InstrumentSettingsForm page = new InstrumentSettingsForm())
+      {
+        page.Show();
+        TextBox rate = Find<TextBox>(page, "SampleRateTB");
+        foreach (string text in new[] { "", "x" })
+        {
+          rate.Text = text;
+          Click(Find<Control>(page, "SampleRatePlus"));
+          Click(Find<Control>(page, "SampleRateMinus"));
+          Assert.Equal(text, rate.Text);
+        }
+        rate.Text = "59";
+        Click(Find<Control>(page, "SampleRatePlus"));
+        Assert.Equal("60", rate.Text);
+      }
+    }
+
+    [Fact]
+    public void TPBPDictionaryFindsAndRemovesAnItemByItsOidAndKeepsAnItemUnderTheKeyGiven()
+    {
+      Put("Notes", 1, "Door open");
+      using (TPBPDictionary<Notes> notes = new TPBPDictionary<Notes>())
+      {
+        ICollection<Notes> items = notes;
+        // Add stores under the next free name, "2", whatever the OID.
+        Notes lid = new Notes { OID = 7, Note = "Lid off" };
+        items.Add(lid);
+        Assert.True(items.Contains(lid));
+        Assert.False(items.Contains(new Notes { OID = 2 }));
+        items.Remove(lid);
+        Assert.Equal(new[] { "Door open" }, notes.Values.Select(n => n.Note));
+
+        notes.Add(9, new Notes { OID = 9, Note = "Probe in centre" });
+        Assert.True(notes.ContainsKey(9));
+        Assert.Equal("Probe in centre", notes[9].Note);
+      }
+    }
+
+    [Fact]
+    public void SavedReadingShowsALeadingZeroAndIsWrittenWithoutANote()
+    {
+      SavedReading reading = new SavedReading { ReadingInC = 0.5m, CapturedInDP = 2 };
+      Assert.Contains(" 0.50°C ", reading.ToString());
+      reading.CapturedInDP = 0;
+      reading.ReadingInC = 0.2m;
+      Assert.Contains(" 0°C ", reading.ToString());
+
+      SavedReading back = new SavedReading();
+      back.DeSerialize(reading.Serialize());
+      Assert.Equal("", back.Note);
+      Assert.Equal(0.2m, back.ReadingInC);
+    }
+
+    [Fact]
+    public void SmallControlsScaleToTheFontAndAFullBarFillsItsWidth()
+    {
+      // The stand-in's font is 11 pixels, the size the controls are drawn for: they keep their size.
+      using (Panel panel = new Panel())
+      {
+        FontSizeHelper.ScaleForFontSize(panel, new Dictionary<Control, Size> { { panel, new Size(20, 5) } });
+        Assert.Equal(new Size(20, 5), panel.Size);
+      }
+
+      foreach (int value in new[] { 100, 30 })
+        using (ThresholdProgressBar bar = new ThresholdProgressBar { Size = new Size(100, 10), Value = value })
+        using (Bitmap bitmap = new Bitmap(100, 10))
+        {
+          using (Graphics g = Graphics.FromImage(bitmap))
+            typeof(Control).GetMethod("OnPaint", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(bar, new object[] { new PaintEventArgs(g, new Rectangle(0, 0, 100, 10)) });
+          Assert.Equal(Color.Green.ToArgb(), bitmap.GetPixel(value - 2, 5).ToArgb());
+        }
     }
 
     [Fact]

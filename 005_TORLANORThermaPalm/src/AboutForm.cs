@@ -245,10 +245,11 @@ namespace TORLANOR.ThermaPalm {
 		private void EmailLabel_Click(object sender, EventArgs e) {
 			try {
 				string mail = "mailto:sales@vendor.example";
-				Process p = new Process();
-				ProcessStartInfo info = new ProcessStartInfo(mail, "");
-				p.StartInfo = info;
-				p.Start();
+				using (Process p = new Process()) {
+					ProcessStartInfo info = new ProcessStartInfo(mail, "");
+					p.StartInfo = info;
+					p.Start();
+				}
 			}
 			catch (System.ComponentModel.Win32Exception) {
 

@@ -188,23 +188,27 @@ namespace TORLANOR.ThermaPalm
                 StringFormat right = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
 
                 using (Font newFont = FindBestFitFont(e.Graphics, this.Sensor1Name, new Font("Calibri", 10.0f, FontStyle.Bold), new Size(rightLeft - leftLeft, bottomBottom - leftTop)))
+                using (SolidBrush br = new SolidBrush(Selected == SelectedInput.Input1 ? Color.White : Color.Black))
                 {
                     e.Graphics.DrawString(this.Sensor1Name,
                                           newFont,
-                                          new SolidBrush(Selected == SelectedInput.Input1 ? Color.White : Color.Black),
+                                          br,
                                           new RectangleF(leftLeft, leftTop, rightLeft - leftLeft, bottomBottom - leftTop),
                                           center);
                 }
 
                 using (Font newFont = FindBestFitFont(e.Graphics, this.serialNumber, new Font("Calibri", 10.0f, FontStyle.Bold), new Size(rightRight - rightLeft,
                                                                                                 bottomBottom - leftTop)))
+                using (SolidBrush br = new SolidBrush(Color.White))
                 {
                     e.Graphics.DrawString(this.serialNumber,
                                           newFont,
-                                          new SolidBrush(Color.White),
+                                          br,
                                           new RectangleF(rightLeft, leftTop, rightRight - rightLeft, bottomBottom - leftTop),
                                           right);
                 }
+                center.Dispose();
+                right.Dispose();
             }
             else
             {
@@ -296,35 +300,39 @@ namespace TORLANOR.ThermaPalm
                 StringFormat center = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
 
                 using (Font newFont = FindBestFitFont(e.Graphics, this.Sensor1Name, new Font("Calibri", 10.0f, FontStyle.Bold), new Size(leftRight - leftLeft, bottomBottom - leftTop)))
+                using (SolidBrush br = new SolidBrush(Selected == SelectedInput.Input1 ? Color.White : Color.Black))
                 {
                     e.Graphics.DrawString(this.Sensor1Name,
                                           newFont,
-                                          new SolidBrush(Selected == SelectedInput.Input1 ? Color.White : Color.Black),
+                                          br,
                                           new RectangleF(leftLeft, leftTop, leftRight - leftLeft, bottomBottom - leftTop),
                                           center);
                 }
 
                 using (Font newFont = FindBestFitFont(e.Graphics, this.serialNumber, new Font("Calibri", 10.0f, FontStyle.Bold), new Size(rightLeft - leftRight,
                                                                                                 bottomBottom - leftTop)))
+                using (SolidBrush br = new SolidBrush(Color.White))
                 {
                     e.Graphics.DrawString(this.serialNumber,
                                           newFont,
-                                          new SolidBrush(Color.White),
+                                          br,
                                           new RectangleF(leftRight, leftTop, rightLeft - leftRight, bottomBottom - leftTop),
                                           center);
                 }
 
                 using (Font newFont = FindBestFitFont(e.Graphics, this.Sensor2Name, new Font("Calibri", 10.0f, FontStyle.Bold), new Size(rightRight - rightLeft,
                                                                                                 bottomBottom - leftTop)))
+                // Input 2 text is dark grey whenever the input is absent, white when it is
+                // selected, and black otherwise.
+                using (SolidBrush br = new SolidBrush(this.IsInput2Available ? Selected == SelectedInput.Input2 ? Color.White : Color.Black : Color.DarkGray))
                 {
-                    // Input 2 text is dark grey whenever the input is absent, white when it is
-                    // selected, and black otherwise.
                     e.Graphics.DrawString(this.Sensor2Name,
                                           newFont,
-                                          new SolidBrush(this.IsInput2Available ? Selected == SelectedInput.Input2 ? Color.White : Color.Black : Color.DarkGray),
+                                          br,
                                           new RectangleF(rightLeft, leftTop, rightRight - rightLeft, bottomBottom - leftTop),
                                           center);
                 }
+                center.Dispose();
             }
         }
 

@@ -293,7 +293,7 @@ namespace TORLANOR.ThermaPalm
                 LHUseCB.Top = DTCB.Bottom + 5;
                 LHUseCB.Left = 5 + area.Left;
 
-                DisplaySummaryCB.Top = 10;
+                DisplaySummaryCB.Top = 10 + area.Top;
                 DisplaySummaryCB.Left = DTCB.Right + 10;
 
                 PlaySoundsCB.Left = DisplaySummaryCB.Left;

@@ -30,16 +30,18 @@ namespace TORLANOR.ThermaPalm {
             get {
                 uint result = 0;
                 try {
-                    // Asks for one 4-byte uint. Any non-S_OK result returns the fallback below.
+                    // Asks for one 4-byte uint, in hundredths of a point (825 is 8.25 pt). Any
+                    // non-S_OK result returns the fallback below, 8 pt.
                     if (NativeMethods.SHGetUIMetrics(NativeMethods.SHUIM_FONTSIZE_POINT, ref result, 4, IntPtr.Zero) == NativeMethods.S_OK)
                         return result;
                     else
                         return 8 * 100; // This is usually about what you get.
                 } catch (MissingMethodException) {
-                    // Thrown when Aygshell or the export is not present on the device.
-                    return 11;
+                    // Thrown when Aygshell or the export is not present on the device. The
+                    // fallback is in the call's unit, hundredths of a point.
+                    return 8 * 100;
                 } catch (NotSupportedException) {
-                    return 11;
+                    return 8 * 100;
                 }
             } // get
         } // property: SystemFontSizeInPoints
@@ -80,10 +82,10 @@ namespace TORLANOR.ThermaPalm {
         /// </summary>
         internal static void ScaleForFontSize(Control thecontrol, Dictionary<Control, Size> originalSize) {
             int SC = (int)FontSizeHelper.SystemFontSizeInPixels;
-            // Integer division happens first, so the result is rounded down to a multiple of SC.
-            // For height 100 and SC 13: 100 / 11 = 9, then 9 * 13 = 117.
-            thecontrol.Height = originalSize[thecontrol].Height / 11 * SC;
-            thecontrol.Width = originalSize[thecontrol].Width / 11 * SC;
+            // Multiplied before the integer division, so only the final result is rounded down.
+            // For height 100 and SC 13: 100 * 13 = 1300, then 1300 / 11 = 118.
+            thecontrol.Height = originalSize[thecontrol].Height * SC / 11;
+            thecontrol.Width = originalSize[thecontrol].Width * SC / 11;
             // Labels get 10 extra pixels of height after scaling.
             if (thecontrol is Label)
                 thecontrol.Height += 10;

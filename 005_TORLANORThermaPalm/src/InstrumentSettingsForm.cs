@@ -350,12 +350,14 @@ namespace TORLANOR.ThermaPalm
 		/// </summary>
 		private void SampleRatePlus_Click( object sender, System.EventArgs e )
 		{
-			if( SampleRatePlus.Enabled )
+			// A box left empty or holding a non-digit is not changed; OK then refuses it.
+			int rate;
+			if( SampleRatePlus.Enabled && int.TryParse( SampleRateTB.Text, out rate ) )
 			{
-				SampleRateTB.Text = ( int.Parse( SampleRateTB.Text ) + 1 ).ToString();
+				SampleRateTB.Text = ( rate + 1 ).ToString();
 				if( !SampleRateMinus.Enabled )
 					SampleRateMinus.Enabled = true;
-				if( int.Parse( SampleRateTB.Text ) == 60 )
+				if( rate + 1 >= 60 )
 					SampleRatePlus.Enabled = false;
 			}
 		}
@@ -366,12 +368,13 @@ namespace TORLANOR.ThermaPalm
 		/// </summary>
 		private void SampleRateMinus_Click( object sender, System.EventArgs e )
 		{
-			if( SampleRateMinus.Enabled )
+			int rate;
+			if( SampleRateMinus.Enabled && int.TryParse( SampleRateTB.Text, out rate ) )
 			{
-				SampleRateTB.Text = ( int.Parse( SampleRateTB.Text ) - 1 ).ToString();
+				SampleRateTB.Text = ( rate - 1 ).ToString();
 				if( !SampleRatePlus.Enabled )
 					SampleRatePlus.Enabled = true;
-				if( int.Parse( SampleRateTB.Text ) == 1 )
+				if( rate - 1 <= 1 )
 					SampleRateMinus.Enabled = false;
 			}
 		}

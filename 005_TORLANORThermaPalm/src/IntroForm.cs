@@ -70,7 +70,7 @@ namespace TORLANOR.ThermaPalm
         public static string BuildLettersForVersion()
         {
             int rev = Assembly.GetExecutingAssembly().GetName().Version.Revision;
-            if ((rev >= (int)'A') && (rev <= (int)'{'))
+            if ((rev >= (int)'A') && (rev <= (int)'z') && char.IsLetter((char)rev))
             {
                 string result = string.Empty;
                 result += Convert.ToChar(rev);

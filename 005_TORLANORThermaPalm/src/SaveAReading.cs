@@ -84,7 +84,9 @@ namespace TORLANOR.ThermaPalm
 			TPBPDictionary<Labels> l = new TPBPDictionary<Labels>();
 			foreach (Labels lab in l)
 			{
-				theSortedList.Add(lab);
+				// An entry synced without a value ("Default" or empty) is read as null: no label.
+				if (lab != null)
+					theSortedList.Add(lab);
 			}
 			// Ordering comes from the Labels comparison, so the list follows whatever order Labels
 			// defines.
@@ -166,8 +168,8 @@ namespace TORLANOR.ThermaPalm
 			{
 				Rectangle r = inputPanel1.VisibleDesktop;
 				// With the keyboard up, the list ends 5 pixels above the visible desktop bottom
-				// when that is lower than the button; otherwise it ends 5 pixels above the button.
-				if(r.Height > ActionBtn1.Top)
+				// when that is above the button; otherwise it ends 5 pixels above the button.
+				if(r.Height < ActionBtn1.Top)
 				{
 					listOfLabels.Height =  inputPanel1.VisibleDesktop.Height - listOfLabels.Top - 5;
 				}

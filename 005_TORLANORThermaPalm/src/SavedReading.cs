@@ -187,56 +187,55 @@ namespace TORLANOR.ThermaPalm
             {
                 if (Settings.Units == InstrumentForm.ReadingUnitsType.Celcius)
                 {
-                    return value.ToString("###.00", CultureInfo.InvariantCulture) + "°C";
+                    return value.ToString("##0.00", CultureInfo.InvariantCulture) + "°C";
                 }
                 else if (Settings.Units == InstrumentForm.ReadingUnitsType.Farenheit)
                 {
                     // Exact in decimal: 37.00 gives 98.60°F and -40 gives -40.00°F.
                     decimal temp = (((new decimal(9) * value) / new decimal(5)) + new decimal(32));
-                    return temp.ToString("###.00", CultureInfo.InvariantCulture) + "°F";
+                    return temp.ToString("##0.00", CultureInfo.InvariantCulture) + "°F";
                 }
                 else
                 {
                     // 21.00 gives "294.15K".
                     decimal temp = value + new decimal(273.15);
-                    return temp.ToString("###.00", CultureInfo.InvariantCulture) + "K";
+                    return temp.ToString("##0.00", CultureInfo.InvariantCulture) + "K";
                 }
             }
             else if (this.CapturedInDP == 1)
             {
                 if (Settings.Units == InstrumentForm.ReadingUnitsType.Celcius)
                 {
-                    return value.ToString("###.0", CultureInfo.InvariantCulture) + "°C";
+                    return value.ToString("##0.0", CultureInfo.InvariantCulture) + "°C";
                 }
                 else if (Settings.Units == InstrumentForm.ReadingUnitsType.Farenheit)
                 {
                     decimal temp = (((new decimal(9) * value) / new decimal(5)) + new decimal(32));
-                    return temp.ToString("###.0", CultureInfo.InvariantCulture) + "°F";
+                    return temp.ToString("##0.0", CultureInfo.InvariantCulture) + "°F";
                 }
                 else
                 {
                     decimal temp = value + new decimal(273.15);
-                    return temp.ToString("###.0", CultureInfo.InvariantCulture) + "K";
+                    return temp.ToString("##0.0", CultureInfo.InvariantCulture) + "K";
                 }
             }
             else
             {
                 if (Settings.Units == InstrumentForm.ReadingUnitsType.Celcius)
                 {
-                    // The '#' placeholders drop leading zeros. So 0.5 with two places shows
-                    // ".50°C", and a reading that rounds to 0 with no decimal places shows only
-                    // "°C".
-                    return value.ToString("###", CultureInfo.InvariantCulture) + "°C";
+                    // The '0' before the point keeps one integer digit, so 0.5 with two places
+                    // shows "0.50°C" and a reading that rounds to 0 shows "0°C".
+                    return value.ToString("##0", CultureInfo.InvariantCulture) + "°C";
                 }
                 else if (Settings.Units == InstrumentForm.ReadingUnitsType.Farenheit)
                 {
                     decimal temp = (((new decimal(9) * value) / new decimal(5)) + new decimal(32));
-                    return temp.ToString("###", CultureInfo.InvariantCulture) + "°F";
+                    return temp.ToString("##0", CultureInfo.InvariantCulture) + "°F";
                 }
                 else
                 {
                     decimal temp = value + new decimal(273.15);
-                    return temp.ToString("###", CultureInfo.InvariantCulture) + "K";
+                    return temp.ToString("##0", CultureInfo.InvariantCulture) + "K";
                 }
             }
         }
@@ -269,7 +268,8 @@ namespace TORLANOR.ThermaPalm
             result.Append("|");
             // Note must hold no '|' for the line to read back, as DeSerialize demands exactly nine
             // fields.
-            result.Append(this.Note.ToString(CultureInfo.InvariantCulture));
+            // A reading given no note (null) is written with an empty one.
+            result.Append(this.Note);
             result.Append("|");
             result.Append(this._noDPCaptured.ToString(CultureInfo.InvariantCulture));
 

@@ -48,6 +48,14 @@ namespace TORLANOR.ThermaPalm
             label1.Top = (Height - (label1.Height + progressBar1.Height + 5)) / 2;
             progressBar1.Top = label1.Bottom + 5;
 
+            // With no Bluetooth radio nothing can be found: told as when no probes are found.
+            if (BluetoothRadio.PrimaryRadio == null)
+            {
+                MessageBox.Show("No Probes Found", "No Probes", MessageBoxButtons.OK,
+                                MessageBoxIcon.Information, MessageBoxDefaultButton.Button1);
+                DialogResult = DialogResult.Cancel;
+                return;
+            }
             client = BluetoothRadio.PrimaryRadio.StackFactory.CreateBluetoothClient();
             // Discovery runs asynchronously with up to 255 results and DiscoverCallback as the
             // completion handler; the form is passed as the state object.
@@ -70,6 +78,9 @@ namespace TORLANOR.ThermaPalm
             }
             else
             {
+                // Discovery that ends after the dialog closed (Dispose released the client) has
+                // nothing to show.
+                if (client == null) return;
                 // Stops the progress timer first so that no further ticks run once the result is
                 // being shown.
                 DiscoveryTimer.Enabled = false;
@@ -204,9 +215,9 @@ namespace TORLANOR.ThermaPalm
 
             public override bool Equals(object obj)
             {
-                // Compares the wrapped device with obj directly, so the wrapper is equal to its
-                // own device info.
-                return info.Equals(obj);
+                // Two wrappers are equal when they wrap equal device infos.
+                BluetoothDeviceInfoVisibilityWrapper other = obj as BluetoothDeviceInfoVisibilityWrapper;
+                return other != null && info.Equals(other.info);
             }
 
             public override int GetHashCode()
@@ -247,9 +258,10 @@ namespace TORLANOR.ThermaPalm
 		private void InitializeComponent()
 		{
 			ComponentResourceManager resources = new ComponentResourceManager(typeof(ScanForProbes));
+			this.components = new Container();
 			this.label1 = new Label();
 			this.progressBar1 = new ProgressBar();
-			this.DiscoveryTimer = new Timer();
+			this.DiscoveryTimer = new Timer(this.components);
 			this.listLabel = new Label();
 			this.SelectButton = new RoundedButtons();
 			this.listOfProbes = new LargeListBox();

@@ -43,7 +43,9 @@ namespace TORLANOR.ThermaPalm
                         {
                         UIMetric uiType = UIMetric.Point;
                         int FontSize = 0;
-                        NativeMethods.SHGetUIMetrics(uiType, ref FontSize, 4, 0);
+                        // A failed call (non-zero result) leaves FontSize unset: the default is used.
+                        if(NativeMethods.SHGetUIMetrics(uiType, ref FontSize, 4, 0) != 0)
+                            return 10.0f;
                         if(uiType == UIMetric.Point || uiType == UIMetric.Scale)
                             {
                             // The result is divided by 100, so 900 gives 9.0f.

@@ -192,9 +192,10 @@ namespace TORLANOR.ThermaPalm
 
     bool ICollection<T>.Contains(T item)
     {
-      // Looks up by OID, while Add names values by counter; the two agree only when OIDs match
-      // those names.
-      return (_regKey.GetValue(item.OID.ToString()) != null);
+      // Add names values by counter, not by OID, so the stored items are searched for the OID.
+      foreach (KeyValuePair<int, T> pair in (IEnumerable<KeyValuePair<int, T>>)this)
+        if (pair.Value != null && pair.Value.OID == item.OID) return true;
+      return false;
     }
 
     void ICollection<T>.CopyTo(T[] array, int arrayIndex)
@@ -232,11 +233,13 @@ namespace TORLANOR.ThermaPalm
     }
 
     /// <summary>
-    /// Deletes the value named by the OID and reports true whether or not such a value existed.
+    /// Deletes the value holding an item with the same OID (Add names values by counter, not by
+    /// OID) and reports true whether or not such a value existed.
     /// </summary>
     bool ICollection<T>.Remove(T item)
     {
-      ((IList<T>)this).RemoveAt((int)item.OID);
+      foreach (KeyValuePair<int, T> pair in (IEnumerable<KeyValuePair<int, T>>)this)
+        if (pair.Value != null && pair.Value.OID == item.OID) return ((IDictionary<int, T>)this).Remove(pair.Key);
 
       return true;
     }
@@ -260,11 +263,11 @@ namespace TORLANOR.ThermaPalm
 
 
     /// <summary>
-    /// The key argument is ignored; the value name comes from the counter in Add.
+    /// Stores the item as Add does, but under the given key, so the key finds it again.
     /// </summary>
     public void Add(int key, T value)
     {
-      ((ICollection<T>)this).Add(value);
+      ((IList<T>)this)[key] = value;
     }
 
     public bool ContainsKey(int key)
@@ -350,7 +353,7 @@ namespace TORLANOR.ThermaPalm
 
     public void Add(KeyValuePair<int, T> item)
     {
-      ((ICollection<T>)this).Add(item.Value);
+      this.Add(item.Key, item.Value);
     }
 
     public void Clear()

@@ -40,14 +40,14 @@ namespace TORLANOR.ThermaPalm
 
         /// <summary>
         /// Turns the fourth version part into one character by its code. 66 gives "B", and any
-        /// revision outside 65 to 123 gives an empty string.
+        /// revision that is not a letter from 65 to 122 ('A' to 'z') gives an empty string.
         /// </summary>
         public static string BuildLettersForVersion()
             {
             int revision = Assembly.GetExecutingAssembly().GetName().Version.Revision;
-            // is revision between A & z
+            // is revision a letter between A & z
 
-            if(revision>=65 && revision<=123)
+            if(revision>=65 && revision<=122 && char.IsLetter((char)revision))
                 { // is a valid letter
                 string buff = string.Empty;
                 buff+=Convert.ToChar(revision);
@@ -69,7 +69,9 @@ namespace TORLANOR.ThermaPalm
             TPBPDictionary<Users> loadedUsers = new TPBPDictionary<Users>();
             foreach(Users us in loadedUsers)
                 {
-                users.Add(us);
+                // An entry synced without a value ("Default" or empty) is read as null: no user.
+                if(us != null)
+                    users.Add(us);
                 }
             // With no users nobody can sign in, and closing the dialog ends the program. The return
             // is needed because Close does not stop the rest of this handler.

@@ -61,14 +61,16 @@ namespace TORLANOR.ThermaPalm {
             // The threshold is 25% of the span from Minimum to Maximum, e.g. range 0-100 gives 25.
             if (this.Value - this.Minimum >= (this.Maximum-this.Minimum) * .25) {
                 double start = 1.0 * (this.Value - this.Minimum) / (this.Maximum-this.Minimum);
-                // With range 0-100 and Value 50, start is 0.5 and the green width is (0.5 - 0.25)
-                // * Width, a quarter of the control.
-                e.Graphics.FillRectangle(new SolidBrush(Color.Green), 0, 0, (int)((start-.25) * Width), Height);
+                // With range 0-100 and Value 50, start is 0.5 and the green width is 0.5 * Width,
+                // half of the control.
+                using (SolidBrush br = new SolidBrush(Color.Green))
+                    e.Graphics.FillRectangle(br, 0, 0, (int)(start * Width), Height);
             } else {
                 double start = 1.0 * (this.Value - this.Minimum) / (this.Maximum-this.Minimum);
                 // Below the threshold the red width is proportional to the reading, e.g. Value 10
                 // of 0-100 gives a tenth of Width.
-                e.Graphics.FillRectangle(new SolidBrush(Color.Red), 0, 0, (int)(start * Width), Height);
+                using (SolidBrush br = new SolidBrush(Color.Red))
+                    e.Graphics.FillRectangle(br, 0, 0, (int)(start * Width), Height);
             }
 
         }
