@@ -150,6 +150,7 @@ namespace ThermaPalm.Tests
             Assert.Equal(62.5m, info.BatteryLevel);
             Assert.Equal("BT1234567", info.SerialNo);
             Assert.Equal(new[] { 2024, 3, 1 }, new[] { info.CalYear, info.CalMonth, info.CalDay });
+            Assert.Equal(2, new HashSet<ProbeInfoType> { info, new ProbeInfoType() }.Count);
         }
 
         [Fact]
@@ -179,6 +180,26 @@ namespace ThermaPalm.Tests
             Assert.True(Arrives(NoReading, 0));
             Assert.True(Arrives(21.5m));
             Assert.Equal(ProbeType.BluetoothProbe, probes.TypeOfProbe);
+        }
+
+        [Fact]
+        public void ALinkLostWhileReadingsAreInhibitedIsReported()
+        {
+            Connect();
+            probes.InhibitUpdates = true;
+            Assert.True(probe.DropLink());
+            Assert.True(Arrives(NoReading, 0));
+        }
+
+        [Fact]
+        public void DisconnectWhileReadingsAreInhibitedReturns()
+        {
+            Connect();
+            probes.InhibitUpdates = true;
+            Thread.Sleep(1500);                 // the last reply is in; no more are asked for
+            Thread disconnecting = new Thread(probes.DisconnectFromBluetoothProbe) { IsBackground = true };
+            disconnecting.Start();
+            Assert.True(disconnecting.Join(5000));
         }
 
         [Fact]

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
@@ -193,6 +195,70 @@ namespace ThermaPalm.Tests
             finally
             {
                 SynchronizationContext.SetSynchronizationContext(before);
+            }
+        }
+
+        [Fact]
+        public void ConnectingAgainGivesEachReadingOnce()
+        {
+            Connect();
+            probes.ConnectToSerialProbe(Port);
+            Assert.True(WaitFor(() => Valid().Count >= 4, 20));
+            List<NewReadingEventArgs> got = Valid();
+            Assert.Equal(got.Count, got.Select(r => r.ReadingTakenAt).Distinct().Count());
+        }
+
+        [Fact]
+        public void SerialProbeIsOpenedWhenTheUsbProbeIsUnplugged()
+        {
+            Environment.SetEnvironmentVariable("THERMAPALM_USB_PROBE", "19.9;USB12345;2023-11-30");
+            Assert.True(WaitFor(() => probes.TypeOfProbe == ProbeType.LowCostUSBProbe));
+            Connect();
+            Environment.SetEnvironmentVariable("THERMAPALM_USB_PROBE", null);
+            Assert.True(WaitFor(() => Valid().Any(r => r.Value != 19.9m)));
+            Assert.Equal(ProbeType.PdaProbePt1000, probes.TypeOfProbe);
+        }
+
+        [Fact]
+        public void PortCallsFromAnotherThreadAnswerAfterInhibitAndExtendedError()
+        {
+            Connect("--firmware", "2.7.13");
+            Assert.True(WaitFor(() => Valid().Count >= 1));
+            probes.InhibitUpdates = false;
+            Assert.Equal(ProbeErrors.NoError, probes.ExtendedError);
+            // The library's own calls, as another thread of the program makes them.
+            Type library = typeof(TORLANORProbes).Assembly.GetType("TORLANOR.PalmProbe");
+            object[] read = { 0, (byte)1, (short)200, (short)2, new byte[5], (short)3 };
+            Thread other = new Thread(() => library.GetMethod("PalmProbeReadModbus").Invoke(null, read)) { IsBackground = true };
+            other.Start();
+            Assert.True(other.Join(10000));
+            Assert.Equal(1, read[0]);
+            object[] version = { null };
+            Assert.Equal(PPRetType.NoError, library.GetMethod("PalmProbeGetProbeVersionNumber").Invoke(null, version));
+            Assert.Equal("2.7.13", version[0]);
+            object[] next = { null };
+            library.GetMethod("PalmProbeGetNextSampleTime").Invoke(null, next);
+            Assert.InRange((DateTime)next[0], DateTime.Now.AddSeconds(-5), DateTime.Now.AddSeconds(5));
+        }
+
+        [Fact]
+        public void ScanningWindowCentresItsLabelAndBordersTheWholeWindow()
+        {
+            using (ScanningWindow window = new ScanningWindow())
+            {
+                window.Show();
+                Label label = window.Controls.OfType<Label>().Single();
+                Assert.Equal((window.Height - label.Height) / 2, label.Top);
+                Size size = window.ClientSize;
+                using (Bitmap drawn = new Bitmap(size.Width, size.Height))
+                using (Graphics g = Graphics.FromImage(drawn))
+                {
+                    g.Clear(Color.White);
+                    // Only the left part is repainted, as when a window over it is moved away.
+                    typeof(Control).GetMethod("OnPaint", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .Invoke(window, new object[] { new PaintEventArgs(g, new Rectangle(0, 0, 100, 20)) });
+                    Assert.Equal(Color.Black.ToArgb(), drawn.GetPixel(50, size.Height - 1).ToArgb());
+                }
             }
         }
 

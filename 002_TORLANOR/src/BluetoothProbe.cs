@@ -64,6 +64,9 @@ namespace TORLANOR
                         // Reads can return part of a packet; the offset collects pieces until a
                         // full packet of packetSize bytes is in the buffer.
                         int count = _stream.Read(readBuffer, readBufferOffset, global::BluetoothProbe.BluetoothProbeObject.packetSize - readBufferOffset);
+                        // A read of 0 bytes means the other side closed the link.
+                        if (count == 0)
+                            throw new IOException("The Bluetooth link was closed.");
 
                         readBufferOffset += (byte)count;
                         if (readBufferOffset >= global::BluetoothProbe.BluetoothProbeObject.packetSize)
@@ -96,6 +99,9 @@ namespace TORLANOR
             catch (Exception ex)
             {
                 System.Diagnostics.Debug.WriteLine(ex);
+                // A lost link is reported like a failed write; a read ended by Dispose is not.
+                if (!_readThreadToQuit)
+                    probeHadDisconnected(true);
             }
         }
 
@@ -142,12 +148,16 @@ namespace TORLANOR
         }
 
         private bool shouldDisconnectReconnect = false;
+        private int disconnectReported = 0;
         /// <summary>
         /// Dispose joins the read and write threads, so it must run on a new thread; calling it
-        /// from either of them would make that thread wait on itself.
+        /// from either of them would make that thread wait on itself. Only the first report
+        /// counts, as after a disconnect packet the link closes too.
         /// </summary>
         private void probeHadDisconnected(bool tryReconnect)
         {
+            if (Interlocked.Exchange(ref disconnectReported, 1) == 1)
+                return;
             // Set before Start, so the new thread reads this value.
             shouldDisconnectReconnect = tryReconnect;
             new Thread(probeHadDisconnectedThread).Start();
@@ -198,6 +208,9 @@ namespace TORLANOR
             if (_readThread !=null)
             {
                 _readThreadToQuit = true;
+                // A blocked read only returns when the stream is closed.
+                if (_stream != null)
+                    _stream.Close();
                 _readThread.Join();
                 _readThread = null;
             }

@@ -53,11 +53,10 @@ namespace TORLANOR
         {
             int hashCode = CalDay;
             // Hashes the same five fields Equals compares, so equal probes always get equal hash
-            // codes. SerialNo and ProbeType must be non-null here, because calling GetHashCode on
-            // a null string throws, and a default struct has both null.
+            // codes. A null SerialNo or ProbeType, as in a default struct, hashes as 0.
             return hashCode.GetHashCode() + this.CalMonth.GetHashCode() +
-                   this.CalYear.GetHashCode() + this.SerialNo.GetHashCode() +
-                   this.ProbeType.GetHashCode();
+                   this.CalYear.GetHashCode() + (this.SerialNo == null ? 0 : this.SerialNo.GetHashCode()) +
+                   (this.ProbeType == null ? 0 : this.ProbeType.GetHashCode());
         }
 
         

@@ -74,7 +74,7 @@ namespace TORLANOR
                     dwFlags = 0; // Writeable by all processes.
                     dwMaxMessages = 20;
                     cbMaxMessage = 100;
-                    bReadAccess = 0;
+                    bReadAccess = 1; // A read handle: ci_thread reads the power messages.
                 }
             }
 
@@ -919,6 +919,7 @@ namespace TORLANOR
             if (Monitor.TryEnter(this))
                 {
                     bInhibitReading = inhibit;
+                    Monitor.Exit(this);
                 }
             else
                 {
@@ -1018,14 +1019,14 @@ namespace TORLANOR
                         minor.ToString(System.Globalization.CultureInfo.CurrentCulture),
                         build.ToString(System.Globalization.CultureInfo.CurrentCulture));
 
-                    return PPRetType.NoProbe;
+                    return PPRetType.NoError;
                 }
                 comms_CloseSerialPort(false);
                 vnstring = "unknown";
 
             }
 
-            return (PPRetType.NoError);
+            return (PPRetType.NoProbe);
         }
 
         public PPRetType ci_GetVersionNumber(out string vnstring)
@@ -1093,6 +1094,7 @@ namespace TORLANOR
             if (Monitor.TryEnter(this))
                 {
                     error = Error;
+                    Monitor.Exit(this);
                 }
                 else
                 {
@@ -1139,14 +1141,10 @@ namespace TORLANOR
             return PPRetType.NoError;
         }
 
-        /// <summary>
-        /// This runs under lock(this), not under PalmProbe.LockCOMObject like the other port
-        /// methods.
-        /// </summary>
         public PPRetType ci_ReadModbus(ref bool rbResult, byte ID, Int16 Addr, Int16 Regs, ref byte[] pC, Int16 retries)
         {
             PPRetType vRetVal;
-            lock (this)
+            lock (PalmProbe.LockCOMObject)
             {
             if (comms_ReadModbus(ID, (PModBusAddr)Addr, Regs, ref pC, retries))
             {
@@ -1198,7 +1196,7 @@ namespace TORLANOR
             DateTime vTmpDate;
             lock (PalmProbe.LockCOMObject)
             {
-                vTmpDate = new DateTime(dtNextSampleTime);
+                vTmpDate = initTime.AddTicks(dtNextSampleTime - initTickCount);
                 result = vTmpDate;
             }
             return PPRetType.NoError;
@@ -1209,7 +1207,7 @@ namespace TORLANOR
         {
             lock (PalmProbe.LockCOMObject)
             {
-                dtNextSampleTime = nextSampleTime.Ticks;
+                dtNextSampleTime = initTickCount + (nextSampleTime.Ticks - initTime.Ticks);
             }
             return (PPRetType.NoError);
 

@@ -148,10 +148,10 @@ namespace TORLANOR {
             Size roundedCorners = new Size(10, 10);
             Color borderColor = this.ForeColor;
             Pen borderPen = new Pen(Color.Black);
-            // The border is inset 5 pixels on each side horizontally and sized from the clip
-            // rectangle. Width and height are then reduced by one so the right and bottom edges
-            // stay inside the area being drawn.
-            Rectangle borderRect = new Rectangle(5, 0, e.ClipRectangle.Width-10, e.ClipRectangle.Height);
+            // The border is inset 5 pixels on each side horizontally and sized from the client
+            // area. Width and height are then reduced by one so the right and bottom edges stay
+            // inside the window.
+            Rectangle borderRect = new Rectangle(5, 0, this.ClientSize.Width-10, this.ClientSize.Height);
             borderRect.Width--;
             borderRect.Height--;
             Point[] curvePoints = new Point[8];
@@ -204,8 +204,8 @@ namespace TORLANOR {
             this.Top = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Height - this.Height - 5;
             SPLabel.Left = (System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Width - SPLabel.Width) / 2;
             this.Width = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Width;
-            // Centres the label within the 50-pixel designer height.
-            SPLabel.Top = (50 -SPLabel.Height) / 2;
+            // Centres the label within the rescaled form height.
+            SPLabel.Top = (this.Height -SPLabel.Height) / 2;
             Invalidate();
         }
 

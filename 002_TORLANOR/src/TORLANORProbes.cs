@@ -418,9 +418,10 @@ namespace TORLANOR
         {
             _palmProbeOpenOn = comPort;
             // A USB or Bluetooth probe that is already active takes priority. The COM port is only
-            // stored and is opened later when the active probe changes to serial.
+            // stored and is opened later when the active probe changes to serial. A serial probe
+            // already open is closed first, so a second call reopens it once, on the new port.
             if (TypeOfProbe != ProbeType.LowCostUSBProbe && TypeOfProbe != ProbeType.BluetoothProbe)
-                SetActiveProbe(ProbeType.PdaProbePt1000);
+                SetActiveProbe(ProbeType.CheckingForSerialProbe);
         }
 
 
@@ -574,6 +575,7 @@ namespace TORLANOR
                             }
                             catch (System.Net.Sockets.SocketException socketException)
                             {
+                                _bluetoothClient.Close();
                                 tryNo--;
                             }
                         }

@@ -689,8 +689,7 @@ namespace BluetoothProbe
                     if (calibrationBytes == null)
                         calibrationBytes = new byte[4];
                     // PacketOffsets.Command serves here only as offset 0 into the 4-byte array.
-                    // calibrationBytes exists only after CalibratedAt has been changed once, and
-                    // CalibratedAtAsBytes reads it.
+                    // CalibratedAtAsBytes shows zeros until CalibratedAt has been changed once.
                     CopyArray(BitConverter.GetBytes(MakeDateTime(CalibratedAt)), 0, calibrationBytes, PacketOffsets.Command, 4);
                     OnPropertyChanged("CalibratedAt");
                 }
@@ -772,7 +771,7 @@ namespace BluetoothProbe
         decimal _cal1, _cal2, _cal3, _bTemp;
         private ChargingState stateOfCharger;
         private string sensor2Name;
-        private byte[] calibrationBytes;
+        private byte[] calibrationBytes = new byte[4];
         private DateTime calibratedAt;
         private string probeName;
         private decimal batteryVoltage;

@@ -1,7 +1,7 @@
 namespace TORLANOR.Serial{
 	// constants used in calls to the PurgeComm method in the SerialPort class
 	internal enum PurgeFlags {
-		PURGE_TXABORT = 0,
+		PURGE_TXABORT = 1,
 		/// <summary>
 		/// RXABORT, TXCLEAR and RXCLEAR are separate bits and can be ORed in one call.
 		/// </summary>
