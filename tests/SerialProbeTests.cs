@@ -248,6 +248,8 @@ namespace ThermaPalm.Tests
             {
                 window.Show();
                 Label label = window.Controls.OfType<Label>().Single();
+                // The designer's 50 pixels suit this machine's 11-pixel font as they are.
+                Assert.Equal(50, window.Height);
                 Assert.Equal((window.Height - label.Height) / 2, label.Top);
                 Size size = window.ClientSize;
                 using (Bitmap drawn = new Bitmap(size.Width, size.Height))

@@ -34,11 +34,11 @@ namespace TORLANOR {
             : base() {
             this.InitializeComponent();
             // The designer height assumes an 11-pixel system font, so it is rescaled by the real
-            // pixel size; dividing first keeps it in integers, e.g. 50 / 11 * 22 = 4 * 22 = 88.
-            this.Height = this.Height / 11 * (int)SystemFontSizeInPixels;
-            // Same rescale as the form height, so the label grows with the system font: 34 / 11 *
-            // 22 = 3 * 22 = 66.
-            SPLabel.Height = (SPLabel.Height / 11 * (int)SystemFontSizeInPixels);
+            // pixel size; multiplying first rounds only the result, e.g. 50 * 22 / 11 = 100.
+            this.Height = this.Height * (int)SystemFontSizeInPixels / 11;
+            // Same rescale as the form height, so the label grows with the system font: 34 * 22 /
+            // 11 = 68.
+            SPLabel.Height = (SPLabel.Height * (int)SystemFontSizeInPixels / 11);
             // Centres the label vertically inside the rescaled form height.
             SPLabel.Top = (this.Height - SPLabel.Height) / 2;
             // The label takes the middle 80% of the width, leaving a 10% margin each side.
