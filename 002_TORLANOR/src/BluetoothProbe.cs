@@ -194,32 +194,37 @@ namespace TORLANOR
         public bool InhibitReadings { get; set; }
 
         /// <summary>
-        /// Both references are set to null after the join, so a second call does nothing.
+        /// Both references are set to null after the join, so a second call, also one made at the
+        /// same time, does nothing.
         /// </summary>
         public void Dispose()
         {
-            if (_writeThread !=null)
+            // The disconnect thread and the program may both dispose the probe at once.
+            lock (this)
             {
-                _writeThreadToQuit = true;
-                _writeThread.Join();
-                _writeThread = null;
-            }
+                if (_writeThread !=null)
+                {
+                    _writeThreadToQuit = true;
+                    _writeThread.Join();
+                    _writeThread = null;
+                }
 
-            if (_readThread !=null)
-            {
-                _readThreadToQuit = true;
-                // A blocked read only returns when the stream is closed.
+                if (_readThread !=null)
+                {
+                    _readThreadToQuit = true;
+                    // A blocked read only returns when the stream is closed.
+                    if (_stream != null)
+                        _stream.Close();
+                    _readThread.Join();
+                    _readThread = null;
+                }
+
                 if (_stream != null)
+                {
                     _stream.Close();
-                _readThread.Join();
-                _readThread = null;
-            }
-
-            if (_stream != null)
-            {
-                _stream.Close();
-                _stream.Dispose();
-                _stream = null;
+                    _stream.Dispose();
+                    _stream = null;
+                }
             }
         }
 
