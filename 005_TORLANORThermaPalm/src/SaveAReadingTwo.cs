@@ -271,9 +271,10 @@ namespace TORLANOR.ThermaPalm
                         if (n1.Note == Settings.LastSavedNote)
                             {
                                 listOfNotes.CodeIsChangingSelectedIndex = true;
-                                // Add returns the item's index in the list; IndexOf on that index
-                                // is what gets assigned. The flag is raised around the change so
-                                // the handler treats it as code-driven and plays no click sound.
+                                // Add returns the item it added, so IndexOf gives that item's
+                                // index, which is what gets assigned. The flag is raised around
+                                // the change so the handler treats it as code-driven and plays no
+                                // click sound.
                                 listOfNotes.SelectedIndex = listOfNotes.Items.IndexOf(listOfNotes.Items.Add(n1));
                                 listOfNotes.CodeIsChangingSelectedIndex = false;
                                 teBox.Text = n1.Note;
