@@ -335,7 +335,7 @@ namespace ThermaPalm.Tests
     }
 
     [Fact]
-    public void SampleRateButtonsLeaveAnEmptyOrNonNumericBoxAsItIs()
+    public void SampleRateButtonsLeaveAnEmptyOrNonNumericBoxAsItIsAndStopAtTheBounds()
     {
       using (InstrumentSettingsForm page = new InstrumentSettingsForm())
       {
@@ -348,9 +348,16 @@ namespace ThermaPalm.Tests
           Click(Find<Control>(page, "SampleRateMinus"));
           Assert.Equal(text, rate.Text);
         }
+        // Typed at a bound while its button is still enabled: the buttons go no further.
+        rate.Text = "60";
+        Click(Find<Control>(page, "SampleRatePlus"));
+        Assert.Equal("60", rate.Text);
         rate.Text = "59";
         Click(Find<Control>(page, "SampleRatePlus"));
         Assert.Equal("60", rate.Text);
+        rate.Text = "1";
+        Click(Find<Control>(page, "SampleRateMinus"));
+        Assert.Equal("1", rate.Text);
       }
     }
 
@@ -372,6 +379,11 @@ namespace ThermaPalm.Tests
         notes.Add(9, new Notes { OID = 9, Note = "Probe in centre" });
         Assert.True(notes.ContainsKey(9));
         Assert.Equal("Probe in centre", notes[9].Note);
+
+        Notes[] copied = new Notes[3];
+        items.CopyTo(copied, 1);
+        Assert.Null(copied[0]);
+        Assert.Equal(new[] { "Door open", "Probe in centre" }, copied.Skip(1).Select(n => n.Note).OrderBy(n => n));
       }
     }
 

@@ -350,9 +350,10 @@ namespace TORLANOR.ThermaPalm
 		/// </summary>
 		private void SampleRatePlus_Click( object sender, System.EventArgs e )
 		{
-			// A box left empty or holding a non-digit is not changed; OK then refuses it.
+			// A box left empty, holding a non-digit or already typed to 60 or more is not changed; OK
+			// refuses what is out of range.
 			int rate;
-			if( SampleRatePlus.Enabled && int.TryParse( SampleRateTB.Text, out rate ) )
+			if( SampleRatePlus.Enabled && int.TryParse( SampleRateTB.Text, out rate ) && rate < 60 )
 			{
 				SampleRateTB.Text = ( rate + 1 ).ToString();
 				if( !SampleRateMinus.Enabled )
@@ -369,7 +370,7 @@ namespace TORLANOR.ThermaPalm
 		private void SampleRateMinus_Click( object sender, System.EventArgs e )
 		{
 			int rate;
-			if( SampleRateMinus.Enabled && int.TryParse( SampleRateTB.Text, out rate ) )
+			if( SampleRateMinus.Enabled && int.TryParse( SampleRateTB.Text, out rate ) && rate > 1 )
 			{
 				SampleRateTB.Text = ( rate - 1 ).ToString();
 				if( !SampleRatePlus.Enabled )

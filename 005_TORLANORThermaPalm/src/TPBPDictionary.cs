@@ -206,12 +206,9 @@ namespace TORLANOR.ThermaPalm
       string[] keys = _regKey.GetValueNames();
       foreach (string key in keys)
       {
-        if (index >= arrayIndex)
-        {
-          T newT = new T();
-          newT.DeSerialize((string)_regKey.GetValue(key));
-          array[index - arrayIndex] = newT;
-        }
+        T newT = new T();
+        newT.DeSerialize((string)_regKey.GetValue(key));
+        array[arrayIndex + index] = newT;
         index++;
       }
     }
