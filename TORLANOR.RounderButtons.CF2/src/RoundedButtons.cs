@@ -296,12 +296,12 @@ namespace TORLANOR.RounderButtons.CF2
                             // Arrow at fixed pixel offsets from the right edge, 17 px wide (Right
                             // - 21 to Right - 4) and 9 px tall around Height / 2, so it does not
                             // scale with the button.
-                            Point[] pm = new Point[3] { new Point( ClientRectangle.Right - 21, Height / 2 - 4 ),
+                            Point[] arrowPoints = new Point[3] { new Point( ClientRectangle.Right - 21, Height / 2 - 4 ),
                                                         new Point(ClientRectangle.Right-4,Height / 2-4),
                                                         new Point(ClientRectangle.Right-13,Height/2 +5)};
                             // Inverted to white only for the forced-down state.
-                            if (!_forcedown) using (SolidBrush arrow = new SolidBrush(Color.Black)) g.FillPolygon(arrow, pm);
-                            else using (SolidBrush arrow = new SolidBrush(Color.White)) g.FillPolygon(arrow, pm);
+                            if (!_forcedown) using (SolidBrush arrow = new SolidBrush(Color.Black)) g.FillPolygon(arrow, arrowPoints);
+                            else using (SolidBrush arrow = new SolidBrush(Color.White)) g.FillPolygon(arrow, arrowPoints);
                         }
 
                     }
@@ -349,18 +349,18 @@ namespace TORLANOR.RounderButtons.CF2
                         // Shrink-to-fit mode draws a single line, inset a further 10 px per side.
                         if ( _isAdjustTextByFont )
                         {
-                            Font k = new Font( Font.Name, Font.Size, Font.Style );
-                            Rectangle div = new Rectangle( nclient.Left + 10, nclient.Top,
+                            Font fitFont = new Font( Font.Name, Font.Size, Font.Style );
+                            Rectangle fitArea = new Rectangle( nclient.Left + 10, nclient.Top,
                                                                 nclient.Width - 20, nclient.Height );
                             // Steps the font down one point at a time until the text width fits or
                             // the size reaches 1. Height is not checked. A 10 pt caption that is
                             // too wide at 10 and 9 points is drawn at 8.
-                            while ( g.MeasureString( Text, k ).Width > div.Width && k.Size > 1 )
+                            while ( g.MeasureString( Text, fitFont ).Width > fitArea.Width && fitFont.Size > 1 )
                             {
-                                using ( Font old = k ) k = new Font( Font.Name, old.Size - 1, Font.Style );
+                                using ( Font old = fitFont ) fitFont = new Font( Font.Name, old.Size - 1, Font.Style );
                             }
-                            g.DrawString( Text, k, brush, div, stringFormat );
-                            k.Dispose();
+                            g.DrawString( Text, fitFont, brush, fitArea, stringFormat );
+                            fitFont.Dispose();
                         }
                         else
                         {
@@ -379,22 +379,22 @@ namespace TORLANOR.RounderButtons.CF2
                             // else is a string with carraige returns in - display multi line
                             else
                             {
-                                string[] l = displaytext.Split( '\n' );
+                                string[] lines = displaytext.Split( '\n' );
 
 
                                 // each string should be on its own line, take height of line from any one.
-                                float height = g.MeasureString( l[0], Font ).Height;
+                                float height = g.MeasureString( lines[0], Font ).Height;
                                 // Every line is taken to be as tall as the first, and the block is
                                 // centred vertically. With an area at top 0 and height 120, three
                                 // 16 px lines put the first line at 0 + (120 - 48) / 2 = 36.
-                                float nclienttop = nclient.Top + ((nclient.Height - (height * l.GetLength( 0 ))) / 2.0f);
+                                float nclienttop = nclient.Top + ((nclient.Height - (height * lines.GetLength( 0 ))) / 2.0f);
                                 // Too many lines give a negative top. Clamping to 0 keeps the
                                 // first line visible, and the rest are clipped at the bottom of
                                 // the bitmap.
                                 if ( nclienttop < 0 ) nclienttop = 0;
-                                for ( int i = 0; i < l.GetLength( 0 ); i++ )
+                                for ( int i = 0; i < lines.GetLength( 0 ); i++ )
                                 {
-                                    g.DrawString( l[i], Font, brush,
+                                    g.DrawString( lines[i], Font, brush,
                                                     new RectangleF( nclient.Left, (nclienttop + (i * height)), nclient.Width, height ),
                                                     stringFormat );
                                 }
@@ -449,16 +449,16 @@ namespace TORLANOR.RounderButtons.CF2
         //     is less than the width of the rectangle. if not more splits need
         //     to be done - ie, doesn't assume the client rectangle is large enough
         //     to contain at least one character per line.
-        private string SplitIntoLines( string p, Graphics gOff )
+        private string SplitIntoLines( string text, Graphics gOff )
         {
             // Inserts "\n" between words when the text is too wide for the whole control. The
             // lines are then packed to the caption area's width (inset 5 px on each side), as
             // each is drawn one line tall and a wider one would lose its wrapped words.
-            SizeF teststringsize = gOff.MeasureString( p, Font );
+            SizeF teststringsize = gOff.MeasureString( text, Font );
             // Text that fits on one line is returned as is, with no "\n".
-            if ( teststringsize.Width < Width ) return p;
+            if ( teststringsize.Width < Width ) return text;
 
-            string[] splitstring = p.Split( ' ' );
+            string[] splitstring = text.Split( ' ' );
             StringBuilder StrBuild = new StringBuilder();
 
             for ( int i = 0; i < splitstring.Length; )
