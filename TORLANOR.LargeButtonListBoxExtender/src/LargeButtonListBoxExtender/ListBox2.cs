@@ -79,8 +79,7 @@ namespace TORLANOR.LargeButtonListBoxExtender
             if (this.Parent != null)
             {
                 // Only WM_COMMAND is hooked. All other parent messages are left alone.
-                WndProcHooker.WndProcCallback d = new WndProcHooker.WndProcCallback(HookedMessageHandler);
-                WndProcHooker.HookWndProc(this.Parent, d, Win32.WM_COMMAND);
+                WndProcHooker.HookWndProc(this.Parent, new WndProcHooker.WndProcCallback(HookedMessageHandler), Win32.WM_COMMAND);
             }
         }
 
