@@ -223,7 +223,6 @@ namespace TORLANOR.ThermaPalm.BasicPlus
         /// </summary>
         int IComparable<Operators>.CompareTo(Operators other)
         {
-            NumericComparer compare = new NumericComparer();
             return StringLogicalComparer.Compare(Username, other.Username);
         }
         #endregion
@@ -302,7 +301,6 @@ namespace TORLANOR.ThermaPalm.BasicPlus
 
         int IComparable<Notes>.CompareTo(Notes other)
         {
-            NumericComparer compare = new NumericComparer();
             // This ordering drives the sorted list shown in the notes form.
             return StringLogicalComparer.Compare(Note, other.Note);
         }
@@ -410,7 +408,6 @@ namespace TORLANOR.ThermaPalm.BasicPlus
 
         int IComparable<Labels>.CompareTo(Labels other)
         {
-            NumericComparer compare = new NumericComparer();
             return StringLogicalComparer.Compare(Label, other.Label);
         }
         #endregion
