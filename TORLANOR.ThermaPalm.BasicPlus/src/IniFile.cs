@@ -109,9 +109,7 @@ namespace TORLANOR.ThermaPalm.BasicPlus
     {
       // Null section and key return all section names; unlike ReadKeys, an empty result yields one
       // empty string.
-      string tmp = getString(null , null , null);
-
-      return tmp.Split(new char[] { '\0' });
+      return getString(null , null , null).Split(new char[] { '\0' });
     }
 
     public void RemoveSection(string section)

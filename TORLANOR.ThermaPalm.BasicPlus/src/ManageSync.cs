@@ -72,8 +72,7 @@ namespace TORLANOR.ThermaPalm.BasicPlus
 
                     if (value != null)
                     {
-                        string val = value as string;
-                        saveTo = val;
+                        saveTo = value as string;
                     }
                 }
 
