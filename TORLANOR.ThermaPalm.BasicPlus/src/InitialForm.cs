@@ -129,9 +129,9 @@ namespace TORLANOR.ThermaPalm.BasicPlus
                 // The fixed file is written before the sync program starts, because DoSave runs to
                 // completion first. loadedFileName, the window title and the unsaved-changes flag
                 // are left unchanged, so Save still offers the user's own file and Close still asks.
-                string fNmae = Path.Combine(dataPath, "current.tpb");
+                string fileName = Path.Combine(dataPath, "current.tpb");
                 bool wasDirty = isDirty;
-                DoSave(fNmae);
+                DoSave(fileName);
                 isDirty = wasDirty;
 
                 //// Start the sync app
@@ -321,13 +321,13 @@ namespace TORLANOR.ThermaPalm.BasicPlus
             }
         }
 
-        private void DoSave(string p)
+        private void DoSave(string filename)
         {
             // Old entries are removed first so that operators, labels or notes deleted since the
             // last save do not survive under their old keys. File.Delete does not throw when the
             // file is missing.
-            File.Delete(p);
-            IniFile f = new IniFile(p);
+            File.Delete(filename);
+            IniFile f = new IniFile(filename);
 
             //// Do inputs
             f.WriteValue("Settings", "name", CompanyInfo.Text);
@@ -394,14 +394,14 @@ namespace TORLANOR.ThermaPalm.BasicPlus
             {
                 displayUnits = DisplayInK.Text;
             }
-            SetupLabelsForm espForm = new SetupLabelsForm(Labels, displayUnits, this);
-            espForm.ShowDialog();
+            SetupLabelsForm labelsForm = new SetupLabelsForm(Labels, displayUnits, this);
+            labelsForm.ShowDialog();
         }
 
         private void setupNotes_Click(object sender, EventArgs e)
         {
-            SetupNotesForm opForm = new SetupNotesForm(Notes, this);
-            opForm.ShowDialog();
+            SetupNotesForm notesForm = new SetupNotesForm(Notes, this);
+            notesForm.ShowDialog();
         }
 
         ////MARK: Outhers
