@@ -31,10 +31,10 @@ namespace TORLANOR.ThermaPalm.BasicPlus
         /// The list is the caller's own. Adds and removes change it in place. displayUnits is
         /// "°C", "°F" or "K"; anything else is taken as °C.
         /// </summary>
-        public SetupLabelsForm(List<Labels> _l, string displayUnits, InitialForm tf)
+        public SetupLabelsForm(List<Labels> labels, string displayUnits, InitialForm tf)
         {
             InitializeComponent();
-            _labels = _l;
+            _labels = labels;
             _units = displayUnits;
             theForm = tf;
             if (_units == "°F" || _units == "K")

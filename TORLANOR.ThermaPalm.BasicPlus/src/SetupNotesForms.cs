@@ -25,10 +25,10 @@ namespace TORLANOR.ThermaPalm.BasicPlus
         /// The list is the caller's own. Adds and removes change it in place, so closing the form
         /// does not undo them.
         /// </summary>
-        public SetupNotesForm(List<Notes> _n, InitialForm tf)
+        public SetupNotesForm(List<Notes> notes, InitialForm tf)
         {
             InitializeComponent();
-            _notes = _n;
+            _notes = notes;
             theForm = tf;
         }
 

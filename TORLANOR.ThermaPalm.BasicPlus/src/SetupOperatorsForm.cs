@@ -27,10 +27,10 @@ namespace TORLANOR.ThermaPalm.BasicPlus
         /// <summary>
         /// The list is the caller's own. Adds and removes change it in place.
         /// </summary>
-        public SetupOperatorsForm(List<Operators> _u, InitialForm tf)
+        public SetupOperatorsForm(List<Operators> users, InitialForm tf)
         {
             InitializeComponent();
-            _users = _u;
+            _users = users;
             theForm = tf;
         }
 
