@@ -1,20 +1,11 @@
-// Stand-in for the "ns" natural-order string comparers (NumericComparer, StringLogicalComparer),
+// Stand-in for the "ns" natural-order string comparer StringLogicalComparer,
 // an outside source file that no registry serves. The comparison is handed on to the NuGet package
 // NaturalSort.Extension: digits compare by value ("2" before "10"), letters case-insensitively.
-using System.Collections;
 using System.Collections.Generic;
 using NaturalSort.Extension;
 
 namespace ns
 {
-  public class NumericComparer : IComparer
-  {
-    public int Compare(object x, object y)
-    {
-      return StringLogicalComparer.Compare(x as string, y as string);
-    }
-  }
-
   public static class StringLogicalComparer
   {
     private static readonly IComparer<string> natural = System.StringComparison.OrdinalIgnoreCase.WithNaturalSort();
