@@ -92,7 +92,7 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
                             prog = 5;
 
                             UpdateBalloonTip(notifyIcon1, prog, max);
-                            string title1;
+                            string oldTitle;
                             ReadingUnits oldUnits;
                             // CreateSubKey opens the key or creates it. On a fresh device it still
                             // exists, and the defaults below apply.
@@ -100,7 +100,7 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
                             {
                                 try
                                 {
-                                    title1 = (string) regKey.GetValue("Title", "No Title");
+                                    oldTitle = (string) regKey.GetValue("Title", "No Title");
                                     // Units must be stored as a DWORD. A missing value or any
                                     // other type falls back to 0, which is °C.
                                     uint tempUnits = (regKey.GetValue("Units", (uint) 0) as uint?) ?? 0;
@@ -250,7 +250,7 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
                             ExcelFile xlsFile = new ExcelFile();
                             bool headers = true;
                             string filename = string.Empty;
-                            EstablishFilenameReturn fileStatus = EstablishFilename(ref filename, title1);
+                            EstablishFilenameReturn fileStatus = EstablishFilename(ref filename, oldTitle);
                             if (fileStatus == EstablishFilenameReturn.ExitApp)
                             {
                                 notifyIcon1.Visible = false;
@@ -318,7 +318,7 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
                                     RowCountWithinSheet = 0;
                                     if (headers)
                                     {
-                                        CreateHeadersOnWorkSheet(title1, workSheet);
+                                        CreateHeadersOnWorkSheet(oldTitle, workSheet);
                                     }
 
                                     headers = true;
@@ -340,7 +340,7 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
                                 // save the file object
                                 if (headers)
                                 {
-                                    CreateHeadersOnWorkSheet(title1, workSheet);
+                                    CreateHeadersOnWorkSheet(oldTitle, workSheet);
                                 }
                                 xlsFile.SaveXls(filename);
                             }
@@ -421,12 +421,12 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
             string[] userKeys = ini.ReadKeys("Users");
             string[] noteKeys = ini.ReadKeys("Notes");
 
-            string oldTitle = ini.ReadValue("Settings", "name");
+            string newTitle = ini.ReadValue("Settings", "name");
             string units = ini.ReadValue("Settings", "units");
 
             using (CERegistryKey settings = CERegistry.CurrentUser.CreateSubKey("Software\\TORLANOR Ltd\\ThermaPalm Basic+\\Settings"))
             {
-                settings.SetValue("Title", oldTitle);
+                settings.SetValue("Title", newTitle);
                 // Only exact "F" and "K" match, case-sensitively. Anything else, including "f" or
                 // an empty value, stores 0 (°C).
                 if (units.CompareTo("F") == 0)
@@ -520,9 +520,9 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
             string person = string.Empty;
             // The device owner name goes into column L and into per-device file names. When no
             // name is set, the result is an empty string.
-            using (CERegistryKey temp = CERegistry.LocalMachine.CreateSubKey(@"Ident"))
+            using (CERegistryKey key = CERegistry.LocalMachine.CreateSubKey(@"Ident"))
             {
-                person = (string) temp.GetValue("Name", string.Empty);
+                person = (string) key.GetValue("Name", string.Empty);
             }
             return person;
         }
@@ -601,25 +601,25 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
             // Each of the 12 columns is sized to its longest text, with a floor of 2 characters.
             for (int i = 0; i < 12; i++)
             {
-                int strInd = 2;
+                int maxLength = 2;
                 CellRangeEnumerator cellRangeEnumerator = ws.Columns[i].Cells.GetReadEnumerator();
                 // The first cell is skipped so the merged title in row 0 does not widen column A.
                 cellRangeEnumerator.MoveNext();
 // ReSharper disable once LoopVariableIsNeverChangedInsideLoop
                 while (cellRangeEnumerator.MoveNext())
                 {
-                    object temp = cellRangeEnumerator.CurrentCell.Value;
-                    if (temp != null)
+                    object value = cellRangeEnumerator.CurrentCell.Value;
+                    if (value != null)
                     {
-                        string temp2 = temp.ToString();
-                        if (temp2 != null)
-                            if (temp2.Length > strInd)
-                                strInd = temp2.Length;
+                        string text = value.ToString();
+                        if (text != null)
+                            if (text.Length > maxLength)
+                                maxLength = text.Length;
                     }
                 }
                 // Width is counted in 1/256 of a character. 340 per character adds some margin, so
                 // 10 characters give 3400.
-                ws.Columns[i].Width = strInd*340;
+                ws.Columns[i].Width = maxLength*340;
             }
         }
 
@@ -652,20 +652,20 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
         /// All non-digits are dropped and the remaining digits joined. "Results 12" gives 12, "R2
         /// v3" gives 23, and a name with no digits gives 0.
         /// </summary>
-        private static int ExtractNo(string p)
+        private static int ExtractNo(string name)
         {
-            for (int i = 0; i < p.Length; i++)
+            for (int i = 0; i < name.Length; i++)
             {
-                if (p[i] < '0' || p[i] > '9')
+                if (name[i] < '0' || name[i] > '9')
                 {
-                    p = p.Remove(i, 1);
+                    name = name.Remove(i, 1);
                     i--;
                 }
             }
-            p = p.Trim(' ');
-            int temp;
-            if (int.TryParse(p, out temp))
-                return temp;
+            name = name.Trim(' ');
+            int number;
+            if (int.TryParse(name, out number))
+                return number;
             return 0;
         }
 
@@ -710,13 +710,13 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
         /// Writes one reading at row RowCountWithinSheet + 1. A reading whose user or label key is
         /// not on the device is skipped, so no row is written, and false is returned.
         /// </summary>
-        private static bool ProcessSavedReading(string p, ExcelWorksheet ws, int RowCountWithinSheet, int rowOffset, IDictionary<string, string> oldLabels, IDictionary<string, string> oldUsers, ReadingUnits units, string PDAName)
+        private static bool ProcessSavedReading(string serialized, ExcelWorksheet ws, int RowCountWithinSheet, int rowOffset, IDictionary<string, string> oldLabels, IDictionary<string, string> oldUsers, ReadingUnits units, string PDAName)
         {
             try
             {
                 SavedReading TPSave = new SavedReading();
 
-                TPSave.DeSerialize(p);
+                TPSave.DeSerialize(serialized);
 
                 Users TPUser = new Users();
                 // The user and label are looked up by their number formatted with the current
@@ -824,16 +824,16 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
         /// Converts a Celsius value to the device's units. For 20 °C, that gives 68 in °F and
         /// 293.15 in K.
         /// </summary>
-        private static decimal CToX(decimal p, ReadingUnits units)
+        private static decimal CToX(decimal celsius, ReadingUnits units)
         {
             switch (units)
             {
                 case ReadingUnits.DegreesF:
-                    return p*9.0M/5.0M + 32;
+                    return celsius*9.0M/5.0M + 32;
                 case ReadingUnits.Kelvin:
-                    return p + 273.15M;
+                    return celsius + 273.15M;
                 default:
-                    return p;
+                    return celsius;
             }
         }
 
