@@ -286,20 +286,20 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
         /// Writes one reading to row RowCount+1. The label and user are looked up by the reading's
         /// index, formatted in the current culture.
         /// </summary>
-        static void ProcessSavedReading(string p, ExcelWorksheet ws, int RowCount, Dictionary<string, string> oldLabels, Dictionary<string, string> oldUsers, ReadingUnits units)
+        static void ProcessSavedReading(string serialized, ExcelWorksheet ws, int RowCount, Dictionary<string, string> oldLabels, Dictionary<string, string> oldUsers, ReadingUnits units)
         {
             // Deserialise into our data structure
             SavedReading sr = new SavedReading();
-            sr.DeSerialize(p);
+            sr.DeSerialize(serialized);
 
             // Deserialise Users and Labels that were used
-            Users u = new Users();
+            Users user = new Users();
             // The indexer throws KeyNotFoundException when the referenced user is not among the
             // pre-sync entries. That aborts the whole export before any reading is deleted.
-            u.DeSerialize(oldUsers[sr.User.ToString(CultureInfo.CurrentCulture)]);
+            user.DeSerialize(oldUsers[sr.User.ToString(CultureInfo.CurrentCulture)]);
 
-            Labels l = new Labels();
-            l.DeSerialize(oldLabels[sr.Label.ToString(CultureInfo.CurrentCulture)]);
+            Labels label = new Labels();
+            label.DeSerialize(oldLabels[sr.Label.ToString(CultureInfo.CurrentCulture)]);
 
 
             // Now write it out
@@ -311,18 +311,18 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
             // Time
             row.Cells[2].Value = sr.ReadingOccurredAt.ToString("HH:mm:ss", CultureInfo.CurrentCulture);
             // Operator
-            row.Cells[3].Value = u.Username;
+            row.Cells[3].Value = user.Username;
             // Label
-            row.Cells[4].Value = l.Label;
+            row.Cells[4].Value = label.Label;
             // High Limit
-            row.Cells[5].Value = CToX(l.HighLimit, units).ToString(GetNoDPFunction(sr), CultureInfo.CurrentCulture);
+            row.Cells[5].Value = CToX(label.HighLimit, units).ToString(GetNoDPFormat(sr), CultureInfo.CurrentCulture);
             // Low Limit
-            row.Cells[6].Value = CToX(l.LowLimit, units).ToString(GetNoDPFunction(sr), CultureInfo.CurrentCulture);
+            row.Cells[6].Value = CToX(label.LowLimit, units).ToString(GetNoDPFormat(sr), CultureInfo.CurrentCulture);
             // Reading
-            row.Cells[7].Value = CToX(sr.ReadingInC, units).ToString(GetNoDPFunction(sr), CultureInfo.CurrentCulture);
+            row.Cells[7].Value = CToX(sr.ReadingInC, units).ToString(GetNoDPFormat(sr), CultureInfo.CurrentCulture);
             // Result
-            if (sr.ReadingInC >= l.LowLimit &&
-                sr.ReadingInC <= l.HighLimit)
+            if (sr.ReadingInC >= label.LowLimit &&
+                sr.ReadingInC <= label.HighLimit)
             {
                 // Limits are inclusive at both ends and compared in °C, before any unit
                 // conversion, so the result does not depend on the display units.
@@ -356,7 +356,7 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
         /// digits are shown, zero-padded: 5.3 with one place gives "005.3". Any count other than 1
         /// or 2 rounds to a whole number.
         /// </summary>
-        private static string GetNoDPFunction(SavedReading sr)
+        private static string GetNoDPFormat(SavedReading sr)
         {
             switch (sr.CapturedInDP)
             {
@@ -379,15 +379,15 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
             }
         }
 
-        private static decimal CToX(decimal p, ReadingUnits units)
+        private static decimal CToX(decimal celsius, ReadingUnits units)
         {
             switch (units)
             {
                 // Decimal arithmetic keeps 9/5 exact: 37 °C gives 98.6 °F, and 37 °C gives 310.15
                 // K.
-                case ReadingUnits.DegreesF: return (p * (9M / 5M)) + 32M;
-                case ReadingUnits.Kelvin : return (p + 273.15M);
-                default: return p;
+                case ReadingUnits.DegreesF: return (celsius * (9M / 5M)) + 32M;
+                case ReadingUnits.Kelvin : return (celsius + 273.15M);
+                default: return celsius;
             } 
         }
 
