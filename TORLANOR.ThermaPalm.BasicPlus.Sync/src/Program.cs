@@ -285,7 +285,7 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
                             try
                             {
                                 // Typically this will have failed, but gets the most recent reading number
-                                if (workSheet.Rows[RowCountWithinSheet].Cells[0].Value.GetType() == ((Object) RowCountWithinSheet).GetType())
+                                if (workSheet.Rows[RowCountWithinSheet].Cells[0].Value.GetType() == RowCountWithinSheet.GetType())
                                 {
                                     rowOffset = (int) workSheet.Rows[RowCountWithinSheet].Cells[0].Value + 1;
                                 }
@@ -1012,8 +1012,7 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
                         object insideObj = key.GetValue("InitialDirectory", null);
                         if (insideObj != null)
                         {
-                            string temp = insideObj as string;
-                            directory = temp;
+                            directory = insideObj as string;
                         }
                     }
                     // The directory must exist and accept a new file. Otherwise the user either

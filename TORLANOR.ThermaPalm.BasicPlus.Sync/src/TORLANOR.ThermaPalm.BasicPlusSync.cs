@@ -99,7 +99,7 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
 			// For a null section or key the buffer holds names each ended by '\0'. nSize leaves
 			// off the last terminator, and TrimEnd drops any that remain, so callers can Split on
 			// '\0'. Text that does not fit in BufferLen is cut short.
-			returnValue = Encoding.GetEncoding(1252).GetString(buffer, 0, nSize).TrimEnd((char)'\0');
+			returnValue = Encoding.GetEncoding(1252).GetString(buffer, 0, nSize).TrimEnd('\0');
 			return returnValue;
 		}
 		#endregion
