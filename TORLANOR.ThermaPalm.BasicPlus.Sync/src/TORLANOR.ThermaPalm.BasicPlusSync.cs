@@ -165,20 +165,20 @@ namespace OpenNETCF.Desktop.Communication
 			string[] Names;
 
 			// If the key cannot be opened or read, the list is left empty.
-			RegistryKey r = null;
+			RegistryKey myReg = null;
 			try
 			{
-				r = Registry.LocalMachine.OpenSubKey(m_key);
+				myReg = Registry.LocalMachine.OpenSubKey(m_key);
 
-				Names = new string[r.ValueCount];
+				Names = new string[myReg.ValueCount];
 
-				string[] rvName = r.GetValueNames();
+				string[] rvName = myReg.GetValueNames();
 
 				for (int i=0;i<Names.Length;i++)
 				{
 					// Only the values are kept; the value names are not read again. A value
 					// that is not a string is no path and is passed over.
-					string appPath = r.GetValue(rvName[i]) as string;
+					string appPath = myReg.GetValue(rvName[i]) as string;
 					if (appPath != null)
 						List.Add(appPath);
 				}
@@ -190,8 +190,8 @@ namespace OpenNETCF.Desktop.Communication
 			}
 			finally
 			{
-				if (r != null)
-					r.Close();
+				if (myReg != null)
+					myReg.Close();
 			}
 		}
 
@@ -353,14 +353,14 @@ namespace TORLANOR.ThermaPalm.BasicPlus.Sync
 		{
 			if (value == null) throw new ArgumentNullException("value");
 
-			string[] s = value.Split('|');
+			string[] parts = value.Split('|');
 			// Parts after the third are ignored here.
-			if (s.GetLength(0) < 3) throw new ArgumentException("The deserialization string doesn't contain the minimum of 3 parts", "value");
+			if (parts.GetLength(0) < 3) throw new ArgumentException("The deserialization string doesn't contain the minimum of 3 parts", "value");
 
-			_version = uint.Parse(s[0], System.Globalization.CultureInfo.InvariantCulture);
-			_OID = uint.Parse(s[1], System.Globalization.CultureInfo.InvariantCulture);
+			_version = uint.Parse(parts[0], System.Globalization.CultureInfo.InvariantCulture);
+			_OID = uint.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture);
 			// Case-insensitive; Enum.Parse also accepts a numeric string.
-			_type = (TransferItemsType)Enum.Parse(typeof(TransferItemsType), s[2], true);
+			_type = (TransferItemsType)Enum.Parse(typeof(TransferItemsType), parts[2], true);
 		}
 
 		#endregion
