@@ -58,7 +58,7 @@ namespace TORLANOR.ThermaPalm {
                     uint result = 0;
                     // A failed call returns 11 without setting the failure flag, so the next read
                     // tries again.
-                    uint final = (uint)(NativeMethods.SHGetUIMetrics(NativeMethods.SHUIM_FONTSIZE_PIXELS, ref result, 4, IntPtr.Zero) == NativeMethods.S_OK ? result : 11);
+                    uint final = NativeMethods.SHGetUIMetrics(NativeMethods.SHUIM_FONTSIZE_PIXELS, ref result, 4, IntPtr.Zero) == NativeMethods.S_OK ? result : 11;
                     SystemFontSizeInPixelsFails = false;
                     return final;
                 } catch (MissingMethodException) {

@@ -93,7 +93,7 @@ namespace TORLANOR.ThermaPalm {
 						return newValue.ToString("##0.00") + " °F";
 					}
 					else {
-						var newValue = (decimal)value + (decimal)273.15;
+						var newValue = value + (decimal)273.15;
 						return newValue.ToString("##0.00") + " K";
 					}
 				}
@@ -107,7 +107,7 @@ namespace TORLANOR.ThermaPalm {
 						return newValue.ToString("##0.0") + " °F";
 					}
 					else {
-						var newValue = (decimal)value + (decimal)273.15;
+						var newValue = value + (decimal)273.15;
 						return newValue.ToString("##0.0") + " K";
 					}
 				}
@@ -120,7 +120,7 @@ namespace TORLANOR.ThermaPalm {
 						return newValue.ToString("##0") + " °F";
 					}
 					else {
-						var newValue = (decimal)value + (decimal)273.15;
+						var newValue = value + (decimal)273.15;
 						return newValue.ToString("##0") + " K";
 					}
 				}

@@ -150,12 +150,12 @@ namespace TORLANOR.ThermaPalm
                 // character, so a reading whose ToString returns an empty string would throw here.
                 if (s.ToString()[0].ToString() == "F")
                 {
-                    ListItem listItem = theList.Items.Add((ListItem)s);
+                    ListItem listItem = theList.Items.Add(s);
                     listItem.ForeColor = Color.Red;
                 }
                 else
                 {
-                    ListItem listItem = theList.Items.Add((ListItem)s);
+                    theList.Items.Add(s);
                 }
             }
             // With no readings, the list and detail label are hidden and only the centred "No
