@@ -79,11 +79,11 @@ namespace TORLANOR.ThermaPalm {
 
 			if (build >= 65 && build <= 123) // if the build is between A and z then show a letter
 			{
-				string illumReportVersion = string.Empty;
+				string letter = string.Empty;
 
-				illumReportVersion += System.Convert.ToChar(build);
+				letter += System.Convert.ToChar(build);
 
-				return illumReportVersion;
+				return letter;
 			}
 			else {
 				return string.Empty;

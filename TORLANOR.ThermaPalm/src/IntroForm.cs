@@ -39,7 +39,7 @@ namespace TORLANOR.ThermaPalm
             DisclaimerButton.SoundsEnabled = Settings.PlaySounds;
 			// The logo has no designer click handler, so a tap on it is wired here and leads to
 			// the contact result, like the contact label.
-			this.pictureBox2.Click += new System.EventHandler(this.pictureBox1_Click);
+			this.pictureBox2.Click += new System.EventHandler(this.pictureBox2_Click);
             ResourceManager picmanager = new ResourceManager("TORLANOR.ThermaPalm.logos", Assembly.GetExecutingAssembly());
             this.pictureBox2.Image = (Image)picmanager.GetObject("etilogo.bmp");
             // Generic Windows CE devices get a borderless form that fills the whole primary
@@ -82,7 +82,7 @@ namespace TORLANOR.ThermaPalm
             }
         }
 
-        private void CLC1_Click(object sender, EventArgs e)
+        private void Contact_Click(object sender, EventArgs e)
         {
             // Both the logo and contact label handlers forward their arguments here, so these
             // checks apply to them too.
@@ -107,14 +107,14 @@ namespace TORLANOR.ThermaPalm
             this.DialogResult = System.Windows.Forms.DialogResult.Cancel;
         }
 
-        private void pictureBox1_Click(object sender, EventArgs e)
+        private void pictureBox2_Click(object sender, EventArgs e)
         {
-            this.CLC1_Click(sender, e);
+            this.Contact_Click(sender, e);
         }
 
         private void ContactLabel_Click(object sender, EventArgs e)
         {
-            this.CLC1_Click(sender, e);
+            this.Contact_Click(sender, e);
         }
 
         /// <summary>
