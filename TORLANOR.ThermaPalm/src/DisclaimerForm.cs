@@ -38,8 +38,8 @@ namespace TORLANOR.ThermaPalm
 
         private void DisclaimerForm_Load(object sender, EventArgs e)
         {
-            // iCheck must be set before the form loads, or the checkbox starts unchecked.
-            this.checkBox1.Checked = iCheck;
+            // doNotShowChecked must be set before the form loads, or the checkbox starts unchecked.
+            this.checkBox1.Checked = doNotShowChecked;
             
             // Runs the layout once on load so the controls are placed before the first paint, even
             // if no resize has happened yet.
@@ -109,7 +109,7 @@ namespace TORLANOR.ThermaPalm
             this.Close();
         }
 
-        internal bool iCheck;
+        internal bool doNotShowChecked;
 
     }
 }

@@ -24,7 +24,7 @@ namespace TORLANOR.ThermaPalm
                     about.ShowDialog();
                 }
             }
-            if ((choice == DialogResult.Yes || !Settings.ShowDisclaimer) && !AcceptDisclaimer())
+            if ((choice == DialogResult.Yes || !Settings.DoNotShowDisclaimer) && !AcceptDisclaimer())
             {
                 return;
             }
@@ -46,13 +46,13 @@ namespace TORLANOR.ThermaPalm
         {
             using (DisclaimerForm disclaimer = new DisclaimerForm())
             {
-                disclaimer.iCheck = Settings.ShowDisclaimer;
+                disclaimer.doNotShowChecked = Settings.DoNotShowDisclaimer;
                 DialogResult result = disclaimer.ShowDialog();
                 if (result != DialogResult.OK && result != DialogResult.Yes)
                 {
                     return false;
                 }
-                Settings.ShowDisclaimer = result == DialogResult.OK;
+                Settings.DoNotShowDisclaimer = result == DialogResult.OK;
                 return true;
             }
         }

@@ -210,7 +210,7 @@ namespace TORLANOR.ThermaPalm
             set { SetRegistryString("DisplayDateAndTime", value.ToString()); }
             }
 
-        public static Boolean ShowDisclaimer
+        public static Boolean DoNotShowDisclaimer
             {
             get { return Boolean.Parse(GetRegistryString("ShowDisclaimer", "false")); }
             set { SetRegistryString("ShowDisclaimer", value.ToString()); }
