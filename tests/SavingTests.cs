@@ -103,7 +103,7 @@ namespace ThermaPalm.Tests
           On("MessageBoxForm", f => { warning = MessageOf(f); f.Close(); }));
         Assert.Equal(new[] { "SaveAReading", "MessageBoxForm" }, seen);
         Assert.Equal(DialogResult.OK, page.DialogResult);
-        Assert.Equal("Fridge", page.SelectedLabelID.Label);
+        Assert.Equal("Fridge", page.SelectedLabel.Label);
       }
       Assert.Equal("Freezer", preselected);
       Assert.Equal("The reading is out of range for this label.", warning);
@@ -116,7 +116,7 @@ namespace ThermaPalm.Tests
           On("SaveAReading", f => Click(Find<Control>(f, "ActionBtn1"))),
           On("MessageBoxForm", f => f.Close()));
         Assert.Equal(new[] { "SaveAReading" }, seen);
-        Assert.Equal("Freezer", page.SelectedLabelID.Label);
+        Assert.Equal("Freezer", page.SelectedLabel.Label);
       }
 
       // More labels than the list shows: the large scroll buttons appear beside it.
@@ -129,7 +129,7 @@ namespace ThermaPalm.Tests
           scrollButtons = Find<ListBoxExtension>(f, "theExtension").Visible;
           Menu(f, "Cancel").PerformClick();
         }));
-        Assert.Null(page.SelectedLabelID);
+        Assert.Null(page.SelectedLabel);
       }
       Assert.True(scrollButtons);
     }

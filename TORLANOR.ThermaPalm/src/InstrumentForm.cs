@@ -143,10 +143,10 @@ namespace TORLANOR.ThermaPalm
                 }
                 if (Settings.SkipNotes)
                 {
-                    SaveAReadingTwo.SaveReading(reading, decimalPlaces, chooseLabel.SelectedLabelID, "");
+                    SaveAReadingTwo.SaveReading(reading, decimalPlaces, chooseLabel.SelectedLabel, "");
                     return;
                 }
-                using (SaveAReadingTwo addNote = new SaveAReadingTwo(reading, decimalPlaces, chooseLabel.SelectedLabelID, probes.TypeOfProbe))
+                using (SaveAReadingTwo addNote = new SaveAReadingTwo(reading, decimalPlaces, chooseLabel.SelectedLabel, probes.TypeOfProbe))
                 {
                     addNote.ShowDialog(this);
                 }

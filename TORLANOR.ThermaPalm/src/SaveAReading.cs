@@ -10,7 +10,7 @@ using TORLANOR.RounderButtons.CF2;
 namespace TORLANOR.ThermaPalm
 {
 	/// <summary>
-	/// Modal dialog: choose the label a reading is stored under. On OK, SelectedLabelID holds the
+	/// Modal dialog: choose the label a reading is stored under. On OK, SelectedLabel holds the
 	/// chosen label; on Cancel it stays null.
 	/// </summary>
 	class SaveAReading : Form
@@ -18,7 +18,7 @@ namespace TORLANOR.ThermaPalm
 		#region Declarations
 		readonly decimal _Reading;
 
-		public Labels SelectedLabelID;
+		public Labels SelectedLabel;
 
 		private IContainer components;
 		private MainMenu mainMenu1;
@@ -81,8 +81,8 @@ namespace TORLANOR.ThermaPalm
 
 			listOfLabels.Items.Clear();
 			List<Labels> theSortedList = new List<Labels>();
-			TPBPDictionary<Labels> l = new TPBPDictionary<Labels>();
-			foreach (Labels lab in l)
+			TPBPDictionary<Labels> labels = new TPBPDictionary<Labels>();
+			foreach (Labels lab in labels)
 			{
 				// An entry synced without a value ("Default" or empty) is read as null: no label.
 				if (lab != null)
@@ -213,11 +213,11 @@ namespace TORLANOR.ThermaPalm
 		{
 			// Reached only with a selection: the menu item is disabled while SelectedIndex is -1
 			// and ActionBtn1_Click checks the same, so the cast never gets null here.
-			SelectedLabelID = (Labels)listOfLabels.SelectedItem;
+			SelectedLabel = (Labels)listOfLabels.SelectedItem;
 			// Both limits are exclusive of a warning: a reading equal to HighLimit or LowLimit
 			// passes. The warning only informs; the dialog still closes with OK and the label is
 			// kept.
-			if (this._Reading > SelectedLabelID.HighLimit || this._Reading < SelectedLabelID.LowLimit)
+			if (this._Reading > SelectedLabel.HighLimit || this._Reading < SelectedLabel.LowLimit)
 			{
 				MessageBox.Show("The reading is out of range for this label.", "Warning", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
 			}

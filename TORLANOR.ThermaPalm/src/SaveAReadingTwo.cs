@@ -15,7 +15,7 @@ namespace TORLANOR.ThermaPalm
     {
         private readonly IContainer components;
         private MainMenu mainMenu1;
-        private MenuItem SaveMenuItem;
+        private MenuItem SavedReadingsMenuItem;
         private Label noteLabel;
         private MenuItem CancelMenuItem;
         private RounderButtons.CF2.RoundedButtons AlternateSaveMechanism;
@@ -28,7 +28,7 @@ namespace TORLANOR.ThermaPalm
 
         private readonly decimal _Reading;
         private readonly int noDP;
-        private readonly Labels pil;
+        private readonly Labels selectedLabel;
 
         protected override void Dispose( bool disposing)
         {
@@ -43,7 +43,7 @@ namespace TORLANOR.ThermaPalm
         {
             ComponentResourceManager resources = new ComponentResourceManager(typeof(SaveAReadingTwo));
             this.mainMenu1 = new MainMenu();
-            this.SaveMenuItem = new MenuItem();
+            this.SavedReadingsMenuItem = new MenuItem();
             this.CancelMenuItem = new MenuItem();
             this.noteLabel = new Label();
             this.AlternateSaveMechanism = new RounderButtons.CF2.RoundedButtons();
@@ -57,13 +57,13 @@ namespace TORLANOR.ThermaPalm
             // 
             // mainMenu1
             // 
-            this.mainMenu1.MenuItems.Add(this.SaveMenuItem);
+            this.mainMenu1.MenuItems.Add(this.SavedReadingsMenuItem);
             this.mainMenu1.MenuItems.Add(this.CancelMenuItem);
             // 
-            // SaveMenuItem
+            // SavedReadingsMenuItem
             // 
-            this.SaveMenuItem.Text = "Saved Readings";
-            this.SaveMenuItem.Click += new EventHandler(SaveMenuItem_Click);
+            this.SavedReadingsMenuItem.Text = "Saved Readings";
+            this.SavedReadingsMenuItem.Click += new EventHandler(SavedReadingsMenuItem_Click);
             // 
             // CancelMenuItem
             // 
@@ -186,7 +186,7 @@ namespace TORLANOR.ThermaPalm
             this.Menu = this.mainMenu1;
             this.Name = "SaveAReadingTwo";
             this.Text = "Save Reading";
-            this.Load += new EventHandler(SaveAReading_Load);
+            this.Load += new EventHandler(SaveAReadingTwo_Load);
             this.Resize += new EventHandler(SaveAReadingTwo_Resize);
             this.KeyDown += new KeyEventHandler(SaveAReadingTwo_KeyDown);
             this.ResumeLayout(false);
@@ -203,9 +203,9 @@ namespace TORLANOR.ThermaPalm
             this.InitializeComponent();
              _Reading = Reading;
             this.noDP = noDP;
-            pil = selLabel;
+            selectedLabel = selLabel;
             this.StoredReadingValueLabel.Text = ItemFormatting.FormatForDisplay(Reading, pt);
-            ItemFormatting.ColourText(Reading, pil, StoredReadingValueLabel);
+            ItemFormatting.ColourText(Reading, selectedLabel, StoredReadingValueLabel);
 
             
             listOfNotes.PlaySounds = Settings.PlaySounds;
@@ -230,7 +230,7 @@ namespace TORLANOR.ThermaPalm
         /// After the saved-readings dialog closes the form is redrawn so it does not show remnants
         /// of the dialog.
         /// </summary>
-        private void SaveMenuItem_Click(object sender, EventArgs e)
+        private void SavedReadingsMenuItem_Click(object sender, EventArgs e)
         {
             SavedReadingsPage srp = new SavedReadingsPage();
             srp.ShowDialog();
@@ -239,7 +239,7 @@ namespace TORLANOR.ThermaPalm
             this.Refresh();
         }
 
-        private void SaveAReading_Load(object sender, EventArgs e)
+        private void SaveAReadingTwo_Load(object sender, EventArgs e)
         {
             TPBPDictionary<SavedReading> myReadings = new TPBPDictionary<SavedReading>();
             // The number shown is predicted the same way SaveReading assigns OIDs (count plus
@@ -264,23 +264,23 @@ namespace TORLANOR.ThermaPalm
                 rootnote.Note = "<blank>";
                 listOfNotes.Items.Insert(0,rootnote);
 
-                foreach (Notes n1 in SortList)
+                foreach (Notes note in SortList)
                 {
-                    if (n1 != null)
+                    if (note != null)
                     {
-                        if (n1.Note == Settings.LastSavedNote)
+                        if (note.Note == Settings.LastSavedNote)
                             {
                                 listOfNotes.CodeIsChangingSelectedIndex = true;
                                 // Add returns the item it added, so IndexOf gives that item's
                                 // index, which is what gets assigned. The flag is raised around
                                 // the change so the handler treats it as code-driven and plays no
                                 // click sound.
-                                listOfNotes.SelectedIndex = listOfNotes.Items.IndexOf(listOfNotes.Items.Add(n1));
+                                listOfNotes.SelectedIndex = listOfNotes.Items.IndexOf(listOfNotes.Items.Add(note));
                                 listOfNotes.CodeIsChangingSelectedIndex = false;
-                                teBox.Text = n1.Note;
+                                teBox.Text = note.Note;
                             }
                             else
-                                listOfNotes.Items.Add(n1);
+                                listOfNotes.Items.Add(note);
                     }
                 }
                 // When no stored note matches the last saved note, the blank entry is selected and
@@ -327,7 +327,7 @@ namespace TORLANOR.ThermaPalm
             noteErrorIcon.Visible = invalidNote;
             if (invalidNote)
                 return;
-            SaveReading(_Reading, noDP, pil, teBox.Text);
+            SaveReading(_Reading, noDP, selectedLabel, teBox.Text);
             DialogResult = DialogResult.OK;
         }
 

@@ -37,7 +37,7 @@ namespace TORLANOR.ThermaPalm
             // OKmi
             // 
             this.OKmi.Text = "OK";
-            this.OKmi.Click += new System.EventHandler(this.menuItem1_Click);
+            this.OKmi.Click += new System.EventHandler(this.OKmi_Click);
             // 
             // HELPmi
             // 
@@ -180,7 +180,7 @@ namespace TORLANOR.ThermaPalm
         }
         #endregion
         #region Menu Item Handlers
-        private void menuItem1_Click(object sender, EventArgs e)
+        private void OKmi_Click(object sender, EventArgs e)
         {
             DialogResult = DialogResult.OK;
         }
@@ -258,39 +258,39 @@ namespace TORLANOR.ThermaPalm
                     }
                 }
                 TPBPDictionary<Labels> label_list = new TPBPDictionary<Labels>();
-                Labels labelName = new Labels();
-                // TryGetValue sets labelName to the default (null for a class) when the key is
+                Labels label = new Labels();
+                // TryGetValue sets label to the default (null for a class) when the key is
                 // missing, which is why null is checked below rather than relying on the new
                 // Labels above.
-                label_list.TryGetValue((int)((SavedReading)((ListItem)theList.SelectedItem).Tag).Label, out labelName);
+                label_list.TryGetValue((int)((SavedReading)((ListItem)theList.SelectedItem).Tag).Label, out label);
 
                 TPBPDictionary<Users> user_list = new TPBPDictionary<Users>();
                 Users user = new Users();
                 user_list.TryGetValue((int)((SavedReading)((ListItem)theList.SelectedItem).Tag).User, out user);
 
                 SavedReading selected = (SavedReading)((ListItem)theList.SelectedItem).Tag;
-                string ln = string.Empty;
+                string labelText = string.Empty;
                 // Missing labels and labels with a null name both show as an empty place.
-                if (labelName != null)
+                if (label != null)
                 {
-                    ln = labelName.Label;
-                    if (ln == null)
+                    labelText = label.Label;
+                    if (labelText == null)
                     {
-                        ln = string.Empty;
+                        labelText = string.Empty;
                     }
                 }
                 else
                 {
-                    ln = String.Empty;
+                    labelText = String.Empty;
                 }
-                string un = String.Empty;
+                string userName = String.Empty;
                 if (user != null)
                 {
-                    un = user.Username;
+                    userName = user.Username;
                 }
                 // Example: reading 12 taken at Kitchen by Sam with note "ok" shows "Reading #12;
                 // Taken from Kitchen by Sam; Note: ok".
-                ExtNoteLabel.Text = String.Format("Reading #{0}; Taken from {1} by {2}; Note: {3}", selected.OID, ln, un, selected.Note);
+                ExtNoteLabel.Text = String.Format("Reading #{0}; Taken from {1} by {2}; Note: {3}", selected.OID, labelText, userName, selected.Note);
 
             }
         }
@@ -320,7 +320,7 @@ namespace TORLANOR.ThermaPalm
             // Enter closes the form the same way as the OK menu item.
             if (e.KeyCode == Keys.Enter)
             {
-                this.menuItem1_Click(sender, e);
+                this.OKmi_Click(sender, e);
             }
         }
     }
