@@ -19,7 +19,7 @@ namespace TORLANOR.ThermaPalm
 
         private DateTime _ReadingOccurredAt;
         /// <summary>
-        /// Always held in Celsius. ConvertToF converts to the chosen units only when text is built,
+        /// Always held in Celsius. ConvertToUnits converts to the chosen units only when text is built,
         /// so changing the units setting never alters stored data.
         /// </summary>
         private decimal _ReadingInC;
@@ -127,11 +127,11 @@ namespace TORLANOR.ThermaPalm
             result.Append(" ");
             result.Append(this.ReadingOccurredAt.ToShortTimeString());
             result.Append(" ");
-            result.Append(this.ConvertToF(this.ReadingInC));
+            result.Append(this.ConvertToUnits(this.ReadingInC));
             result.Append(" ");
 
-            IDictionary<int, Labels> label = new TPBPDictionary<Labels>();
-            object currentlabel = label[(int)this.Label];
+            IDictionary<int, Labels> labels = new TPBPDictionary<Labels>();
+            object currentlabel = labels[(int)this.Label];
             if (currentlabel != null)
             {
                 result.Append(currentlabel.ToString());
@@ -181,7 +181,7 @@ namespace TORLANOR.ThermaPalm
         /// Units are read from Settings on every call, so the text follows the current setting. Any
         /// units value other than Celcius or Farenheit is shown as Kelvin.
         /// </summary>
-        private string ConvertToF(decimal value)
+        private string ConvertToUnits(decimal value)
         {
             if (this.CapturedInDP == 2)
             {

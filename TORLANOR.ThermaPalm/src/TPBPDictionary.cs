@@ -282,10 +282,10 @@ namespace TORLANOR.ThermaPalm
         foreach (string key in keys)
         {
           // Each value is read as a T and its OID listed.
-          T label = new T();
-          label.DeSerialize((string)_regKey.GetValue(key));
+          T item = new T();
+          item.DeSerialize((string)_regKey.GetValue(key));
 
-          list.Add((int)label.OID);
+          list.Add((int)item.OID);
         }
         return list;
       }

@@ -10,7 +10,7 @@ namespace TORLANOR.ThermaPalm
     {
       private TPBPDictionary<T> _master;
       string[] entries;
-      private int eo;
+      private int position;
 
       public TPBPDictionaryEnumerator(TPBPDictionary<T> master)
       {
@@ -18,7 +18,7 @@ namespace TORLANOR.ThermaPalm
         // Snapshot of value names taken once; values added or deleted later are not seen, and
         // reading a name deleted since then makes Current fail.
         entries = _master._regKey.GetValueNames();
-        eo = 0;
+        position = 0;
       }
 
       #region IEnumerator<T> Members
@@ -28,13 +28,13 @@ namespace TORLANOR.ThermaPalm
         get
         {
           T item = new T();
-          // eo is one past the current entry, because MoveNext increments before the bounds check.
-          string data = (string)_master._regKey.GetValue(entries[eo-1]);
+          // position is one past the current entry, because MoveNext increments before the bounds check.
+          string data = (string)_master._regKey.GetValue(entries[position-1]);
           // A stored "Default" string stands for no item, as do strings of one character or fewer.
           if (data.CompareTo("Default") == 0) return default(T);
             if (data.Length > 1)
             {
-              item.DeSerialize((string)_master._regKey.GetValue(entries[eo-1]));
+              item.DeSerialize((string)_master._regKey.GetValue(entries[position-1]));
               return item;
             }
             else return default(T);
@@ -64,15 +64,15 @@ namespace TORLANOR.ThermaPalm
 
       public bool MoveNext()
       {
-        eo++;
-        // With n names, MoveNext returns true n times, leaving eo at 1 to n.
-        if (eo > entries.GetLength(0)) return false;
+        position++;
+        // With n names, MoveNext returns true n times, leaving position at 1 to n.
+        if (position > entries.GetLength(0)) return false;
         else return true;
       }
 
       public void Reset()
       {
-        eo = 0;
+        position = 0;
       }
       #endregion
     }
