@@ -47,7 +47,7 @@ namespace TORLANOR.ThermaPalm
         private System.Windows.Forms.Panel panelDeg;
         private System.Windows.Forms.Panel panelDP;
 
-        public DisplayPage(ProbeType tP)
+        public DisplayPage(ProbeType probeType)
         {
             radioButtonsDeg = new List<Control>(0);
             radioButtonsDP = new List<Control>(0);
@@ -65,7 +65,7 @@ namespace TORLANOR.ThermaPalm
             menuItem1.Text = resources.getString("HELP");
             OKBtn.Text = resources.getString("OK");
 
-            theProbe = tP;
+            theProbe = probeType;
 
             if (SystemInformation2.IsGenericWindowsCE)
             {
@@ -208,20 +208,20 @@ namespace TORLANOR.ThermaPalm
 
         private void menuItem1_Click(System.Object sender, System.EventArgs e)
         {
-            var CurrentDirectory = System.IO.Path.GetDirectoryName(
+            var assemblyDirectory = System.IO.Path.GetDirectoryName(
                 System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
 
-            var root = System.IO.Path.Combine(CurrentDirectory, "help.html");
-            TORLANOR.Help2.ShowHelp(this, root, "DisplaySettingsHelp");
+            var helpPath = System.IO.Path.Combine(assemblyDirectory, "help.html");
+            TORLANOR.Help2.ShowHelp(this, helpPath, "DisplaySettingsHelp");
         }
 
         private void DisplayPage_HelpRequested(System.Object sender, System.Windows.Forms.HelpEventArgs hlpevent)
         {
-            var CurrentDirectory = System.IO.Path.GetDirectoryName(
+            var assemblyDirectory = System.IO.Path.GetDirectoryName(
                 System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
 
-            var root = System.IO.Path.Combine(CurrentDirectory, "help.html");
-            TORLANOR.Help2.ShowHelp(this, root, "DisplaySettingsHelp");
+            var helpPath = System.IO.Path.Combine(assemblyDirectory, "help.html");
+            TORLANOR.Help2.ShowHelp(this, helpPath, "DisplaySettingsHelp");
         }
 
         private void DisplayPage_Resize(System.Object sender, System.EventArgs e)

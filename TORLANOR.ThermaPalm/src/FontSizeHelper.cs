@@ -81,11 +81,11 @@ namespace TORLANOR.ThermaPalm {
         /// pixels, the fallback size.
         /// </summary>
         internal static void ScaleForFontSize(Control thecontrol, Dictionary<Control, Size> originalSize) {
-            int SC = (int)FontSizeHelper.SystemFontSizeInPixels;
+            int fontPixels = (int)FontSizeHelper.SystemFontSizeInPixels;
             // Multiplied before the integer division, so only the final result is rounded down.
-            // For height 100 and SC 13: 100 * 13 = 1300, then 1300 / 11 = 118.
-            thecontrol.Height = originalSize[thecontrol].Height * SC / 11;
-            thecontrol.Width = originalSize[thecontrol].Width * SC / 11;
+            // For height 100 and fontPixels 13: 100 * 13 = 1300, then 1300 / 11 = 118.
+            thecontrol.Height = originalSize[thecontrol].Height * fontPixels / 11;
+            thecontrol.Width = originalSize[thecontrol].Width * fontPixels / 11;
             // Labels get 10 extra pixels of height after scaling.
             if (thecontrol is Label)
                 thecontrol.Height += 10;

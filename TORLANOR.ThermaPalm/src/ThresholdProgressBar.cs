@@ -60,17 +60,17 @@ namespace TORLANOR.ThermaPalm {
 
             // The threshold is 25% of the span from Minimum to Maximum, e.g. range 0-100 gives 25.
             if (this.Value - this.Minimum >= (this.Maximum-this.Minimum) * .25) {
-                double start = 1.0 * (this.Value - this.Minimum) / (this.Maximum-this.Minimum);
-                // With range 0-100 and Value 50, start is 0.5 and the green width is 0.5 * Width,
+                double fraction = 1.0 * (this.Value - this.Minimum) / (this.Maximum-this.Minimum);
+                // With range 0-100 and Value 50, fraction is 0.5 and the green width is 0.5 * Width,
                 // half of the control.
                 using (SolidBrush br = new SolidBrush(Color.Green))
-                    e.Graphics.FillRectangle(br, 0, 0, (int)(start * Width), Height);
+                    e.Graphics.FillRectangle(br, 0, 0, (int)(fraction * Width), Height);
             } else {
-                double start = 1.0 * (this.Value - this.Minimum) / (this.Maximum-this.Minimum);
+                double fraction = 1.0 * (this.Value - this.Minimum) / (this.Maximum-this.Minimum);
                 // Below the threshold the red width is proportional to the reading, e.g. Value 10
                 // of 0-100 gives a tenth of Width.
                 using (SolidBrush br = new SolidBrush(Color.Red))
-                    e.Graphics.FillRectangle(br, 0, 0, (int)(start * Width), Height);
+                    e.Graphics.FillRectangle(br, 0, 0, (int)(fraction * Width), Height);
             }
 
         }
