@@ -224,7 +224,7 @@ namespace TORLANOR
 		private const byte MB_PROBETYPE = 30;
 		private const byte MB_THERMCONV = 40;
 		private const byte MB_INTERNALCONV = 41;
-		private const byte MB_THERMCONV_DONTWAIT = (byte)50;
+		private const byte MB_THERMCONV_DONTWAIT = 50;
 		private const byte MB_THERM_READ = 60;
 
 		private const byte MB_FLASHADDRESS = 100;
@@ -811,7 +811,7 @@ namespace TORLANOR
                         dtNextSampleTime = baseTime + sUpdateInterval * 1000 * 10;
                     }
 
-                    Thread.Sleep((int)(Convert.ToInt32(waitTime.TotalMilliseconds)));
+                    Thread.Sleep(Convert.ToInt32(waitTime.TotalMilliseconds));
 
 
                 }
@@ -1446,9 +1446,9 @@ namespace TORLANOR
 				// example, pC = 34 12 is sent as 12 34.
 				for (i = 0; i < rByteCount; i += 2)
 				{
-					tByte[7 + i + 1] = (byte)pC[j];
+					tByte[7 + i + 1] = pC[j];
 					j++;
-					tByte[7 + i] = (byte)pC[j];
+					tByte[7 + i] = pC[j];
 					j++;
 				}
 
@@ -2423,7 +2423,7 @@ namespace TORLANOR
 		/// </summary>
 		public double pt1000_GetAmbientCorrection(double t)
 		{
-			if (ambientTemp < (double)20.0)
+			if (ambientTemp < 20.0)
 			{
 				return ((20.0 - ambientTemp) / 10.0 * (1.086E-5 * t + 3.0E-3));
 			}
@@ -2585,7 +2585,7 @@ namespace TORLANOR
 				return false;
 			}
 
-			conversionCounter = (Byte)((ui32Tmp & (UInt32)0xFF000000) >> 24);
+			conversionCounter = (Byte)((ui32Tmp & 0xFF000000) >> 24);
 
 			// The probe's counter may be equal to ours or one ahead of it, with 255 followed by
 			// 128. Any other value means the probe was reset or swapped, so all of its data is
@@ -2721,7 +2721,7 @@ namespace TORLANOR
 			// now calc the temperature
 			if (PT.numCalPoints <= 1)
 			{
-				x0 = (int) PT.calPoint[0];
+				x0 = PT.calPoint[0];
 				x1 = calTotRes[0];
 				if (ProbeType == PalmProbeType.PT1000)
 				{
@@ -2755,7 +2755,7 @@ namespace TORLANOR
 				x = PT.calPoint[i];
 
 				f0 = calTotRes[i];
-				x0 = (int) PT.calPoint[i - 1];
+				x0 = PT.calPoint[i - 1];
 				x1 = calTotRes[i - 1];
 			}
 
@@ -2771,7 +2771,7 @@ namespace TORLANOR
 					 * it does.
 					 */
 				if (x0 >= x)
-					x0 = (int) x - 1;
+					x0 = x - 1;
 
 				// This interpolates the total resistance linearly between the two cal points. For
 				// example, with counts 100000..200000 mapped to 900..1100 Ohm, 150000 gives 1000
@@ -2830,7 +2830,7 @@ namespace TORLANOR
 				// OK, we have two calibration points in M and T. Use these.
 
 				if (x0 <= x)
-					x0 = (int) x + 1;
+					x0 = x + 1;
 
 				// Thermistor interpolation is done on reciprocal counts against conductance
 				// (5760/R), which is close to linear for this input stage.
@@ -2843,9 +2843,9 @@ namespace TORLANOR
 
 				// The conductance is clamped so that R stays between 5.1 Ohm and about 3.1e6 Ohm
 				// before the logarithm in pt1000_HartSteinhart.
-				if (rImpedance < (double)1.8534211878573174E-3)
+				if (rImpedance < 1.8534211878573174E-3)
 				{
-					rImpedance = (double)1.8534211878573174E-3;
+					rImpedance = 1.8534211878573174E-3;
 				}
 				else if (rImpedance > 1129.4117647058824)
 				{

@@ -216,7 +216,7 @@ namespace TORLANOR {
             this.Width = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Width;
             // The band height is taken as 4 times the font pixel size, e.g. 4 * 11 = 44. The label
             // is centred inside that band.
-            SPLabel.Top = (int)( (uint)(4*SystemFontSizeInPixels) - SPLabel.Height) / 2;
+            SPLabel.Top = (int)( 4*SystemFontSizeInPixels - SPLabel.Height) / 2;
             Invalidate();
         }
     }

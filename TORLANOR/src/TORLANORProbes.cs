@@ -46,7 +46,7 @@ namespace TORLANOR
             this.NumberOfValidDecimalPlaces = ppt == PalmProbeType.PTTP ? 2 : 1;
             this.ReadingTakenAt = value.ReadingTime;
             // The value goes through double before decimal, so it is limited to double precision.
-            this.Value = (decimal)(double)value.Reading;
+            this.Value = (decimal)value.Reading;
         }
 
         internal NewReadingEventArgs(USBProbe.USBProbeObject.NewReadingEventArgs value)
