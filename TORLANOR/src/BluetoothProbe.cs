@@ -298,14 +298,11 @@ namespace TORLANOR
 
         internal GPICReturnValue GetProbeInputChoices()
         {
-            GPICReturnValue result;
-            result = new GPICReturnValue() { 
+            return new GPICReturnValue() { 
                 Input1Name = String.IsNullOrEmpty(bp.Sensor1Name) ? "Sensor 1" : bp.Sensor1Name, 
                 Input2Name = String.IsNullOrEmpty(bp.Sensor2Name) ? "Sensor 2" : bp.Sensor2Name,
                 selectedInput = selectedInput
             };
-
-            return result;
         }
 
         internal void SetBluetoothInput(int value)

@@ -99,8 +99,7 @@ namespace TORLANOR
                 // Checked again here because a handler may be removed between queuing and running.
                 if (startScanHandlers!=null)
                 {
-                    System.EventArgs s = new System.EventArgs();
-                    startScanHandlers(null, s);
+                    startScanHandlers(null, new System.EventArgs());
                 }
             }
             catch (NullReferenceException)
@@ -114,8 +113,7 @@ namespace TORLANOR
             {
                 if (endScanHandlers!=null)
                 {
-                    System.EventArgs s = new System.EventArgs();
-                    endScanHandlers(null, s);
+                    endScanHandlers(null, new System.EventArgs());
                 }
             }
             catch (NullReferenceException)

@@ -51,10 +51,9 @@ namespace TORLANOR
         /// <returns>The HashCode</returns>
         public override int GetHashCode()
         {
-            int hashCode = CalDay;
             // Hashes the same five fields Equals compares, so equal probes always get equal hash
             // codes. A null SerialNo or ProbeType, as in a default struct, hashes as 0.
-            return hashCode.GetHashCode() + this.CalMonth.GetHashCode() +
+            return this.CalDay.GetHashCode() + this.CalMonth.GetHashCode() +
                    this.CalYear.GetHashCode() + (this.SerialNo == null ? 0 : this.SerialNo.GetHashCode()) +
                    (this.ProbeType == null ? 0 : this.ProbeType.GetHashCode());
         }

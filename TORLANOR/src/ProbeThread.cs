@@ -1072,7 +1072,6 @@ namespace TORLANOR
 
         public PPRetType ci_ResetProbe(ref bool rbResult)
         {
-            PPRetType vRetVal = PPRetType.NoError;
             PPRetType retVal;
             lock (PalmProbe.LockCOMObject)
             {
@@ -1084,7 +1083,7 @@ namespace TORLANOR
                 {
                     rbResult = false;
                 }
-                retVal = vRetVal;
+                retVal = PPRetType.NoError;
             }
             return retVal;
         }
@@ -1193,11 +1192,9 @@ namespace TORLANOR
 
         public PPRetType ci_GetNextSampleTime(out DateTime result)
         {
-            DateTime vTmpDate;
             lock (PalmProbe.LockCOMObject)
             {
-                vTmpDate = initTime.AddTicks(dtNextSampleTime - initTickCount);
-                result = vTmpDate;
+                result = initTime.AddTicks(dtNextSampleTime - initTickCount);
             }
             return PPRetType.NoError;
 
@@ -1735,7 +1732,6 @@ namespace TORLANOR
 		public bool pt1000_ReadCalDate(ref Int16 rYear, ref byte rMonth, ref byte rDay)
 		{
 			Int32 cal;
-			Int32 calDate;
 			byte[] buf = new byte[4];
 
 			if (!comms_ReadFlash(1, ProbeFlashAddress.CalDate, 2, ref buf))
@@ -1743,9 +1739,7 @@ namespace TORLANOR
 				return false;
 			}
 
-			calDate = BitConverter.ToInt32(buf, 0);
-
-			cal = calDate;
+			cal = BitConverter.ToInt32(buf, 0);
 
 			// The packed date keeps the year in bits 16-26, the month in bits 8-11 and the day in
 			// bits 0-4. For example, 0x07E80315 gives year 2024, month 3, day 21.
@@ -2098,8 +2092,7 @@ namespace TORLANOR
 		/// </summary>
 		private static double pt1000_InvParallelRes(double RP, double R1)
 		{
-			double R2 = (R1 * RP / (R1 - RP));
-			return R2;
+			return (R1 * RP / (R1 - RP));
 		}
 
 		/// <summary>
@@ -2900,8 +2893,7 @@ namespace TORLANOR
         public static Int64 QueryPerformanceCounter()
         {
             Int64 Time = 0;
-            int ret = QueryPerformanceCounterCE(ref Time);
-            if (ret == 0)
+            if (QueryPerformanceCounterCE(ref Time) == 0)
             {
                 throw new SystemException("The hardware does not support a high frequency counter.");
             }
@@ -2912,8 +2904,7 @@ namespace TORLANOR
         public static Int64 QueryPerformanceFrequency()
         {
             Int64 Freq = 0;
-            int ret = QueryPerformanceFrequencyCE(ref Freq);
-            if (ret == 0)
+            if (QueryPerformanceFrequencyCE(ref Freq) == 0)
             {
                 throw new System.SystemException("The hardware does not support a high frequency counter.");
             }

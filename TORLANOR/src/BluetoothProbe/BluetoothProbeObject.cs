@@ -523,10 +523,9 @@ namespace BluetoothProbe
 
         private static byte[] MakeCalValue(decimal value)
         {
-            ulong cbts = (ulong)((value + 300.0m) * 100000m);
             // Uses the same scale as temperatures: a cal value of -40 becomes 26,000,000. The same
             // range limits apply.
-            return BitConverter.GetBytes(cbts);
+            return BitConverter.GetBytes((ulong)((value + 300.0m) * 100000m));
         }
 
         private static uint MakeDateTime(DateTime value)
@@ -835,8 +834,7 @@ namespace BluetoothProbe
             // becomes 32,550,000. Only the low 4 of the 8 bytes are copied, so values must lie
             // between -300 and 42649.67295 to fit a u32. Below -300 the cast to ulong throws
             // OverflowException.
-            ulong cbts = (ulong)((value + 300.0m) * 100000m);
-            return BitConverter.GetBytes(cbts);
+            return BitConverter.GetBytes((ulong)((value + 300.0m) * 100000m));
         }
 
         private static byte MakeTypeAndUnits(SensorTypes sensorTypes, Units units)
