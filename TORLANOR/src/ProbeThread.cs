@@ -249,11 +249,11 @@ namespace TORLANOR
 
 		private PalmProbeType ProbeType = PalmProbeType.Unknown;		// Unknown, PT1000 or PTTP
 
-		private double[] calTotRes = new double[6];
+		private double[] calTotRes = new double[MAXCALPOINTS];
 
 		private UInt16 gCRC;
 
-		private uint[] AtoD = new uint[8];
+		private uint[] AtoD = new uint[MAXATODSAMPLES];
 
 		private Serial.Port m_CommPort;
 		public string m_sComPort;
@@ -970,7 +970,7 @@ namespace TORLANOR
                 }
                 else
                 {
-                    result = -5555.55;
+                    result = dNO_READING_YET;
                     retVal = TORLANOR.PPRetType.NoProbe;
                 }
             }
@@ -2675,7 +2675,7 @@ namespace TORLANOR
 				AtoD[0] = ui32Tmp;
 
 				// Make sure all are populated (when we start up)
-				for (i = 1; i < 8; i++)
+				for (i = 1; i < MAXATODSAMPLES; i++)
 				{
 					// Empty slots right after start-up are filled forward from the newest sample,
 					// so the first average is not pulled toward zero.
@@ -2704,7 +2704,7 @@ namespace TORLANOR
 				else
 				{
 					// Reset array to this sample
-					for (i = 0; i < 8; i++)
+					for (i = 0; i < MAXATODSAMPLES; i++)
 					{
 						AtoD[i] = ui32Tmp;
 					}

@@ -400,7 +400,7 @@ namespace TORLANOR
             TypeOfProbe = ProbeType.CheckingForSerialProbe;
             EventHandler<NewReadingEventArgs> newReading = _newReading;
             if (newReading != null)
-                newReading(this, new NewReadingEventArgs(-5555.55m, DateTime.Now, 0));
+                newReading(this, new NewReadingEventArgs(BluetoothProbeNewReadingEventArgs.NoReading, DateTime.Now, 0));
 
             if (USBProbe.IsUSBProbeAttached)
                 SetActiveProbe(ProbeType.LowCostUSBProbe);
@@ -599,7 +599,7 @@ namespace TORLANOR
             // Generate a bad reading so no readings go to PC!
             EventHandler<NewReadingEventArgs> newReading = _newReading;
             if (newReading != null)
-                newReading(sender, new NewReadingEventArgs(-5555.55m, DateTime.Now, 0));
+                newReading(sender, new NewReadingEventArgs(BluetoothProbeNewReadingEventArgs.NoReading, DateTime.Now, 0));
             TypeOfProbe = ProbeType.CheckingForSerialProbe;
             // The sentinel reading goes out before teardown so subscribers stop using the old
             // value.
@@ -724,7 +724,7 @@ namespace TORLANOR
                 SetActiveProbe(ProbeType.CheckingForSerialProbe);
                 EventHandler<NewReadingEventArgs> newReading = _newReading;
                 if (newReading != null)
-                    newReading(sender, new NewReadingEventArgs(-5555.55m, DateTime.Now, 0));
+                    newReading(sender, new NewReadingEventArgs(BluetoothProbeNewReadingEventArgs.NoReading, DateTime.Now, 0));
             }
             else if (e.IsConnected == true)
                 SetActiveProbe(ProbeType.LowCostUSBProbe);

@@ -401,7 +401,7 @@ namespace BluetoothProbe
                 if (serialLength > 9)
                     serialLength = 9;
                 for (int i = 0; i < 9; i++)
-                    bytes[i + 4] = 0;                
+                    bytes[i + (int)PacketOffsets.SerialNumber] = 0;                
                 CopyArray(serialArray, 0, bytes, PacketOffsets.SerialNumber, serialLength);
             }
             if ((value & DetailsToUpdate.HighLimit1) > 0)
