@@ -75,11 +75,11 @@ namespace TORLANOR
             }
         }
 
-        internal static void GenerateEvent(PalmProbeEventArgs a)
+        internal static void GenerateEvent(PalmProbeEventArgs args)
         {
             // Handlers run on a thread-pool thread, so slow subscriber code does not hold up the
             // caller that raised the reading.
-            if (readingHandlers != null) ThreadPool.QueueUserWorkItem(new WaitCallback(GEWCB), a);
+            if (readingHandlers != null) ThreadPool.QueueUserWorkItem(new WaitCallback(GenerateEventCB), args);
         }
 
         internal static void GenerateStartEvent()
@@ -126,13 +126,13 @@ namespace TORLANOR
         /// call, the call throws NullReferenceException. That exception is swallowed below. Any
         /// other exception from a handler is not caught here.
         /// </summary>
-        internal static void GEWCB(Object stateInfo)
+        internal static void GenerateEventCB(Object stateInfo)
         {
-            PalmProbeEventArgs a = (PalmProbeEventArgs)stateInfo;
+            PalmProbeEventArgs args = (PalmProbeEventArgs)stateInfo;
             try
             {
                 if (readingHandlers!=null)
-                    readingHandlers(null, a);
+                    readingHandlers(null, args);
             }
             catch (NullReferenceException)
             {

@@ -371,7 +371,7 @@ namespace TORLANOR
 		public void dse_GetReadingConversionResult()
 		{
 
-			if (dse_Simulator())
+			if (dse_CalculateReading())
 			{
 				SetError(ProbeError.NoError);
 				dtSampleTime = DateTime.Now;
@@ -2290,7 +2290,7 @@ namespace TORLANOR
 				UInt16 Sample;
 				for (Sample = 0; Sample < MAXATODSAMPLES; Sample++)
 				{
-					// The A-to-D history is cleared so the averaging in dse_Simulator does not mix
+					// The A-to-D history is cleared so the averaging in dse_CalculateReading does not mix
 					// samples from a different probe or from before the reset.
 					AtoD[Sample] = 0;
 				}
@@ -2456,7 +2456,7 @@ namespace TORLANOR
 			if (bRet)
 			{
 				// The counter runs 128..255 and then wraps back to 128. It must match the probe's
-				// own counter, which dse_Simulator checks.
+				// own counter, which dse_CalculateReading checks.
 				if (ConversionCounter == 255)
 				{
 					ConversionCounter = 128;
@@ -2546,7 +2546,7 @@ namespace TORLANOR
 		/// This reads a finished conversion and turns it into dLastReading. It returns false and
 		/// sets Error on a read failure, an out-of-range count or an out-of-range temperature.
 		/// </summary>
-		public bool dse_Simulator()
+		public bool dse_CalculateReading()
 		{
 			double rImpedance;
 			UInt32 ui32Tmp;
