@@ -111,9 +111,9 @@ namespace TORLANOR
 
         private void WriteThread()
         {
-            global::BluetoothProbe.BluetoothProbeObject pc = new  global::BluetoothProbe.BluetoothProbeObject();
+            global::BluetoothProbe.BluetoothProbeObject probe = new  global::BluetoothProbe.BluetoothProbeObject();
             // The request is built once and the same bytes are sent on every cycle.
-            byte[] b = pc.GetRetrieveInformationStructure(global::BluetoothProbe.DetailsToUpdate.All, 0);
+            byte[] request = probe.GetRetrieveInformationStructure(global::BluetoothProbe.DetailsToUpdate.All, 0);
             while (!_writeThreadToQuit)
             {
                 // With no interval set, requests are sent back to back, only yielding between
@@ -132,7 +132,7 @@ namespace TORLANOR
                 {
                     try
                     {
-                        _stream.Write(b, 0, global::BluetoothProbe.BluetoothProbeObject.packetSize);
+                        _stream.Write(request, 0, global::BluetoothProbe.BluetoothProbeObject.packetSize);
                     }
                     catch (IOException)
                     {
@@ -318,11 +318,11 @@ namespace TORLANOR
         {
             // A fresh object, so only the names are sent and the cached probe data in the field
             // stays as it is.
-            global::BluetoothProbe.BluetoothProbeObject bp = new global::BluetoothProbe.BluetoothProbeObject();
-            bp.Sensor1Name = input1;
-            bp.Sensor2Name = input2;
-            byte[] b = bp.GetSetInformationStructure(global::BluetoothProbe.DetailsToUpdate.ProbeName, 0, false);
-            _stream.Write(b, 0, b.Length);
+            global::BluetoothProbe.BluetoothProbeObject names = new global::BluetoothProbe.BluetoothProbeObject();
+            names.Sensor1Name = input1;
+            names.Sensor2Name = input2;
+            byte[] packet = names.GetSetInformationStructure(global::BluetoothProbe.DetailsToUpdate.ProbeName, 0, false);
+            _stream.Write(packet, 0, packet.Length);
         }
     }
 }

@@ -620,9 +620,9 @@ namespace TORLANOR
 
         void _bluetoothProbe_ButtonPressed(object sender, EventArgs e)
         {
-            EventHandler<EventArgs> newReading = _buttonPressed;
-            if (newReading != null)
-                newReading(sender, e);
+            EventHandler<EventArgs> buttonPressed = _buttonPressed;
+            if (buttonPressed != null)
+                buttonPressed(sender, e);
         }
 
         static ProbeType ConvertPalmProbeTypeToProbeType(PalmProbeType ppt)

@@ -569,13 +569,13 @@ namespace BluetoothProbe
             {
                 SerialNumber = "NO SERIAL";
             }
-            string tmpSensor1Name = Encoding.ASCII.GetString(value, (int)PacketOffsets.Sensor1ProbeName, 20);
+            string tmpSensorName = Encoding.ASCII.GetString(value, (int)PacketOffsets.Sensor1ProbeName, 20);
             // Only leading and trailing NULs are trimmed; a name with no terminator keeps all 20
             // characters.
-            Sensor1Name = tmpSensor1Name.Trim('\0');
+            Sensor1Name = tmpSensorName.Trim('\0');
 
-            tmpSensor1Name = Encoding.ASCII.GetString(value, (int)PacketOffsets.Sensor2ProbeName, 20) ;
-            Sensor2Name = tmpSensor1Name.Trim('\0');
+            tmpSensorName = Encoding.ASCII.GetString(value, (int)PacketOffsets.Sensor2ProbeName, 20) ;
+            Sensor2Name = tmpSensorName.Trim('\0');
 
             Sensor1Reading = ConvertToTemperature(value, PacketOffsets.Sensor1Reading);
             Sensor1HighLimit = (decimal)ConvertToTemperature(value, PacketOffsets.Sensor1HighLimit);
@@ -772,7 +772,7 @@ namespace BluetoothProbe
         private string sensor2Name;
         private byte[] calibrationBytes = new byte[4];
         private DateTime calibratedAt;
-        private string probeName;
+        private string sensor1Name;
         private decimal batteryVoltage;
 
         private static decimal ConvertToCal(byte[] value, PacketOffsets position)
@@ -794,7 +794,7 @@ namespace BluetoothProbe
         
 
 
-        public string Sensor1Name { get { return probeName; } set { probeName = value; OnPropertyChanged("Sensor1Name"); } }
+        public string Sensor1Name { get { return sensor1Name; } set { sensor1Name = value; OnPropertyChanged("Sensor1Name"); } }
 
         public string Sensor2Name { get { return sensor2Name; } set { sensor2Name = value; OnPropertyChanged("Sensor2Name"); } }
 
